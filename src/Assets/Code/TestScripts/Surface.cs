@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Surface : MonoBehaviour
+{
+    public string surfaceName = "Wood";
+}
