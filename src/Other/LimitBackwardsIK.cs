@@ -17,7 +17,7 @@ public class LimitBackwardsIK : MonoBehaviour {
 			var dirToTarget = (lookAtTarget.transform.position - transform.position).normalized;
 			var angle = Vector3.Angle(dirToTarget, transform.forward);
 
-			var target = Mathf.Clamp01(angle.MapValue(maxAngle - fadeOverAngles, maxAngle, 1, 0));
+			var target = Mathf.Clamp01(TUtilities.MapValue(angle, maxAngle - fadeOverAngles, maxAngle, 1, 0));
 			target *= target;
 			weight = Mathf.SmoothDamp(weight, target, ref weightVelocity, 0.01f, float.MaxValue, Time.deltaTime);
 

@@ -15,11 +15,11 @@ public class LimitMovement : MonoBehaviour {
 			area.Add(col.gameObject);
 			Player play = col.gameObject.GetComponentInChildren<Player>();
 			if(play != null) {
-				play.LimitMovement();
+				play.LimitMovement(true);
 			} else {
 				MovementBiped bip = col.gameObject.GetComponentInChildren<MovementBiped>();
 				if(bip != null) {
-					bip.LimitMovement();
+					bip.LimitMovement(true);
 				}
 			}
 		}

@@ -267,7 +267,7 @@ public class CH_TrollAI : Character
         }
 
         //Check for if the player makes any noise nearby
-        List<AISound> soundsHeard = AIHearingSystem.GetHeardSounds(positionOfFeet);
+        List<AISound> soundsHeard = AIHearingSystem.GetHeardSounds(positionOfFeet, 1f);
 
         if (soundsHeard.Count > 0)
         {

@@ -58,7 +58,7 @@ public class Menu : MonoBehaviour {
 
         var inMenu = GameManager.Instance.GamePaused || MenuType == MenuTypes.Main;
         PlayerInput.UpdateInputDevice();
-        if (PlayerInput.lastInputDevice == PlayerInput.InputDevice.KeyboardAndMouse)
+        if (PlayerInput.lastInputDevice == PlayerInput.Devices.KEYBOARD_MOUSE)
         {
             Cursor.visible = inMenu;
             Cursor.lockState = CursorLockMode.None;

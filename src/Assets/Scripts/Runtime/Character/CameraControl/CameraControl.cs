@@ -214,7 +214,7 @@ public class CameraControl : MonoBehaviour
 		inputX *= invertXMovement ? -1 : 1;
         inputY *= invertYMovement ? -1 : 1;
 		//Fix mouse jitter.
-		if (PlayerInput.lastInputDevice != default(InputDevice))
+		if (PlayerInput.lastInputDevice != default(PlayerInput.Devices))
 		{
 			inputX *= Time.smoothDeltaTime * 100;
             inputY *= Time.smoothDeltaTime * 100;

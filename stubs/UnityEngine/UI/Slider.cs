@@ -1,0 +1,116 @@
+// Stand-in for Unity's UnityEngine.UI.Slider and Scrollbar: a value kept in its range (a slider's between minValue and
+// maxValue, rounded with wholeNumbers; a scrollbar's between 0 and 1 in numberOfSteps steps), onValueChanged on every
+// change, and a move event along the control's own axis steps the value when there is nothing to navigate to that way.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI {
+    [RequireComponent(typeof(RectTransform))]
+    public class Slider : Selectable {
+        public enum Direction { LeftToRight = 0, RightToLeft = 1, BottomToTop = 2, TopToBottom = 3 }
+
+        [Serializable]
+        public class SliderEvent : UnityEvent<float> { }
+
+        float min, max = 1f, current;
+        bool whole;
+        Direction dir = Direction.LeftToRight;
+        SliderEvent changed = new SliderEvent();
+
+        public SliderEvent onValueChanged { get { return changed; } set { changed = value; } }
+        public Direction direction { get { return dir; } set { dir = value; } }
+        public float minValue { get { return min; } set { if (min == value) return; min = value; Set(current); } }
+        public float maxValue { get { return max; } set { if (max == value) return; max = value; Set(current); } }
+        public bool wholeNumbers { get { return whole; } set { if (whole == value) return; whole = value; Set(current); } }
+        public float value { get { return current; } set { Set(value); } }
+
+        void Set(float v) {
+            float lo = Mathf.Min(min, max), hi = Mathf.Max(min, max);
+            v = Mathf.Clamp(v, lo, hi);
+            if (whole) v = Mathf.Round(v);
+            if (current == v) return;
+            current = v;
+            changed.Invoke(v);
+        }
+
+        bool Horizontal { get { return dir == Direction.LeftToRight || dir == Direction.RightToLeft; } }
+        bool Reversed { get { return dir == Direction.RightToLeft || dir == Direction.TopToBottom; } }
+        float StepSize { get { return whole ? 1f : (max - min) * 0.1f; } }
+
+        // Along the slider's own axis automatic navigation finds nothing, so moves there change the value.
+        public override Selectable FindSelectableOnLeft() { return navigation.mode == Navigation.Mode.Automatic && Horizontal ? null : base.FindSelectableOnLeft(); }
+        public override Selectable FindSelectableOnRight() { return navigation.mode == Navigation.Mode.Automatic && Horizontal ? null : base.FindSelectableOnRight(); }
+        public override Selectable FindSelectableOnUp() { return navigation.mode == Navigation.Mode.Automatic && !Horizontal ? null : base.FindSelectableOnUp(); }
+        public override Selectable FindSelectableOnDown() { return navigation.mode == Navigation.Mode.Automatic && !Horizontal ? null : base.FindSelectableOnDown(); }
+
+        public override void OnMove(AxisEventData eventData) {
+            if (!IsActive() || !IsInteractable()) { base.OnMove(eventData); return; }
+            float towardsMax = UIMove.Step(eventData.moveDir, Horizontal, Reversed, this);
+            if (towardsMax == 0f) base.OnMove(eventData);
+            else Set(value + towardsMax * StepSize);
+        }
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public class Scrollbar : Selectable {
+        public enum Direction { LeftToRight = 0, RightToLeft = 1, BottomToTop = 2, TopToBottom = 3 }
+
+        [Serializable]
+        public class ScrollEvent : UnityEvent<float> { }
+
+        float current, handleSize = 0.2f;
+        int steps;
+        Direction dir = Direction.LeftToRight;
+        ScrollEvent changed = new ScrollEvent();
+
+        public ScrollEvent onValueChanged { get { return changed; } set { changed = value; } }
+        public Direction direction { get { return dir; } set { dir = value; } }
+        // Size of the handle as a fraction of the whole bar.
+        public float size { get { return handleSize; } set { handleSize = Mathf.Clamp01(value); } }
+        // 0 or 1: continuous; more: the value snaps to that many evenly spaced positions.
+        public int numberOfSteps { get { return steps; } set { if (steps == value) return; steps = value; Set(current); } }
+        public float value { get { return Snap(current); } set { Set(value); } }
+
+        float Snap(float v) { return steps > 1 ? Mathf.Round(v * (steps - 1)) / (steps - 1) : v; }
+        void Set(float v) {
+            v = Snap(Mathf.Clamp01(v));
+            if (current == v) return;
+            current = v;
+            changed.Invoke(v);
+        }
+
+        bool Horizontal { get { return dir == Direction.LeftToRight || dir == Direction.RightToLeft; } }
+        bool Reversed { get { return dir == Direction.RightToLeft || dir == Direction.TopToBottom; } }
+
+        public override Selectable FindSelectableOnLeft() { return navigation.mode == Navigation.Mode.Automatic && Horizontal ? null : base.FindSelectableOnLeft(); }
+        public override Selectable FindSelectableOnRight() { return navigation.mode == Navigation.Mode.Automatic && Horizontal ? null : base.FindSelectableOnRight(); }
+        public override Selectable FindSelectableOnUp() { return navigation.mode == Navigation.Mode.Automatic && !Horizontal ? null : base.FindSelectableOnUp(); }
+        public override Selectable FindSelectableOnDown() { return navigation.mode == Navigation.Mode.Automatic && !Horizontal ? null : base.FindSelectableOnDown(); }
+
+        public override void OnMove(AxisEventData eventData) {
+            if (!IsActive() || !IsInteractable()) { base.OnMove(eventData); return; }
+            float towardsMax = UIMove.Step(eventData.moveDir, Horizontal, Reversed, this);
+            if (towardsMax == 0f) base.OnMove(eventData);
+            else Set(current + towardsMax * (steps > 1 ? 1f / (steps - 1) : 0.1f));
+        }
+    }
+
+    static class UIMove {
+        // +1 or -1 when the move runs along the control's axis (towards its maximum or minimum) and there is no neighbour
+        // to navigate to that way; 0 when the move should navigate instead.
+        internal static float Step(MoveDirection move, bool horizontal, bool reversed, Selectable s) {
+            float sign;
+            Selectable neighbour;
+            switch (move) {
+                case MoveDirection.Left: if (!horizontal) return 0f; sign = -1f; neighbour = s.FindSelectableOnLeft(); break;
+                case MoveDirection.Right: if (!horizontal) return 0f; sign = 1f; neighbour = s.FindSelectableOnRight(); break;
+                case MoveDirection.Down: if (horizontal) return 0f; sign = -1f; neighbour = s.FindSelectableOnDown(); break;
+                case MoveDirection.Up: if (horizontal) return 0f; sign = 1f; neighbour = s.FindSelectableOnUp(); break;
+                default: return 0f;
+            }
+            if (neighbour != null) return 0f;
+            return reversed ? -sign : sign;
+        }
+    }
+}
