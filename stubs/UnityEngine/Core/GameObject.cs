@@ -81,8 +81,9 @@ namespace UnityEngine {
             }
             foreach (var req in type.GetCustomAttributes(typeof(RequireComponent), true).Cast<RequireComponent>())
                 foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (r != null && GetComponent(r) == null) AddComponent(r);
+                    if (r != null && !r.IsAbstract && GetComponent(r) == null) AddComponent(r);
             Component c = (Component)Activator.CreateInstance(type, true);
+            Serialization.FillDefaults(c);
             Attach(c);
             if (activeInHierarchy) FrameLoop.ComponentActivated(c);
             return c;
@@ -189,6 +190,7 @@ namespace UnityEngine {
             foreach (Component c in source.components) {
                 if (c is Transform) continue;
                 Component cc = (Component)Activator.CreateInstance(c.GetType(), true);
+                Serialization.FillDefaults(cc);
                 copy.Attach(cc);
                 map[c] = cc;
             }

@@ -8,7 +8,7 @@ using System.Reflection;
 
 namespace UnityEngine {
     internal static class Serialization {
-        static readonly Type[] engineBases = { typeof(object), typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour) };
+        static readonly Type[] engineBases = { typeof(object), typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform) };
 
         internal static bool IsEngineType(Type t) { return t.Assembly == typeof(Object).Assembly; }
 
@@ -18,6 +18,25 @@ namespace UnityEngine {
                     if (f.IsInitOnly && !allFields) continue;
                     if (allFields || (f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute), false)) || f.IsDefined(typeof(SerializeField), false)) yield return f;
                 }
+        }
+
+        // Unity's serializer never leaves a script's serialized string, list, array or [Serializable] object null.
+        internal static void FillDefaults(object target, int depth = 0) {
+            if (depth > 7 || IsEngineType(target.GetType())) return;
+            foreach (FieldInfo f in SerializedFields(target.GetType(), false)) {
+                if (f.GetValue(target) != null) continue;
+                Type t = f.FieldType;
+                object value = null;
+                if (t == typeof(string)) value = "";
+                else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(t);
+                else if (t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+                    && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) {
+                    value = Activator.CreateInstance(t, true);
+                    FillDefaults(value, depth + 1);
+                }
+                if (value != null) f.SetValue(target, value);
+            }
         }
 
         // Copies the state of one object into another; references to objects in the map point at their copies.
