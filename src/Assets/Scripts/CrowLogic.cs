@@ -47,7 +47,7 @@ public class CrowLogic : MonoBehaviour {
         body.useGravity = false;
         body.isKinematic = false;
         body.drag = 2;
-        collideMask = (1 << LayersAndTags.Terrain_Layer | 1 << LayersAndTags.GraphicsCollider_Mask);
+        collideMask = (1 << LayersAndTags.Terrain_Layer | 1 << LayersAndTags.GraphicsCollider_Layer);
 
         TrailRenderer rend = GetComponent<TrailRenderer>();
         if (rend != null)

@@ -38,6 +38,7 @@ namespace UnityEngine {
             sceneObjects.Clear(); live.Clear(); pendingStart.Clear(); coroutines.Clear(); destroyQueue.Clear(); log.Clear();
             quitRequested = false; fixedAccumulator = 0f; inFixedUpdate = false;
             Time.ResetClock();
+            Random.InitState(12345);
             Input.ResetState();
             Screen.ResetDisplay();
             Resources.Clear();

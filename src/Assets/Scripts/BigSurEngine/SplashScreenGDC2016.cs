@@ -71,7 +71,7 @@ public class SplashScreenGDC2016 : MonoBehaviour {
 			musicSource.volume = (1f-musicProgress)*(1f-musicProgress)*0.3f;
 
 			cameraScript.SetOrbitPoint(1f);
-			cameraObject.transform.position = Vector3.Lerp(startPosition.transform.position, cameraObject.transform.position, moveSmoothProgress);
+			cameraObject.transform.position = Vector3.Lerp(startPosition.transform.position, goalPos, moveSmoothProgress);
 			cameraObject.transform.rotation = Quaternion.Slerp(startPosition.transform.rotation, cameraObject.transform.rotation, moveSmoothProgress);
 			if(logoProgress >= 0.75f && !voStarted) {
 				voiceSource.Play();
