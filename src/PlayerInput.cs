@@ -422,7 +422,7 @@ public class PlayerInput {
 
         public void SetCurrentValue(float newValue) {
             //设置这个值代表了它的下一次预测
-            currentValue = Mathf.Clamp01(newValue);
+            currentValue = Mathf.Clamp(newValue, -1f, 1f);
             //更新状态代表它已经被设置
             UpdateState();
         }

@@ -19,7 +19,7 @@ namespace UnityEngine {
         public static int height { get { return current.height; } }
         public static bool fullScreen = true;
         public static float dpi { get { return 96f; } }
-        internal static void ResetDisplay() { current = resolutions[2]; fullScreen = true; QualitySettings.SetQualityLevel(2); }
+        internal static void ResetDisplay() { current = resolutions[2]; fullScreen = true; QualitySettings.ResetLevel(); }
         public static void SetResolution(int width, int height, bool fullscreen) { SetResolution(width, height, fullscreen, current.refreshRate); }
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) {
             current = new Resolution { width = width, height = height, refreshRate = preferredRefreshRate };
@@ -42,5 +42,10 @@ namespace UnityEngine {
         public static int masterTextureLimit;
         public static int vSyncCount = 1;
         public static int antiAliasing;
+        // Not Unity: a fresh run starts from the High level's settings.
+        internal static void ResetLevel() {
+            level = 2; shadowDistance = 100f; shadowResolution = ShadowResolution.High; shadowCascades = 4;
+            lodBias = 1f; masterTextureLimit = 0; vSyncCount = 1; antiAliasing = 0;
+        }
     }
 }

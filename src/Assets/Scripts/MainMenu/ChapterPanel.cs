@@ -182,9 +182,9 @@ public class ChapterPanel : BasePanel
         var entrySubmit = new EventTrigger.Entry { eventID = EventTriggerType.Submit };
         entrySubmit.callback.AddListener((data) =>
         {
-            Menu.MenuType = Menu.MenuTypes.Pause;
             if (SaveManager.ReadSaveFile().Progression >= cp.Id)
             {
+                Menu.MenuType = Menu.MenuTypes.Pause;
                 SceneHandler.LoadCheckPoint(cp.Id, true);
             }
             
@@ -194,9 +194,9 @@ public class ChapterPanel : BasePanel
         var entryClick = new EventTrigger.Entry { eventID = EventTriggerType.PointerClick };
         entryClick.callback.AddListener((data) =>
         {
-            Menu.MenuType = Menu.MenuTypes.Pause;
             if (SaveManager.ReadSaveFile().Progression >= cp.Id)
             {
+                Menu.MenuType = Menu.MenuTypes.Pause;
                 SceneHandler.LoadCheckPoint(cp.Id, true);
             }
         });

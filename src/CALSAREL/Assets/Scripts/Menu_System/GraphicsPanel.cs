@@ -124,7 +124,7 @@ public class GraphicsPanel : BasePanel {
 
     public void ShadowDistanceSlider(float f)
     {
-        shadowDistanceDynamicField.text = shadowDistancePrefix + GraphicSettings.Instance.ShadowDistance;
+        shadowDistanceDynamicField.text = shadowDistancePrefix + f;
         GraphicSettings.Instance.ShadowDistance = f;
     }
 
