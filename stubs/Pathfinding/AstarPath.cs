@@ -1,6 +1,7 @@
 // Stand-in for the A* Pathfinding Project's AstarPath (global namespace, as in the package). A plain stand-in: it
-// answers nearest-node queries with a node at the point itself, and completes path requests one frame after they
-// are made (before that frame's Updates), calling back their Seekers.
+// answers nearest-node queries with a node at the point itself (no node outside the walkable area, when a test sets
+// one), and completes path requests one frame after they are made (before that frame's Updates), calling back their
+// Seekers.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Pathfinding;
@@ -25,7 +26,11 @@ public class AstarPath : MonoBehaviour {
     void Awake() { if (instance == null) instance = this; }
     void OnDestroy() { if (instance == this) instance = null; }
 
+    // not Unity: where the graph has nodes; unset, everywhere. A test sets it (e.g. a tall box over the ground).
+    public Bounds? walkableArea;
+
     public NNInfo GetNearest(Vector3 position, NNConstraint constraint) {
+        if (walkableArea.HasValue && !walkableArea.Value.Contains(position)) return new NNInfo { node = null, clampedPosition = position };
         var node = new GraphNode(position);
         if (constraint != null && !constraint.Suitable(node)) return new NNInfo { node = null, clampedPosition = position };
         return new NNInfo { node = node, clampedPosition = position };

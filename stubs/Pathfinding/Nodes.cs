@@ -1,5 +1,6 @@
 // Stand-in for the A* Pathfinding Project's node types (Pathfinding: Int3, GraphNode, NNConstraint, NNInfo). A plain
-// stand-in: the world is one walkable graph in one area, so every point has a walkable node right at it.
+// stand-in: the world is one walkable graph in one area, so every point (in AstarPath's walkable area, when a test
+// sets one) has a walkable node right at it.
 using UnityEngine;
 
 namespace Pathfinding {

@@ -1,5 +1,6 @@
 // Stand-in for the A* Pathfinding Project's paths (Pathfinding: Path, ABPath, FleePath, OnPathDelegate). A plain
-// stand-in: an ABPath is the straight line from start to end; a FleePath runs straight away from the avoided point.
+// stand-in: an ABPath is the straight line from start to end through points one unit apart (as a grid graph's nodes),
+// or an error when its end has no node; a FleePath runs straight away from the avoided point.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -50,8 +51,9 @@ namespace Pathfinding {
 
         protected override void Calculate() {
             vectorPath.Clear();
-            vectorPath.Add(startPoint);
-            vectorPath.Add(endPoint);
+            if (AstarPath.active.GetNearest(endPoint, null).node == null) { FailWithError("Couldn't find a close node to the end point"); return; }
+            int steps = Mathf.Max(1, Mathf.CeilToInt(Vector3.Distance(startPoint, endPoint)));
+            for (int i = 0; i <= steps; i++) vectorPath.Add(Vector3.Lerp(startPoint, endPoint, i / (float)steps));
         }
     }
 

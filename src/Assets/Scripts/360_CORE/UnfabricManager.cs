@@ -193,7 +193,7 @@ public class UnfabricManager : MonoBehaviour
             //If the play process lacks a coroutine then it must have been paused by time
             if (playProcesses[i].active && playProcesses[i].coroutine == null)
             {
-                DoPlayAudio(i);
+                playProcesses[i].coroutine = StartCoroutine(DoPlayAudio(i));
             }
         }
     }

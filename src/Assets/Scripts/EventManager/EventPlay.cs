@@ -269,6 +269,7 @@ public class EventPlay : MonoBehaviour {
 		if(activeEventCoroutine == null)
 		{
 			activeEventCoroutine = StartCoroutine(EventCoroutine());
+			if(!isPlaying) activeEventCoroutine = null;
 		}
 	}
 
