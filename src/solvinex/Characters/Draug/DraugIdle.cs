@@ -10,7 +10,7 @@ public class DraugIdle : FSMState
     Vector3 previousPos = default(Vector3);
     public DraugIdle(FSMMachine fsm, Draug character) : base(fsm)
     {
-        stateName = "DraugFollow";
+        stateName = "DraugIdle";
         draug = character;
     }
     protected override IEnumerator EnterStateCoroutine()

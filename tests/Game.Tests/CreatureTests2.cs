@@ -1,0 +1,410 @@
+// The creatures of issue 7 that this file covers: the boar with the generic states, the huldra, the draug (and its
+// controller and patrol), the nokken, the goblin, the fairy, the treant and Health. The player faces +z from the origin.
+using System.Collections.Generic;
+using RootMotion.FinalIK;
+using Steamworks;
+using UnityEngine;
+using Xunit;
+
+public abstract class Creatures2World : World {
+	protected Player player;
+
+	// A body as the game's characters have it: capsule, rigidbody, animator and MovementBiped (moved by script, since
+	// the stand-in's animator gives no root motion) walking on the Default layer.
+	protected static void Body(GameObject g) {
+		var c = g.AddComponent<CapsuleCollider>();
+		c.height = 2f; c.radius = 0.4f; c.center = Vector3.up;
+		g.AddComponent<Animator>();
+		var m = g.AddComponent<MovementBiped>();
+		m.walkableLayers = LayersAndTags.AllWalkableLayers_Mask;
+		m.ForwardFromScript = 1f;
+		m.TurnFromScript = 1f;
+	}
+
+	// The ground, the camera, the sound events the creatures play and the smallest player the game accepts: body,
+	// gamepad reading the player's input, flashlight (light and mesh holder) and an unlit torch.
+	protected void Scene(params string[] sounds) {
+		Ground();
+		Build("Camera", new Vector3(0, 2, -2), g => { g.tag = "MainCamera"; g.AddComponent<Camera>(); });
+		foreach (string n in sounds)
+			Build(n, g => { g.AddComponent<AudioSource>(); g.AddComponent<UnfabricEvent>().randomClips.Add(AudioClip.Create(n, 3000, 1, 1000, false)); });
+		Build("UnfabricManager", g => g.AddComponent<UnfabricManager>());
+		player = Build("Player", g => {
+			g.tag = LayersAndTags.Player_Tag;
+			g.layer = LayersAndTags.Player_Layer;
+			Body(g);
+			g.GetComponent<VirtualGamepad>().ReadPlayerInput(true);
+			var light = Point("Light", new Vector3(0, 1.5f, 0)).gameObject.AddComponent<Light>();
+			light.transform.SetParent(g.transform, true);
+			light.type = LightType.Spot; light.range = 30f; light.spotAngle = 40f;
+			var f = g.AddComponent<Flashlight>();
+			f.lightSource = light; f.MeshHolder = Point("FlashlightMesh", Vector3.zero).gameObject;
+			g.AddComponent<Player>().CameraHook = Point("CameraHook", new Vector3(0, 1.6f, 0)).gameObject;
+			g.GetComponent<Player>().CameraHook.transform.SetParent(g.transform, true);
+			var t = g.AddComponent<Torch>();
+			t.animator = g.GetComponent<Animator>();
+		}).GetComponent<Player>();
+	}
+
+	protected static T Creature<T>(string name, Vector3 at, System.Action<T> setup) where T : Component {
+		return Build(name, at, g => {
+			g.layer = LayersAndTags.Enemy_Layer;
+			Body(g);
+			setup(g.AddComponent<T>());
+		}).GetComponent<T>();
+	}
+
+	// A head look-at as the creatures' rigs hold it (target and head bone set).
+	protected static LookAtIK Head(GameObject g) {
+		var ik = g.AddComponent<LookAtIK>();
+		ik.solver.target = Point(g.name + "LookAt", g.transform.position);
+		ik.solver.head.transform = Point("Head", g.transform.position + Vector3.up * 1.5f);
+		ik.solver.head.transform.SetParent(g.transform, true);
+		return ik;
+	}
+
+	protected static Transform Point(string name, Vector3 at) { return Build(name, at, g => { }).transform; }
+
+	protected void MovePlayer(Vector3 to) { player.transform.position = to; FrameLoop.Step(); }
+	protected static string State(Component c) { return c.GetComponent<FSMMachine>().StateName_DEBUG; }
+	protected static bool Trigger(Component c, string name) { return c.GetComponent<Animator>().GetBool(name); }
+	protected static float Flat(Vector3 a, Vector3 b) { a.y = b.y = 0; return Vector3.Distance(a, b); }
+	protected static bool Stored(string achievement) { return new List<string>(SteamUserStats.StoredAchievements).Contains(achievement); }
+}
+
+public class Creatures2Boar : Creatures2World {
+	Boar boar;
+
+	void Setup(Vector3 home) {
+		Scene("BoarScream", "BoarScreech", "BoarGrunt", "DeathFromBoar", "DeathMusic");
+		boar = Creature<Boar>("Boar", Vector3.zero, b => {
+			b.LookAtIk = Head(b.gameObject);
+			b.lookAtTarget = Point("BoarLook", Vector3.zero);
+			b.homePoints.Add(Point("Home", home));
+			b.guardPoints.Add(Point("GuardN", new Vector3(0, 0, -6)));
+			b.guardPoints.Add(Point("GuardE", new Vector3(6, 0, 0)));
+		});
+	}
+
+	[Fact]
+	public void ItEmergesGuardsThePointNearestThePlayerWithStompsThenAttacksAndKills() {
+		Setup(new Vector3(-8, 0, 0));
+		MovePlayer(new Vector3(0, 0, 30));
+		FrameLoop.Run(3f);
+		Assert.Equal("Idle", State(boar));
+		Assert.False(Trigger(boar, "Emerge"));
+
+		MovePlayer(new Vector3(6, 0, 11));
+		Assert.True(FrameLoop.RunUntil(() => State(boar) == "BoarDefending", 3f));
+		Assert.True(Trigger(boar, "Emerge"));
+		Assert.True(FrameLoop.RunUntil(() => Trigger(boar, "Stomp"), 15f));
+		Assert.True(Flat(boar.transform.position, new Vector3(6, 0, 0)) < 1.5f);
+		Assert.Equal("BoarDefending", State(boar));
+
+		Assert.True(FrameLoop.RunUntil(() => State(boar) == "Attack", 20f));
+		Assert.Equal(3, (int)Get(boar.GetComponent<FSMMachine>().allStates[1], "stompCount"));
+		Assert.True(FrameLoop.RunUntil(() => player.IsDead, 5f));
+		Assert.True(UnfabricManager.IsEventActive("DeathFromBoar"));
+		Assert.True(Stored("KILL_BY_BOAR"));
+		Assert.Equal("", Errors());
+	}
+
+	[Fact]
+	public void APlayerInItsHouseIsAttackedAtOnceButTheSafeZoneSendsItBackToDefending() {
+		Setup(new Vector3(0, 0, 8));
+		MovePlayer(new Vector3(0, 0, 12));
+		Assert.True(FrameLoop.RunUntil(() => State(boar) == "Attack", 5f));
+		Assert.False(Trigger(boar, "Stomp"));
+		Assert.True(boar.playerInsideMyHouse.IsTrue);
+
+		GlobalVariables.Instance.SetValue("PlayerInSafeZone", 1);
+		Assert.True(FrameLoop.RunUntil(() => State(boar) == "BoarDefending", 0.5f));
+		FrameLoop.Run(5f);
+		Assert.Equal("BoarDefending", State(boar));
+		Assert.False(player.IsDead);
+	}
+}
+
+public class Creatures2Huldra : Creatures2World {
+	Huldra huldra;
+
+	void Setup() {
+		Scene("HuldraScream", "HuldraRandomHiss", "HuldraPain", "DeathFromHuldra", "DeathMusic");
+		huldra = Creature<Huldra>("Huldra", new Vector3(0, 0, 25), h =>
+			h.hidingSpots = new[] { Point("Hide1", new Vector3(0, 0, 45)), Point("Hide2", new Vector3(40, 0, 0)), Point("Hide3", new Vector3(-40, 0, 0)) });
+	}
+
+	[Fact]
+	public void SheCirclesThePlayerAtHerPlayDistanceThenAttacksWhenPlayTimeRunsOutAndKills() {
+		Setup();
+		FrameLoop.Run(2f);
+		Assert.Equal("Play", State(huldra));
+		Assert.True(UnfabricManager.IsEventActive("HuldraScream", huldra.gameObject));
+		FrameLoop.Run(2f);
+		Assert.InRange(Flat(huldra.transform.position, player.transform.position), 12f, 18f);
+		Vector3 first = huldra.transform.position;
+		FrameLoop.Run(4f);
+		Assert.Equal("Play", State(huldra));
+		Assert.InRange(Flat(huldra.transform.position, player.transform.position), 10f, 20f);
+		Assert.True(Vector3.Angle(first, huldra.transform.position) > 30f);
+		Assert.InRange(GlobalVariables.Instance.GetValue("HuldraDistance"), 10, 20);
+
+		Assert.True(FrameLoop.RunUntil(() => State(huldra) == "Attack", 10f));
+		Assert.True(FrameLoop.RunUntil(() => player.IsDead, 10f));
+		Assert.True(Flat(huldra.transform.position, player.transform.position) < huldra.killRange);
+		Assert.True(UnfabricManager.IsEventActive("DeathFromHuldra"));
+		Assert.True(Stored("KILL_BY_HULDRA"));
+		Assert.Equal("", Errors());
+	}
+
+	[Fact]
+	public void LightHurtsHerSoSheFleesFarHidesAndComesBackWhereTheCameraIsNotLooking() {
+		Setup();
+		Camera.main.transform.rotation = Quaternion.LookRotation(new Vector3(1, 0, 1));
+		Tap(KeyCode.Mouse0);
+		Assert.True(player.Flashlight.Activated);
+		Assert.True(FrameLoop.RunUntil(() => State(huldra) == "Flee", 20f));
+		Assert.True(huldra.GetComponent<Animator>().GetBool("LightHurt"));
+		Assert.True(UnfabricManager.IsEventActive("HuldraPain", huldra.gameObject));
+		Tap(KeyCode.Mouse0);
+
+		Vector3 fled = huldra.transform.position;
+		Assert.True(FrameLoop.RunUntil(() => { if (huldra.transform.position.y > -100f) fled = huldra.transform.position; return State(huldra) == "Hidden"; }, 15f));
+		Assert.True(Flat(fled, new Vector3(0, 0, 45)) < 10f);
+		Assert.True(huldra.transform.position.y < -1000f);
+		Assert.True(FrameLoop.RunUntil(() => State(huldra) == "Play", 15f));
+		Assert.True(Flat(huldra.transform.position, new Vector3(-40, 0, 0)) < 1f);
+		Assert.False(huldra.immuneToLight);
+		Assert.Equal("", Errors());
+	}
+}
+
+public class Creatures2Draug : Creatures2World {
+	Draug draug;
+
+	void Setup(Vector3 at) {
+		Scene();
+		// The kill figures' prefabs hold their animators.
+		Resources.Load<GameObject>("Objects/KarenClean").AddComponent<Animator>();
+		Resources.Load<GameObject>("Objects/DraugClean").AddComponent<Animator>();
+		draug = Creature<Draug>("Draug", at, d => {
+			d.Renderer = d.gameObject.AddComponent<MeshRenderer>();
+			d.Renderer.sharedMaterial = new Material(Shader.Find("Standard"));
+			Point("Mist", at).SetParent(d.transform, true);
+			d.transform.GetChild(0).gameObject.AddComponent<ParticleSystem>();
+		});
+	}
+
+	[Fact]
+	public void ItIdlesAtItsSpawnFollowsToItsObserveRangeAndInReachBecomesTheKillFigures() {
+		Setup(new Vector3(0, 0, 40));
+		FrameLoop.Run(3f);
+		Assert.Equal("DraugIdle", State(draug));
+
+		MovePlayer(new Vector3(0, 0, 15));
+		Assert.True(FrameLoop.RunUntil(() => State(draug) == "DraugFollow", 2f));
+		FrameLoop.Run(15f);
+		Assert.InRange(Flat(draug.transform.position, player.transform.position), draug.ObserveRange - 1.5f, draug.ObserveRange * 1.1f);
+
+		MovePlayer(draug.transform.position + Vector3.back);
+		FrameLoop.Step(3);
+		Assert.Equal("DraugAttack", State(draug));
+		Assert.False(player.gameObject.activeSelf);
+		Assert.False(draug.gameObject.activeSelf);
+		GameObject karen = GameObject.Find("KarenClean(Clone)"), figure = GameObject.Find("DraugClean(Clone)");
+		Assert.Equal(player.transform.position, karen.transform.position);
+		Assert.Equal(3, karen.GetComponent<Animator>().GetInteger("index"));
+		Assert.Equal(3, figure.GetComponent<Animator>().GetInteger("index"));
+		Assert.Equal("", Errors());
+	}
+
+	[Fact]
+	public void TheQKeySwapsTheDraugsLookAndAWatchedDraugComesAllTheWay() {
+		Setup(new Vector3(0, 0, 20));
+		Material sky = RenderSettings.skybox = new Material(Shader.Find("Skybox")), swap = new Material(Shader.Find("Swap")), draugSky = new Material(Shader.Find("Sky2"));
+		GameObject swapCamera = Build("SwapCamera", g => g.AddComponent<Camera>());
+		swapCamera.SetActive(false);
+		swap.name = "DraugVision";
+		Camera main = Camera.main;
+		Build("DraugController", g => {
+			var c = g.AddComponent<DraugController>();
+			c.SwapMaterial = swap; c.SkyboxMaterial = draugSky; c.SwapCamera = swapCamera;
+		});
+		Material own = draug.Renderer.material;
+		ParticleSystem mist = draug.ParticleSystems[0];
+		FrameLoop.Run(15f);
+		Assert.InRange(Flat(draug.transform.position, player.transform.position), draug.ObserveRange - 1.5f, draug.ObserveRange * 1.1f);
+
+		Tap(KeyCode.Q);
+		Assert.Equal("DraugVision (Instance)", draug.Renderer.sharedMaterial.name);
+		Assert.Same(draugSky, RenderSettings.skybox);
+		Assert.False(main.enabled);
+		Assert.True(swapCamera.activeSelf);
+		Assert.True(mist.isPlaying);
+		FrameLoop.Run(1.5f);
+		Assert.Equal(1f, draug.Renderer.material.GetFloat("Opacity"), 1);
+
+		Tap(KeyCode.Q);
+		Assert.Same(own, draug.Renderer.sharedMaterial);
+		Assert.Same(sky, RenderSettings.skybox);
+		Assert.True(main.enabled);
+		Assert.False(swapCamera.activeSelf);
+		Assert.False(mist.gameObject.activeSelf);
+		Assert.True(draug.BeingWatched);
+		Assert.True(FrameLoop.RunUntil(() => State(draug) == "DraugAttack", 10f));
+		Assert.False(player.gameObject.activeSelf);
+		Assert.Equal("", Errors());
+	}
+}
+
+public class Creatures2DraugPatrol : Creatures2World {
+	[Fact]
+	public void APlayerWhoComesWithinReachInFrontOfItIsKilled() {
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Stage0");
+		FrameLoop.Step();
+		Scene("DraugMumble", "DeathFromDraug", "DeathMusic");
+		Transform ghost = Point("CameraGhost", Camera.main.transform.position);
+		Camera.main.transform.SetParent(ghost, true);
+		CameraControl control = Build("CameraRig", g => { g.AddComponent<LookAtTarget>(); g.AddComponent<CameraControl>().actors.Add(player); }).GetComponent<CameraControl>();
+		Build("Checkpoint0", g => { var c = g.AddComponent<Checkpoint>(); c.spawnLocation = g; });
+		SceneHandler handler = Build("SceneHandler", g => { var h = g.AddComponent<SceneHandler>(); h.player = player; h.playerCamera = control; }).GetComponent<SceneHandler>();
+		GameObject actor = Build("KarenKillActor", g => g.AddComponent<Animator>());
+		actor.SetActive(false);
+		DraugPatrol patrol = Build("DraugPatrol", new Vector3(0, 0, 10), g => {
+			Body(g);
+			g.transform.rotation = Quaternion.LookRotation(Vector3.back);
+			var d = g.AddComponent<DraugPatrol>();
+			d.Panim = actor.GetComponent<Animator>(); d.cameraControl = control; d.Player = player; d.SceneHandler = handler;
+			d.attachTarget = Point("KillCamera", new Vector3(0, 1.6f, 11));
+			d.attachTarget.SetParent(g.transform, true);
+		}).GetComponent<DraugPatrol>();
+		FrameLoop.Run(1f);
+		Assert.True(UnfabricManager.IsEventActive("DraugMumble", patrol.gameObject));
+
+		MovePlayer(new Vector3(0, 0, 10.8f));
+		FrameLoop.Run(1f);
+		Assert.True(player.gameObject.activeSelf);
+
+		MovePlayer(new Vector3(0, 0, 9.2f));
+		Assert.False(player.gameObject.activeSelf);
+		Assert.False(control.enabled);
+		Assert.True(actor.activeSelf);
+		Assert.Equal(patrol.transform.position, actor.transform.position);
+		Assert.Same(patrol.attachTarget, ghost.parent);
+		Assert.True(Trigger(actor.GetComponent<Animator>(), "Kill"));
+		Assert.True(Trigger(patrol, "Kill"));
+		Assert.Equal(0, patrol.GetComponent<Animator>().GetInteger("Index"));
+		Assert.True(handler.CutSceneActive);
+		Assert.Equal(1, SaveManager.ReadSaveFile().Deaths);
+		Assert.True(UnfabricManager.IsEventActive("DeathFromDraug"));
+		FrameLoop.Run(2f);
+		Assert.True(Stored("KILL_BY_DRAUG"));
+		Assert.Equal("", Errors());
+	}
+}
+
+public class Creatures2Nokken : Creatures2World {
+	[Fact]
+	public void ItRisesAsThePlayerNearsFollowsThePlayerInItsWaterAndAttacksInReach() {
+		Scene();
+		MultiTrigger water = Build("Water", new Vector3(0, 0, 20), g => { g.AddComponent<BoxCollider>().size = new Vector3(20, 4, 20); g.AddComponent<MultiTrigger>(); }).GetComponent<MultiTrigger>();
+		Nokken nokken = Creature<Nokken>("Nokken", new Vector3(0, 0, 25), n => {
+			Point("Body", new Vector3(0, 0, 25)).SetParent(n.transform, true);
+			n.waterzone = water;
+			n.SearchLayer = LayersAndTags.Player_Mask | LayersAndTags.Default_Mask;
+		});
+		Transform body = nokken.transform.GetChild(0);
+		MovePlayer(new Vector3(0, 0, -20));
+		FrameLoop.Run(1f);
+		Assert.Equal(0f, body.localPosition.y, 3);
+
+		MovePlayer(new Vector3(0, 0, 5));
+		FrameLoop.Run(3f);
+		Assert.InRange(body.localPosition.y, 0.8f, 0.9f);
+		Assert.False(water.Occupied);
+		Assert.Equal(new Vector3(0, 0, 25), nokken.transform.position with { y = 0 });
+		Assert.False(Trigger(nokken, "Attack"));
+
+		MovePlayer(new Vector3(0, 0, 14));
+		FrameLoop.Run(1f);
+		Assert.True(water.Occupied);
+		Assert.InRange(body.localPosition.y, 1.2f, nokken.AscendHeight);
+		Assert.True(FrameLoop.RunUntil(() => Trigger(nokken, "Attack"), 10f));
+		Assert.True(Flat(nokken.transform.position, player.transform.position) < 4.6f);
+		Assert.Equal("", Errors());
+	}
+}
+
+public class Creatures2Goblin : Creatures2World {
+	[Fact]
+	public void ItHidesTauntingThenJumpsOutWhenAHoleIsOutOfThePlayersSightAndLoiters() {
+		Scene();
+		Build("Wall", new Vector3(0, 1, 35), g => g.AddComponent<BoxCollider>().size = new Vector3(10, 2, 1));
+		Build("Hole1", new Vector3(0, 0, 40), g => g.tag = LayersAndTags.GoblinHidingPlace_Tag);
+		Build("Hole2", new Vector3(30, 0, 0), g => g.tag = LayersAndTags.GoblinHidingPlace_Tag);
+		Goblin goblin = Creature<Goblin>("Goblin", new Vector3(0, 0, 40), g => { });
+		FrameLoop.Run(9f);
+		Assert.Equal("Hiding", State(goblin));
+		Assert.True(Trigger(goblin, Goblin.TauntTrigger));
+		Assert.Equal(Color.blue, goblin.GetComponent<Light>().color);
+		Assert.False(Trigger(goblin, Goblin.JumpTrigger));
+
+		Assert.True(FrameLoop.RunUntil(() => Trigger(goblin, Goblin.JumpTrigger), 3f));
+		Assert.True(FrameLoop.RunUntil(() => State(goblin) == "Loiter", 3f));
+		Assert.Equal(Color.green, goblin.GetComponent<Light>().color);
+		FrameLoop.Run(2f);
+		Assert.True(Flat(goblin.transform.position, new Vector3(0, 0, 40)) > 0.5f);
+		Assert.Equal("", Errors());
+	}
+}
+
+public class Creatures2FairyTreantHealth : Creatures2World {
+	[Fact]
+	public void TheFairyFliesToItsGuideAndAfterTwoSecondsInTheFlashlightFliesAway() {
+		Scene();
+		GameObject guide = Build("Guide", new Vector3(0, 1.5f, 12), g => { });
+		Fairy fairy = Build("Fairy", new Vector3(-4, 1.5f, 12), g => g.AddComponent<Fairy>().GuidingObjects = new List<GameObject> { guide }).GetComponent<Fairy>();
+		FrameLoop.Run(3f);
+		Assert.Equal(guide.transform.position, fairy.transform.position);
+
+		Tap(KeyCode.Mouse0);
+		FrameLoop.Run(1.5f);
+		Assert.Equal(guide.transform.position, fairy.transform.position);
+		FrameLoop.Run(1.5f);
+		Assert.True(fairy.transform.position.z > 13.5f);
+		Assert.Equal("", Errors());
+	}
+
+	[Fact]
+	public void AnActiveTreantWalksToThePlayerUnlessLit() {
+		Scene();
+		Treant treant = Build("Treant", new Vector3(0, 0, 10), g => g.AddComponent<Treant>()).GetComponent<Treant>();
+		FrameLoop.Run(1f);
+		treant.Active(true);
+		FrameLoop.Run(1.5f);
+		Assert.Equal(new Vector3(0, 0, 10), treant.transform.position);
+		FrameLoop.Run(1.5f);
+		Assert.InRange(treant.transform.position.z, 7.5f, 9.5f);
+
+		Tap(KeyCode.Mouse0);
+		Vector3 lit = treant.transform.position;
+		FrameLoop.Run(2f);
+		Assert.Equal(lit, treant.transform.position);
+		Assert.Equal("", Errors());
+	}
+
+	[Fact]
+	public void HealthRegeneratesTakesDamageAndCallsDieAtZero() {
+		Scene();
+		Health health = Creature<Character>("Npc", new Vector3(10, 0, 0), c => c.gameObject.AddComponent<Health>()).GetComponent<Health>();
+		FrameLoop.Run(12f);
+		Assert.Equal(10f, health.HealthPoints, 0);
+		health.Damage(4f);
+		Assert.Equal(6f, health.HealthPoints, 0);
+		Assert.True(health.Damaged);
+		Assert.DoesNotContain(FrameLoop.log, l => l.Contains("Die()"));
+		health.Damage(20f);
+		Assert.Equal(0f, health.HealthPoints);
+		Assert.Contains("Error: Npc Die() in Character base not implemented", FrameLoop.log);
+	}
+}
