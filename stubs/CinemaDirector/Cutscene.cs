@@ -15,7 +15,6 @@ namespace CinemaDirector {
         readonly List<CinemaActorAction> actions = new List<CinemaActorAction>();
 
         public float Duration { get { return duration; } set { duration = Mathf.Max(0f, value); } }
-        public float RunningTime { get { return runningTime; } }
         public CutsceneState State { get { return state; } }
 
         public void Play() {

@@ -9,11 +9,7 @@ namespace CinemaDirector {
 
     [AttributeUsage(AttributeTargets.Class)]
     public class CutsceneItemAttribute : Attribute {
-        public readonly string Category, Label;
-        public readonly CutsceneItemGenre[] Genres;
-        public CutsceneItemAttribute(string category, string label, params CutsceneItemGenre[] genres) {
-            Category = category; Label = label; Genres = genres;
-        }
+        public CutsceneItemAttribute(string category, string label, params CutsceneItemGenre[] genres) { }
     }
 
     public class ActorTrackGroup : MonoBehaviour {

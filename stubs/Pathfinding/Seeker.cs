@@ -8,7 +8,6 @@ public class Seeker : MonoBehaviour {
     OnPathDelegate currentCallback;
 
     public Path StartPath(Vector3 start, Vector3 end) { return StartPath(start, end, null, -1); }
-    public Path StartPath(Vector3 start, Vector3 end, OnPathDelegate callback) { return StartPath(start, end, callback, -1); }
     public Path StartPath(Vector3 start, Vector3 end, OnPathDelegate callback, int graphMask) {
         return StartPath(new ABPath(start, end, null), callback, graphMask);
     }

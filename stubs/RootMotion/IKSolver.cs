@@ -14,9 +14,6 @@ namespace RootMotion.FinalIK {
         }
 
         [Serializable]
-        public class Bone : Point { }
-
-        [Serializable]
         public class Node : Point {
             // Where the solver puts the node: nothing is solved, so where its bone is.
             public Vector3 solverPosition { get { return transform != null ? transform.position : Vector3.zero; } }
@@ -29,7 +26,7 @@ namespace RootMotion.FinalIK {
         public LookAtBone head = new LookAtBone();
 
         [Serializable]
-        public class LookAtBone : Bone { }
+        public class LookAtBone : Point { }
     }
 
     [Serializable]

@@ -23,13 +23,11 @@ namespace Steamworks {
 
     public static class SteamAPI {
         internal static bool initialized;
-        internal static SteamAPIWarningMessageHook_t warningHook;
 
         public static bool Init() { initialized = true; return true; }
         public static void RunCallbacks() { if (initialized) CallbackDispatcher.Run(); }
         public static void Shutdown() {
             initialized = false;
-            warningHook = null;
             CallbackDispatcher.Clear();
         }
 
@@ -44,7 +42,7 @@ namespace Steamworks {
     }
 
     public static class SteamClient {
-        public static void SetWarningMessageHook(SteamAPIWarningMessageHook_t pFunction) { SteamAPI.warningHook = pFunction; }
+        public static void SetWarningMessageHook(SteamAPIWarningMessageHook_t pFunction) { }
     }
 
     public static class SteamUtils {

@@ -1,7 +1,7 @@
 // Stand-in for Steamworks.NET's SteamUserStats: a plain stand-in keeping the user's stats and achievements in memory
-// for the run. As with current Steam clients, the user's stats are there once SteamAPI.Init has succeeded
-// (RequestCurrentStats only posts UserStatsReceived_t); StoreStats sends them to the "server" copy and posts
-// UserStatsStored_t plus UserAchievementStored_t per newly unlocked achievement.
+// for the run. As with current Steam clients, the user's stats are there once SteamAPI.Init has succeeded;
+// StoreStats sends them to the "server" copy and posts UserStatsStored_t plus UserAchievementStored_t per newly
+// unlocked achievement.
 // Every stat and achievement name exists (stats start at 0, achievements locked): the game's list lives on Steam's site.
 using System.Collections.Generic;
 
@@ -13,39 +13,15 @@ namespace Steamworks {
 
         static ulong GameId { get { return (ulong)new CGameID(SteamUtils.GetAppID()); } }
 
-        public static bool RequestCurrentStats() {
-            if (!received) return false;
-            CallbackDispatcher.Post(new UserStatsReceived_t { m_nGameID = GameId, m_eResult = EResult.k_EResultOK });
-            return true;
-        }
-
-        public static bool GetStat(string pchName, out int pData) {
-            pData = 0;
-            if (!received || pchName == null) return false;
-            stats.TryGetValue(pchName, out pData);
-            return true;
-        }
-
         public static bool SetStat(string pchName, int nData) {
             if (!received || pchName == null) return false;
             stats[pchName] = nData;
             return true;
         }
 
-        public static bool GetAchievement(string pchName, out bool pbAchieved) {
-            pbAchieved = received && achieved.Contains(pchName);
-            return received && pchName != null;
-        }
-
         public static bool SetAchievement(string pchName) {
             if (!received || pchName == null) return false;
             if (!achieved.Contains(pchName)) achieved.Add(pchName);
-            return true;
-        }
-
-        public static bool ClearAchievement(string pchName) {
-            if (!received || pchName == null) return false;
-            achieved.Remove(pchName);
             return true;
         }
 

@@ -12,18 +12,14 @@ namespace UnityEngine {
     }
 
     public struct AnimatorStateInfo {
-        int fullHash, shortHash;
-        float stateLength, stateTime;
+        int fullHash;
+        float stateLength;
 
-        internal AnimatorStateInfo(int fullHash, int shortHash, float length, float normalizedTime) {
-            this.fullHash = fullHash; this.shortHash = shortHash; stateLength = length; stateTime = normalizedTime;
+        internal AnimatorStateInfo(int fullHash, float length) {
+            this.fullHash = fullHash; stateLength = length;
         }
         public int fullPathHash { get { return fullHash; } }
         public float length { get { return stateLength; } }
-        // Whole part: loops done; fraction: progress in the current loop (grows past 1 as in Unity).
-        public float normalizedTime { get { return stateTime; } }
-        // True for the state's short name or its "Layer.State" full path.
-        public bool IsName(string name) { int h = Animator.StringToHash(name); return h == fullHash || h == shortHash; }
     }
 
     public class Animator : Behaviour {
@@ -119,8 +115,8 @@ namespace UnityEngine {
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) {
             if (layerIndex < 0 || layerIndex >= layers.Count) return default(AnimatorStateInfo);
             Layer l = layers[layerIndex];
-            if (l.state == "") return new AnimatorStateInfo(0, 0, stateLength, l.time / stateLength);
-            return new AnimatorStateInfo(StringToHash(l.name + "." + l.state), StringToHash(l.state), stateLength, l.time / stateLength);
+            if (l.state == "") return new AnimatorStateInfo(0, stateLength);
+            return new AnimatorStateInfo(StringToHash(l.name + "." + l.state), stateLength);
         }
 
         // Enters the state at the animator's next update (layer -1: the base layer). normalizedTime -infinity: from the

@@ -1,10 +1,10 @@
-// Stand-in for Unity's UnityEngine.AudioClip: a clip with samples, frequency and channels (hence a length) but no
+// Stand-in for Unity's UnityEngine.AudioClip: a clip with a sample count and frequency (hence a length) but no
 // sample data; loading is immediate. Placeholders from Resources.Load last 1 s.
 namespace UnityEngine {
     public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
 
     public class AudioClip : Object {
-        int sampleCount = 44100, sampleRate = 44100, channelCount = 1;
+        int sampleCount = 44100, sampleRate = 44100;
         bool preload = true;
         AudioDataLoadState state = AudioDataLoadState.Loaded;
 
@@ -15,13 +15,10 @@ namespace UnityEngine {
                 Debug.LogError("AudioClip.Create: length, channels and frequency must be larger than 0");
                 return null;
             }
-            return new AudioClip { name = name, sampleCount = lengthSamples, channelCount = channels, sampleRate = frequency };
+            return new AudioClip { name = name, sampleCount = lengthSamples, sampleRate = frequency };
         }
 
         public float length { get { return (float)sampleCount / sampleRate; } }
-        public int samples { get { return sampleCount; } }
-        public int frequency { get { return sampleRate; } }
-        public int channels { get { return channelCount; } }
 
         // not Unity (an import setting there): settable so a test can make a clip that loads on demand; a clip
         // without preloading starts unloaded.

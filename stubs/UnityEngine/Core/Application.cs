@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.Application. dataPath and persistentDataPath point at the folder that the host or a
-// test chooses (FrameLoop.Reset); Quit asks the host to end (FrameLoop.quitRequested).
+// Stand-in for Unity's UnityEngine.Application. dataPath points at the folder that the host or a test chooses
+// (FrameLoop.Reset); Quit asks the host to end (FrameLoop.quitRequested).
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -7,9 +7,7 @@ using System.IO.Compression;
 namespace UnityEngine {
     public static class Application {
         public static string dataPath { get; internal set; } = Directory.GetCurrentDirectory();
-        public static string persistentDataPath { get; internal set; } = Directory.GetCurrentDirectory();
         public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         public static void Quit() { FrameLoop.quitRequested = true; Debug.Log("Application.Quit"); }
 
         // Nothing is rendered: the screenshot is a black PNG of the screen's size, written beside the data folder.

@@ -19,7 +19,7 @@ namespace UnityEngine {
         public static bool quitRequested;
 
         // Hooks for the other parts of the stand-in.
-        internal static event Action PhysicsStep, BeforeUpdate, AfterUpdate, BeforeGUI, EndOfFrame, OnReset;
+        internal static event Action PhysicsStep, BeforeUpdate, AfterUpdate, BeforeGUI, OnReset;
 
         static readonly List<GameObject> sceneObjects = new List<GameObject>();
         static readonly List<Component> live = new List<Component>();
@@ -31,7 +31,7 @@ namespace UnityEngine {
         static float fixedAccumulator;
 
         // Starts a fresh run: no objects, time zero, input released, the given scenes as the build list
-        // (the first one open), and Application paths pointed at dataPath.
+        // (the first one open), and Application.dataPath pointed at dataPath.
         public static void Reset(string dataPath = null, params string[] buildScenes) {
             foreach (GameObject g in sceneObjects.ToArray()) g.destroyed = true;
             foreach (Component c in live) c.destroyed = true;
@@ -43,7 +43,7 @@ namespace UnityEngine {
             Screen.ResetDisplay();
             Resources.Clear();
             Cursor.lockState = CursorLockMode.None; Cursor.visible = true;
-            if (dataPath != null) { Application.dataPath = dataPath; Application.persistentDataPath = dataPath; }
+            if (dataPath != null) { Application.dataPath = dataPath; }
             SceneManagement.SceneManager.ResetScenes(buildScenes);
             OnReset?.Invoke();
         }
@@ -83,7 +83,6 @@ namespace UnityEngine {
             BeforeGUI?.Invoke();
             Broadcast("OnGUI");
             ResumeCoroutines(y => y is WaitForEndOfFrame);
-            EndOfFrame?.Invoke();
             foreach (var d in destroyQueue.ToArray())
                 if (d.Value <= Time.time) { destroyQueue.Remove(d); DestroyNow(d.Key); }
         }
@@ -183,7 +182,7 @@ namespace UnityEngine {
             object[] args = ps.Length == 0 ? null : new[] { withArgument || arg != null ? arg : (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
             try {
                 object result = m.Invoke(c, args);
-                if (result is IEnumerator routine && c is MonoBehaviour mb) StartCoroutine(mb, routine, null);
+                if (result is IEnumerator routine && c is MonoBehaviour mb) StartCoroutine(mb, routine);
             } catch (TargetInvocationException e) {
                 Debug.LogException(e.InnerException);
             } catch (ArgumentException e) {
@@ -192,21 +191,14 @@ namespace UnityEngine {
             return true;
         }
 
-        internal static object Invoke(Component c, string name, object arg) {
-            MethodInfo m = FindMethod(c.GetType(), name);
-            if (m == null) { Debug.LogError("Method " + name + " not found on " + c.GetType().Name); return null; }
-            try { return m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { arg }); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
-        }
-
         // ---- coroutines ----
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName) {
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine) {
             if (routine == null) return null;
             if (!owner.gameObject.activeInHierarchy) {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = owner, root = routine, methodName = methodName };
+            var co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             coroutines.Add(co);
             Advance(co);
@@ -233,7 +225,7 @@ namespace UnityEngine {
                 if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
                 co.waitingOn = y;
                 co.yieldFrame = Time.frameCount;
-                co.resumeAt = y is WaitForSeconds w ? Time.time + w.seconds : y is WaitForSecondsRealtime r ? Time.unscaledTime + r.waitTime : 0f;
+                co.resumeAt = y is WaitForSeconds w ? Time.time + w.seconds : 0f;
                 return;
             }
         }
@@ -257,7 +249,6 @@ namespace UnityEngine {
                 object y = co.waitingOn;
                 if (!kind(y)) continue;
                 if (y is WaitForSeconds && Time.time < co.resumeAt - 1e-5f) continue;
-                if (y is WaitForSecondsRealtime && Time.unscaledTime < co.resumeAt - 1e-5f) continue;
                 if (!(y is WaitForEndOfFrame || y is WaitForFixedUpdate || y is Coroutine || y is AsyncOperation) && co.yieldFrame >= Time.frameCount) continue;
                 Advance(co);
             }

@@ -30,7 +30,6 @@ namespace UnityEngine {
 
         public Transform transform { get { return cachedTransform; } }
         public GameObject gameObject { get { return this; } }
-        public SceneManagement.Scene scene { get { return new SceneManagement.Scene(sceneData); } }
         internal bool isAsset { get { return sceneData == null; } }
 
         public bool activeSelf { get { return active; } }
@@ -79,9 +78,10 @@ namespace UnityEngine {
                 cachedTransform = replacement;
                 return replacement;
             }
-            foreach (var req in type.GetCustomAttributes(typeof(RequireComponent), true).Cast<RequireComponent>())
-                foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (r != null && !r.IsAbstract && GetComponent(r) == null) AddComponent(r);
+            foreach (var req in type.GetCustomAttributes(typeof(RequireComponent), true).Cast<RequireComponent>()) {
+                Type r = req.m_Type0;
+                if (r != null && !r.IsAbstract && GetComponent(r) == null) AddComponent(r);
+            }
             Component c = (Component)Activator.CreateInstance(type, true);
             Serialization.FillDefaults(c);
             Attach(c);
@@ -98,22 +98,14 @@ namespace UnityEngine {
         }
         public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type); }
         public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
-        public Component[] GetComponents(Type type) { return components.Where(type.IsInstanceOfType).ToArray(); }
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(components.OfType<T>()); }
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) {
             return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         }
-        public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) {
             return InChildren(includeInactive).SelectMany(g => g.components.OfType<T>()).ToArray();
-        }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-        public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) {
-            return InChildren(includeInactive).SelectMany(g => g.components.Where(type.IsInstanceOfType)).ToArray();
         }
         IEnumerable<GameObject> InChildren(bool includeInactive) {
             if (!includeInactive && !activeInHierarchy && !isAsset) yield break;
@@ -125,18 +117,12 @@ namespace UnityEngine {
         }
 
         public T GetComponentInParent<T>() { return GetComponentsInParent<T>(false).FirstOrDefault(); }
-        public Component GetComponentInParent(Type type) {
-            for (Transform t = transform; t != null; t = t.parent) { Component c = t.gameObject.GetComponent(type); if (c != null) return c; }
-            return null;
-        }
         public T[] GetComponentsInParent<T>(bool includeInactive = false) {
             var list = new List<T>();
             for (Transform t = transform; t != null; t = t.parent)
                 if (includeInactive || t.gameObject.activeInHierarchy || t.gameObject.isAsset) list.AddRange(t.gameObject.components.OfType<T>());
             return list.ToArray();
         }
-
-        public bool CompareTag(string tag) { return this.tag == tag; }
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
@@ -148,12 +134,6 @@ namespace UnityEngine {
                 if (c is MonoBehaviour && !c.destroyed) received |= FrameLoop.Message(c, methodName, value, true);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-            for (Transform t = transform; t != null; t = t.parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-        }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-            foreach (GameObject g in InChildren(false)) g.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
         }
 
         public static GameObject Find(string name) {

@@ -89,18 +89,12 @@ namespace UnityEngine {
 
         public static float GetAxis(string axisName) { return Largest(Named(axisName).Select(a => a.type == 0 ? (a.invert ? -a.value : a.value) : Raw(a))); }
         public static float GetAxisRaw(string axisName) { return Largest(Named(axisName).Select(Raw)); }
-        public static bool GetButton(string buttonName) { return Named(buttonName).Any(a => Raw(a) != 0f); }
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return held.Contains(key) && !previous.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return !held.Contains(key) && previous.Contains(key); }
-        public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
-        public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
-        public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-        public static bool anyKey { get { return held.Count > 0; } }
         public static bool anyKeyDown { get { return held.Any(k => !previous.Contains(k)); } }
         public static string[] GetJoystickNames() { return joystickNames; }
 
@@ -137,20 +131,16 @@ namespace UnityEngine {
     }
 
     public enum KeyCode {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Delete = 127,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Delete = 127,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6,
+        A = 97, D = 100, E, F, G, H, M = 109, O = 111, P, Q, R, S, T, U, W = 119, Y = 121,
         KeypadEnter = 271, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12, F13, F14, F15,
+        F1 = 282, F4 = 285, F5,
         RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
-        Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6,
-        JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3, JoystickButton4, JoystickButton5, JoystickButton6,
-        JoystickButton7, JoystickButton8, JoystickButton9, JoystickButton10, JoystickButton11, JoystickButton12, JoystickButton13,
-        JoystickButton14, JoystickButton15, JoystickButton16, JoystickButton17, JoystickButton18, JoystickButton19,
+        Mouse0 = 323,
+        JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton7 = 337, JoystickButton9 = 339,
         Joystick1Button0 = 350, Joystick1Button1, Joystick1Button2, Joystick1Button3, Joystick1Button4, Joystick1Button5,
-        Joystick1Button6, Joystick1Button7, Joystick1Button8, Joystick1Button9, Joystick1Button10, Joystick1Button11,
-        Joystick1Button12, Joystick1Button13, Joystick1Button14, Joystick1Button15, Joystick1Button16, Joystick1Button17,
-        Joystick1Button18, Joystick1Button19
+        Joystick1Button6, Joystick1Button7, Joystick1Button8, Joystick1Button9
     }
 
     public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }

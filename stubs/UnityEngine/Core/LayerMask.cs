@@ -10,7 +10,6 @@ namespace UnityEngine {
         int mask;
         static string[] layerNames;
 
-        public int value { get { return mask; } set { mask = value; } }
         public static implicit operator int(LayerMask m) { return m.mask; }
         public static implicit operator LayerMask(int intVal) { return new LayerMask { mask = intVal }; }
 
@@ -22,11 +21,5 @@ namespace UnityEngine {
             return layerNames;
         }
         public static int NameToLayer(string layerName) { return Array.IndexOf(Names(), layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < Names().Length ? Names()[layer] : ""; }
-        public static int GetMask(params string[] layerNames) {
-            int m = 0;
-            foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
-        }
     }
 }

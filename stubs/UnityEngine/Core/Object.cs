@@ -30,21 +30,15 @@ namespace UnityEngine {
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { if (obj) FrameLoop.ScheduleDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { if (obj) FrameLoop.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target) {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
             if (go != null) go.transform.root.gameObject.sceneData = SceneManagement.SceneManager.dontDestroyScene;
         }
 
         public static Object Instantiate(Object original) { return CloneObject(original, null, null, null, false); }
-        public static Object Instantiate(Object original, Transform parent) { return CloneObject(original, parent, null, null, false); }
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return CloneObject(original, parent, null, null, instantiateInWorldSpace); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return CloneObject(original, null, position, rotation, true); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return CloneObject(original, parent, position, rotation, true); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 
         static Object CloneObject(Object original, Transform parent, Vector3? position, Quaternion? rotation, bool worldSpace) {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -81,6 +75,4 @@ namespace UnityEngine {
             return found.ToArray();
         }
     }
-
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 }

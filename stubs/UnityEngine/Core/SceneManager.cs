@@ -17,16 +17,11 @@ namespace UnityEngine.SceneManagement {
         internal Scene(SceneData data) { this.data = data; }
         public string name { get { return data == null ? null : data.name; } }
         public int buildIndex { get { return data == null ? -1 : data.buildIndex; } }
-        public bool isLoaded { get { return data != null && (data == SceneManager.activeSceneData || data == SceneManager.dontDestroyScene); } }
-        public bool IsValid() { return data != null; }
-        public GameObject[] GetRootGameObjects() { SceneData d = data; return FrameLoop.SceneObjects().Where(g => g.sceneData == d && g.transform.parent == null).ToArray(); }
-        public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
-        public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
         public override bool Equals(object o) { return o is Scene s && s.data == data; }
         public override int GetHashCode() { return data == null ? 0 : data.GetHashCode(); }
     }
 
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
+    public enum LoadSceneMode { Single = 0 }
 
     public static class SceneManager {
         static string[] buildScenes = new string[0];
@@ -55,8 +50,6 @@ namespace UnityEngine.SceneManagement {
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { Queue(sceneBuildIndex, 0); }
         public static void LoadScene(string sceneName) { Queue(IndexOf(sceneName), 0); }
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return Queue(sceneBuildIndex, 3); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return Queue(sceneBuildIndex, 3); }
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return Queue(IndexOf(sceneName), 3); }
 
         // A synchronous load completes at the start of the next frame; an asynchronous one reads for a few frames first.
         static AsyncOperation Queue(int index, int frames) {

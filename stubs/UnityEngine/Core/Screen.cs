@@ -18,7 +18,6 @@ namespace UnityEngine {
         public static int width { get { return current.width; } }
         public static int height { get { return current.height; } }
         public static bool fullScreen = true;
-        public static float dpi { get { return 96f; } }
         internal static void ResetDisplay() { current = resolutions[2]; fullScreen = true; QualitySettings.ResetLevel(); }
         public static void SetResolution(int width, int height, bool fullscreen) { SetResolution(width, height, fullscreen, current.refreshRate); }
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) {

@@ -11,10 +11,8 @@ namespace UnityEngine {
         public static float time { get { return FrameLoop.inFixedUpdate ? fixedClock : frameTime; } }
         public static float deltaTime { get { return FrameLoop.inFixedUpdate ? fixedDeltaTime : frameDelta; } }
         public static float smoothDeltaTime { get { return frameDelta; } }
-        public static float fixedTime { get { return fixedClock; } }
         public static float unscaledTime { get { return unscaledFrameTime; } }
         public static float unscaledDeltaTime { get { return unscaledFrameDelta; } }
-        public static float realtimeSinceStartup { get { return unscaledFrameTime; } }
         public static float timeSinceLevelLoad { get { return frameTime - levelLoadTime; } }
         public static int frameCount { get { return frames; } }
 

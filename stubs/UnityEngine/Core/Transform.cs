@@ -11,12 +11,9 @@ namespace UnityEngine {
         Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
 
-        public bool hasChanged = true;
-
-        public Vector3 localPosition { get { return localPos; } set { localPos = value; hasChanged = true; } }
-        public Quaternion localRotation { get { return localRot; } set { localRot = Normalized(value); hasChanged = true; } }
-        public Vector3 localScale { get { return localScl; } set { localScl = value; hasChanged = true; } }
-        public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+        public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
+        public Quaternion localRotation { get { return localRot; } set { localRot = Normalized(value); } }
+        public Vector3 localScale { get { return localScl; } set { localScl = value; } }
 
         public Vector3 position {
             get { return parentTransform == null ? localPos : parentTransform.TransformPoint(localPos); }
@@ -30,7 +27,6 @@ namespace UnityEngine {
         public Vector3 lossyScale {
             get { return parentTransform == null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl); }
         }
-        public void SetPositionAndRotation(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
         public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
@@ -38,22 +34,12 @@ namespace UnityEngine {
 
         public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
         public Transform root { get { Transform t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
-        public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
-        public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.children.IndexOf(this); }
-        public void SetSiblingIndex(int index) {
-            if (parentTransform == null) return;
-            parentTransform.children.Remove(this);
-            parentTransform.children.Insert(Mathf.Clamp(index, 0, parentTransform.children.Count), this);
-        }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
         public bool IsChildOf(Transform parent) {
             for (Transform t = this; t != null; t = t.parentTransform) if (t == parent) return true;
             return false;
         }
-        public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null); }
 
         public void SetParent(Transform parent) { SetParent(parent, true); }
         public void SetParent(Transform newParent, bool worldPositionStays) {
@@ -78,7 +64,6 @@ namespace UnityEngine {
             if (parentTransform != null) parentTransform.children.Remove(this);
             parentTransform = newParent;
             if (newParent != null) newParent.children.Add(this);
-            hasChanged = true;
         }
         internal void CopyLocal(Transform other) { localPos = other.localPos; localRot = other.localRot; localScl = other.localScl; }
         internal void TakeOver(Transform old) {
@@ -103,23 +88,16 @@ namespace UnityEngine {
             Vector3 local = localPos + localRot * Vector3.Scale(localScl, p);
             return parentTransform == null ? local : parentTransform.TransformPoint(local);
         }
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
         public Vector3 InverseTransformPoint(Vector3 p) {
             Vector3 local = parentTransform == null ? p : parentTransform.InverseTransformPoint(p);
             Vector3 v = Quaternion.Inverse(localRot) * (local - localPos);
             return new Vector3(Div(v.x, localScl.x), Div(v.y, localScl.y), Div(v.z, localScl.z));
         }
-        public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
         public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
-        public Vector3 InverseTransformVector(Vector3 v) { return InverseTransformPoint(position + v) - InverseTransformPoint(position); }
 
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
         public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
             Vector3 dir = worldPosition - position;
             if (dir != Vector3.zero) rotation = Quaternion.LookRotation(dir, worldUp);
@@ -128,27 +106,6 @@ namespace UnityEngine {
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
         public void Translate(Vector3 translation, Space relativeTo) {
             position += relativeTo == Space.World ? translation : TransformDirection(translation);
-        }
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self) { Translate(new Vector3(x, y, z), relativeTo); }
-        public void Translate(Vector3 translation, Transform relativeTo) {
-            position += relativeTo == null ? translation : relativeTo.TransformDirection(translation);
-        }
-
-        public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
-        public void Rotate(Vector3 eulers, Space relativeTo) {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRotation = localRot * q;
-            else rotation = q * rotation;
-        }
-        public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) { Rotate(new Vector3(x, y, z), relativeTo); }
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) {
-            if (relativeTo == Space.Self) localRotation = localRot * Quaternion.AngleAxis(angle, axis);
-            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle) {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
         }
 
         static Quaternion Normalized(Quaternion q) {

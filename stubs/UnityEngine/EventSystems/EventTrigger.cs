@@ -6,12 +6,10 @@ using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems {
     public enum EventTriggerType {
-        PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, Drop = 6, Scroll = 7,
-        UpdateSelected = 8, Select = 9, Deselect = 10, Move = 11, InitializePotentialDrag = 12, BeginDrag = 13, EndDrag = 14,
-        Submit = 15, Cancel = 16
+        PointerEnter = 0, PointerClick = 4, Select = 9, Deselect = 10, Move = 11, Submit = 15
     }
 
-    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerClickHandler, ISelectHandler, IDeselectHandler, ISubmitHandler, IMoveHandler {
+    public class EventTrigger : MonoBehaviour, IPointerClickHandler, ISelectHandler, IDeselectHandler, ISubmitHandler, IMoveHandler {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData> { }
 
@@ -29,7 +27,6 @@ namespace UnityEngine.EventSystems {
                 if (e != null && e.eventID == id && e.callback != null) e.callback.Invoke(eventData);
         }
 
-        public virtual void OnPointerEnter(PointerEventData eventData) { Run(EventTriggerType.PointerEnter, eventData); }
         public virtual void OnPointerClick(PointerEventData eventData) { Run(EventTriggerType.PointerClick, eventData); }
         public virtual void OnSelect(BaseEventData eventData) { Run(EventTriggerType.Select, eventData); }
         public virtual void OnDeselect(BaseEventData eventData) { Run(EventTriggerType.Deselect, eventData); }

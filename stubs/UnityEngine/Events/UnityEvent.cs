@@ -7,24 +7,16 @@ namespace UnityEngine.Events {
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-    public abstract class UnityEventBase {
-        public void RemoveAllListeners() { Clear(); }
-        protected abstract void Clear();
-    }
-
-    public class UnityEvent : UnityEventBase {
+    public class UnityEvent {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { calls.Add(call); }
-        public void RemoveListener(UnityAction call) { calls.Remove(call); }
         public void Invoke() { foreach (UnityAction c in calls.ToArray()) c(); }
-        protected override void Clear() { calls.Clear(); }
     }
 
-    public class UnityEvent<T0> : UnityEventBase {
+    public class UnityEvent<T0> {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
         public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in calls.ToArray()) c(arg0); }
-        protected override void Clear() { calls.Clear(); }
     }
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine {
-    public enum ScaleMode { StretchToFill = 0, ScaleAndCrop = 1, ScaleToFit = 2 }
+    public enum ScaleMode { StretchToFill = 0, ScaleToFit = 2 }
 
     public class GUIStyleState {
         public Color textColor = Color.black;
@@ -21,13 +21,12 @@ namespace UnityEngine {
 
     public static class GUI {
         // not Unity: one thing the OnGUI pass drew; text for a label, texture for a texture. The colour is the one it
-        // showed in (GUI.color times the style's text colour for a label), fontSize the style's size at the time.
+        // showed in (GUI.color times the style's text colour for a label).
         public sealed class Drawn {
             public Rect rect;
             public string text;
             public Texture texture;
             public Color color;
-            public int fontSize;
             public override string ToString() { return (text ?? (texture != null ? "texture " + texture.name : "")) + " at " + rect; }
         }
 
@@ -39,7 +38,7 @@ namespace UnityEngine {
 
         public static void Label(Rect position, string text, GUIStyle style) {
             Color tint = style != null ? style.normal.textColor * color : color;
-            items.Add(new Drawn { rect = position, text = text ?? "", color = tint, fontSize = style != null ? style.fontSize : 0 });
+            items.Add(new Drawn { rect = position, text = text ?? "", color = tint });
         }
 
         public static void DrawTexture(Rect position, Texture image) { DrawTexture(position, image, ScaleMode.StretchToFill, true); }

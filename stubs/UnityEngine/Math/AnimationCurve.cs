@@ -34,29 +34,6 @@ namespace UnityEngine {
             }
         }
 
-        public int length { get { return m_Keys.Count; } }
-        public Keyframe this[int index] { get { return m_Keys[index]; } }
-
-        public int AddKey(Keyframe key) {
-            foreach (var k in m_Keys) {
-                if (k.time == key.time) return -1;
-            }
-            return InsertSorted(key);
-        }
-
-        // Adds a key with smooth tangents (slope between its neighbours, flat at the ends).
-        public int AddKey(float time, float value) {
-            int i = AddKey(new Keyframe(time, value));
-            if (i < 0) return i;
-            float tangent = 0f;
-            if (i > 0 && i < m_Keys.Count - 1) {
-                Keyframe prev = m_Keys[i - 1], next = m_Keys[i + 1];
-                tangent = (next.value - prev.value) / (next.time - prev.time);
-            }
-            m_Keys[i] = new Keyframe(time, value, tangent, tangent);
-            return i;
-        }
-
         int InsertSorted(Keyframe key) {
             int i = m_Keys.Count;
             while (i > 0 && m_Keys[i - 1].time > key.time) i--;
@@ -84,17 +61,6 @@ namespace UnityEngine {
             float h01 = -2f * t3 + 3f * t2;
             float h11 = t3 - t2;
             return h00 * k0.value + h10 * dt * k0.outTangent + h01 * k1.value + h11 * dt * k1.inTangent;
-        }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
         }
     }
 }

@@ -32,8 +32,6 @@ namespace UnityEngine {
             m_Extents += new Vector3(amount, amount, amount);
         }
 
-        public void Expand(Vector3 amount) { m_Extents += amount * 0.5f; }
-
         public bool Intersects(Bounds bounds) {
             Vector3 aMin = min, aMax = max, bMin = bounds.min, bMax = bounds.max;
             return aMin.x <= bMax.x && aMax.x >= bMin.x && aMin.y <= bMax.y && aMax.y >= bMin.y && aMin.z <= bMax.z && aMax.z >= bMin.z;
@@ -42,18 +40,6 @@ namespace UnityEngine {
         public bool Contains(Vector3 point) {
             Vector3 lo = min, hi = max;
             return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-        }
-
-        public Vector3 ClosestPoint(Vector3 point) {
-            Vector3 lo = min, hi = max;
-            return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
-        }
-
-        public float SqrDistance(Vector3 point) { return (ClosestPoint(point) - point).sqrMagnitude; }
-
-        public bool IntersectRay(Ray ray) {
-            float distance;
-            return IntersectRay(ray, out distance);
         }
 
         // Slab test; distance is where the ray enters the box (negative when the origin is inside).
@@ -75,9 +61,6 @@ namespace UnityEngine {
             distance = double.IsNegativeInfinity(tMin) ? 0f : (float)tMin;
             return true;
         }
-
-        public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
-        public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
 
         public bool Equals(Bounds other) { return center.Equals(other.center) && extents.Equals(other.extents); }
         public override bool Equals(object other) { return other is Bounds b && Equals(b); }

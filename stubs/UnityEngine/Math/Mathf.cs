@@ -5,7 +5,6 @@ namespace UnityEngine {
     public static class Mathf {
         public const float PI = (float)Math.PI;
         public const float Infinity = float.PositiveInfinity;
-        public const float NegativeInfinity = float.NegativeInfinity;
         public const float Deg2Rad = PI * 2f / 360f;
         public const float Rad2Deg = 1f / Deg2Rad;
         public static readonly float Epsilon = float.Epsilon;
@@ -15,25 +14,18 @@ namespace UnityEngine {
         public static float Tan(float f) { return (float)Math.Tan(f); }
         public static float Asin(float f) { return (float)Math.Asin(f); }
         public static float Acos(float f) { return (float)Math.Acos(f); }
-        public static float Atan(float f) { return (float)Math.Atan(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-        public static float Exp(float power) { return (float)Math.Exp(power); }
-        public static float Log(float f) { return (float)Math.Log(f); }
 
         public static float Abs(float f) { return Math.Abs(f); }
-        public static int Abs(int value) { return Math.Abs(value); }
         public static float Min(float a, float b) { return a < b ? a : b; }
-        public static int Min(int a, int b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static int Max(int a, int b) { return a > b ? a : b; }
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 
         public static float Floor(float f) { return (float)Math.Floor(f); }
-        public static float Ceil(float f) { return (float)Math.Ceiling(f); }
         public static float Round(float f) { return (float)Math.Round(f); }
-        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         public static int RoundToInt(float f) { return (int)Math.Round(f); }
 
@@ -54,18 +46,8 @@ namespace UnityEngine {
             return value > 1f ? 1f : value;
         }
 
-        public static bool Approximately(float a, float b) {
-            return Abs(b - a) < Max(0.000001f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-        }
-
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
         public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
-
-        public static float LerpAngle(float a, float b, float t) {
-            float delta = Repeat(b - a, 360f);
-            if (delta > 180f) delta -= 360f;
-            return a + delta * Clamp01(t);
-        }
 
         public static float InverseLerp(float a, float b, float value) {
             return a != b ? Clamp01((value - a) / (b - a)) : 0f;
@@ -74,12 +56,6 @@ namespace UnityEngine {
         public static float MoveTowards(float current, float target, float maxDelta) {
             if (Abs(target - current) <= maxDelta) return target;
             return current + Sign(target - current) * maxDelta;
-        }
-
-        public static float MoveTowardsAngle(float current, float target, float maxDelta) {
-            float delta = DeltaAngle(current, target);
-            if (-maxDelta < delta && delta < maxDelta) return target;
-            return MoveTowards(current, current + delta, maxDelta);
         }
 
         public static float Repeat(float t, float length) {
@@ -97,18 +73,8 @@ namespace UnityEngine {
             return delta;
         }
 
-        public static float SmoothStep(float from, float to, float t) {
-            t = Clamp01(t);
-            t = -2f * t * t * t + 3f * t * t;
-            return to * t + from * (1f - t);
-        }
-
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime) {
             return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-        }
-
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed) {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
         }
 
         // Critically damped spring (Game Programming Gems 4, ch. 1.10), as Unity documents.
@@ -130,60 +96,6 @@ namespace UnityEngine {
                 currentVelocity = 0f;
             }
             return output;
-        }
-
-        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime) {
-            return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-        }
-
-        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime) {
-            target = current + DeltaAngle(current, target);
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, deltaTime);
-        }
-
-        // 2D gradient noise (Perlin's improved noise restricted to z = 0), remapped to 0..1.
-        public static float PerlinNoise(float x, float y) {
-            double fx = Math.Floor(x), fy = Math.Floor(y);
-            int xi = (int)((long)fx & 255), yi = (int)((long)fy & 255);
-            double xf = x - fx, yf = y - fy;
-            double u = Fade(xf), v = Fade(yf);
-            int aa = Perm[Perm[xi] + yi], ab = Perm[Perm[xi] + yi + 1];
-            int ba = Perm[Perm[xi + 1] + yi], bb = Perm[Perm[xi + 1] + yi + 1];
-            double x1 = LerpD(Grad(aa, xf, yf), Grad(ba, xf - 1, yf), u);
-            double x2 = LerpD(Grad(ab, xf, yf - 1), Grad(bb, xf - 1, yf - 1), u);
-            return Clamp01((float)((LerpD(x1, x2, v) + 1.0) * 0.5));
-        }
-
-        static double Fade(double t) { return t * t * t * (t * (t * 6 - 15) + 10); }
-        static double LerpD(double a, double b, double t) { return a + t * (b - a); }
-
-        static double Grad(int hash, double x, double y) {
-            switch (hash & 7) {
-                case 0: return x + y;
-                case 1: return -x + y;
-                case 2: return x - y;
-                case 3: return -x - y;
-                case 4: return x;
-                case 5: return -x;
-                case 6: return y;
-                default: return -y;
-            }
-        }
-
-        static readonly int[] Perm = BuildPermutation();
-
-        static int[] BuildPermutation() {
-            var p = new int[256];
-            for (int i = 0; i < 256; i++) p[i] = i;
-            uint state = 0x9E3779B9u;
-            for (int i = 255; i > 0; i--) {
-                state ^= state << 13; state ^= state >> 17; state ^= state << 5;
-                int j = (int)(state % (uint)(i + 1));
-                int tmp = p[i]; p[i] = p[j]; p[j] = tmp;
-            }
-            var perm = new int[512];
-            for (int i = 0; i < 512; i++) perm[i] = p[i & 255];
-            return perm;
         }
     }
 }

@@ -4,17 +4,10 @@ using System;
 namespace UnityEngine {
     public static class Random {
         const int DefaultSeed = 12345;
-        static int s_Seed = DefaultSeed;
         static System.Random s_Rng = new System.Random(DefaultSeed);
 
         public static void InitState(int seed) {
-            s_Seed = seed;
             s_Rng = new System.Random(seed);
-        }
-
-        public static int seed {
-            get { return s_Seed; }
-            set { InitState(value); }
         }
 
         // Uniform in [0, 1], both ends included.
@@ -36,32 +29,11 @@ namespace UnityEngine {
 
         static long NextLong(long range) { return s_Rng.NextInt64(range); }
 
-        public static Vector3 onUnitSphere {
-            get {
-                double z = s_Rng.NextDouble() * 2.0 - 1.0;
-                double phi = s_Rng.NextDouble() * 2.0 * Math.PI;
-                double r = Math.Sqrt(1.0 - z * z);
-                return new Vector3((float)(r * Math.Cos(phi)), (float)(r * Math.Sin(phi)), (float)z);
-            }
-        }
-
-        public static Vector3 insideUnitSphere {
-            get { return onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0); }
-        }
-
         public static Vector2 insideUnitCircle {
             get {
                 double phi = s_Rng.NextDouble() * 2.0 * Math.PI;
                 double r = Math.Sqrt(value);
                 return new Vector2((float)(r * Math.Cos(phi)), (float)(r * Math.Sin(phi)));
-            }
-        }
-
-        public static Quaternion rotation {
-            get {
-                double u1 = s_Rng.NextDouble(), u2 = s_Rng.NextDouble() * 2.0 * Math.PI, u3 = s_Rng.NextDouble() * 2.0 * Math.PI;
-                double a = Math.Sqrt(1.0 - u1), b = Math.Sqrt(u1);
-                return new Quaternion((float)(a * Math.Sin(u2)), (float)(a * Math.Cos(u2)), (float)(b * Math.Sin(u3)), (float)(b * Math.Cos(u3)));
             }
         }
     }

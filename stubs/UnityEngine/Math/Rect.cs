@@ -10,7 +10,6 @@ namespace UnityEngine {
         float m_Height;
 
         public Rect(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
-        public Rect(Vector2 position, Vector2 size) { m_XMin = position.x; m_YMin = position.y; m_Width = size.x; m_Height = size.y; }
 
         public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
 
@@ -60,19 +59,6 @@ namespace UnityEngine {
             get { return Math.Max(m_YMin, m_YMin + m_Height); }
             set { m_Height = value - m_YMin; }
         }
-
-        public bool Contains(Vector2 point) {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
-
-        public bool Contains(Vector3 point) { return Contains((Vector2)point); }
-
-        public bool Overlaps(Rect other) {
-            return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-        }
-
-        public static bool operator ==(Rect lhs, Rect rhs) { return lhs.Equals(rhs); }
-        public static bool operator !=(Rect lhs, Rect rhs) { return !lhs.Equals(rhs); }
 
         public bool Equals(Rect other) {
             return x.Equals(other.x) && y.Equals(other.y) && width.Equals(other.width) && height.Equals(other.height);

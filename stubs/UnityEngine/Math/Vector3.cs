@@ -47,14 +47,12 @@ namespace UnityEngine {
         public Vector3 normalized { get { return Normalize(this); } }
 
         public void Normalize() { this = Normalize(this); }
-        public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
 
         public static Vector3 Normalize(Vector3 value) {
             float mag = value.magnitude;
             return mag > kEpsilon ? value / mag : zero;
         }
 
-        public static float Magnitude(Vector3 vector) { return vector.magnitude; }
         public static float SqrMagnitude(Vector3 vector) { return vector.sqrMagnitude; }
         public static float Dot(Vector3 lhs, Vector3 rhs) { return lhs.x * rhs.x + lhs.y * rhs.y + lhs.z * rhs.z; }
 
@@ -90,10 +88,6 @@ namespace UnityEngine {
             float sqrMag = Dot(planeNormal, planeNormal);
             if (sqrMag < Mathf.Epsilon) return vector;
             return vector - planeNormal * (Dot(vector, planeNormal) / sqrMag);
-        }
-
-        public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal) {
-            return -2f * Dot(inNormal, inDirection) * inNormal + inDirection;
         }
 
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
@@ -156,14 +150,6 @@ namespace UnityEngine {
                 float k = 1f / (float)Math.Sqrt(n.x * n.x + n.y * n.y);
                 return new Vector3(-n.y * k, n.x * k, 0f);
             }
-        }
-
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime) {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, Mathf.Infinity, Time.deltaTime);
-        }
-
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed) {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
         }
 
         public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime) {

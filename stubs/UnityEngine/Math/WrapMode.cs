@@ -4,8 +4,6 @@ namespace UnityEngine {
         Once = 1,
         Loop = 2,
         PingPong = 4,
-        Default = 0,
-        ClampForever = 8,
-        Clamp = 1
+        ClampForever = 8
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Physics, RaycastHit, Collision, ContactPoint and QueryTriggerInteraction: queries
+// Stand-in for Unity's UnityEngine.Physics, RaycastHit, Collision and QueryTriggerInteraction: queries
 // against the colliders' real shapes, and the fixed-step simulation with trigger and collision messages.
 using System.Collections.Generic;
 using System.Linq;
@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 using UnityEngine.StandInPhysics;
 
 namespace UnityEngine {
-    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
+    public enum QueryTriggerInteraction { UseGlobal = 0, Collide = 2 }
 
     public struct RaycastHit {
         internal Collider hitCollider;
@@ -14,25 +14,12 @@ namespace UnityEngine {
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get { return hitCollider; } }
-        public Rigidbody rigidbody { get { return hitCollider != null ? hitCollider.attachedRigidbody : null; } }
-        public Transform transform { get { Rigidbody rb = rigidbody; return rb != null ? rb.transform : hitCollider != null ? hitCollider.transform : null; } }
-    }
-
-    public struct ContactPoint {
-        public Vector3 point { get; internal set; }
-        public Vector3 normal { get; internal set; } // points from the other collider towards this one
-        public Collider thisCollider { get; internal set; }
-        public Collider otherCollider { get; internal set; }
     }
 
     // What OnCollisionEnter/Stay/Exit receive; everything describes the other side.
     public class Collision {
         public Collider collider { get; internal set; }
-        public Rigidbody rigidbody { get; internal set; }
         public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-        public Transform transform { get { return rigidbody != null ? rigidbody.transform : collider != null ? collider.transform : null; } }
-        public Vector3 relativeVelocity { get; internal set; } // the other body's velocity minus this one's, before contact
-        public ContactPoint[] contacts { get; internal set; }
     }
 
     public static class Physics {
@@ -61,10 +48,6 @@ namespace UnityEngine {
         }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) {
             return Cast(origin, 0f, direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-        }
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) {
-            RaycastHit hit;
-            return Cast(ray.origin, 0f, ray.direction, out hit, maxDistance, layerMask, queryTriggerInteraction);
         }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) {
             return Cast(ray.origin, 0f, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
@@ -122,7 +105,6 @@ namespace UnityEngine {
         class Pair {
             public Collider a, b;
             public bool trigger;
-            public Contact contact; // oriented from a to b
         }
 
         // A live collider during a step, with its body and its world shape.
@@ -210,8 +192,7 @@ namespace UnityEngine {
                     Contact c = Geometry.Distance(ei.shape, ej.shape);
                     if (!c.deep && c.dist > reach) continue;
                     bool swap = ei.col.GetInstanceID() > ej.col.GetInstanceID();
-                    var pair = new Pair { a = swap ? ej.col : ei.col, b = swap ? ei.col : ej.col, trigger = trigger, contact = c };
-                    if (swap) { pair.contact.pa = c.pb; pair.contact.pb = c.pa; pair.contact.n = -c.n; }
+                    var pair = new Pair { a = swap ? ej.col : ei.col, b = swap ? ei.col : ej.col, trigger = trigger };
                     now[(pair.a.GetInstanceID(), pair.b.GetInstanceID())] = pair;
                 }
             }
@@ -233,19 +214,9 @@ namespace UnityEngine {
                 Send(p.a, "OnTrigger" + phase, p.b);
                 Send(p.b, "OnTrigger" + phase, p.a);
             } else {
-                Send(p.a, "OnCollision" + phase, Describe(p.a, p.b, p.contact, false));
-                Send(p.b, "OnCollision" + phase, Describe(p.b, p.a, p.contact, true));
+                Send(p.a, "OnCollision" + phase, new Collision { collider = p.b });
+                Send(p.b, "OnCollision" + phase, new Collision { collider = p.a });
             }
-        }
-
-        static Collision Describe(Collider self, Collider other, Contact c, bool flipped) {
-            Rigidbody mine = self.attachedRigidbody, theirs = other.attachedRigidbody;
-            Vector3 normal = (flipped ? c.n : -c.n).F;
-            var contact = new ContactPoint { point = ((c.pa + c.pb) * 0.5).F, normal = normal, thisCollider = self, otherCollider = other };
-            return new Collision {
-                collider = other, rigidbody = theirs, contacts = new[] { contact },
-                relativeVelocity = (theirs != null ? theirs.stepVelocity : Vector3.zero) - (mine != null ? mine.stepVelocity : Vector3.zero)
-            };
         }
 
         // To every script on the collider's GameObject, and on its Rigidbody's when that is another one (disabled

@@ -7,8 +7,7 @@ namespace UnityEngine {
 
     [System.Flags]
     public enum RigidbodyConstraints {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126
+        FreezeRotation = 112, FreezeAll = 126
     }
 
     public sealed class Rigidbody : Component {
@@ -32,7 +31,6 @@ namespace UnityEngine {
         // Forces and moves gathered until the next physics step.
         Vector3 force, acceleration, impulse, velocityChange;
         Vector3? movePosition; Quaternion? moveRotation;
-        internal Vector3 stepVelocity; // velocity at the start of the last step's move (before contacts clipped it)
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) {
             switch (mode) {
@@ -53,7 +51,6 @@ namespace UnityEngine {
             movePosition = null; moveRotation = null;
             Vector3 v = velocity, f = force, a = acceleration, i = impulse, dv = velocityChange;
             force = acceleration = impulse = velocityChange = Vector3.zero;
-            stepVelocity = isKinematic ? Vector3.zero : v;
             if (isKinematic) return;
             float m = mass > 0f ? mass : 1f;
             if (useGravity) v += Physics.gravity * dt;
@@ -64,7 +61,6 @@ namespace UnityEngine {
             for (int axis = 0; axis < 3; axis++) if (((int)constraints & (16 << axis)) != 0) w[axis] = 0f;
             angularVelocity = w;
             if (w != Vector3.zero) transform.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w.normalized) * transform.rotation;
-            stepVelocity = v;
             velocity = Physics.Move(this, v, dt);
         }
     }

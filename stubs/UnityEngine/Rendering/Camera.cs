@@ -1,8 +1,8 @@
 // Stand-in for Unity's UnityEngine.Camera: holds its settings and projects for real (perspective from the camera's
 // position and rotation, vertical field of view, aspect and the pixel size of the screen or target texture).
 namespace UnityEngine {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1, DeferredLighting = 2, DeferredShading = 3 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
+    public enum RenderingPath { UsePlayerSettings = -1, DeferredShading = 3 }
 
     public class Camera : Behaviour {
         bool aspectSet;
@@ -13,7 +13,6 @@ namespace UnityEngine {
         public float farClipPlane = 1000f;
         public int cullingMask = -1;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
         public float depth;
         public RenderTexture targetTexture;
         public RenderingPath renderingPath = RenderingPath.UsePlayerSettings;
@@ -57,9 +56,6 @@ namespace UnityEngine {
         public Vector3 WorldToScreenPoint(Vector3 position) {
             Vector3 v = WorldToViewportPoint(position);
             return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
-        }
-        public Vector3 ScreenToWorldPoint(Vector3 position) {
-            return ViewportToWorldPoint(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z));
         }
         // A ray from the near clip plane through the point, away from the camera.
         public Ray ViewportPointToRay(Vector3 position) {

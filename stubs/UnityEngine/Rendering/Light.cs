@@ -1,8 +1,8 @@
 // Stand-in for Unity's UnityEngine.Light: a holder of the light's settings (Unity's defaults for a new light); nothing is lit.
 namespace UnityEngine {
-    public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3, Rectangle = 3, Disc = 4 }
-    public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
-    public enum LightShadowResolution { FromQualitySettings = -1, Low = 0, Medium = 1, High = 2, VeryHigh = 3 }
+    public enum LightType { Spot = 0, Directional = 1, Point = 2 }
+    public enum LightShadows { None = 0, Soft = 2 }
+    public enum LightShadowResolution { FromQualitySettings = -1 }
 
     public class Light : Behaviour {
         public LightType type = LightType.Point;

@@ -6,8 +6,6 @@ namespace UnityEngine {
     public class Shader : Object {
         static readonly Dictionary<string, Shader> found = new Dictionary<string, Shader>();
         static readonly Dictionary<string, Vector4> globalVectors = new Dictionary<string, Vector4>();
-        static readonly Dictionary<string, float> globalFloats = new Dictionary<string, float>();
-        static readonly Dictionary<string, Texture> globalTextures = new Dictionary<string, Texture>();
 
         internal Shader() { }
 
@@ -18,17 +16,11 @@ namespace UnityEngine {
         }
 
         public static void SetGlobalColor(string name, Color value) { globalVectors[name] = value; }
-        public static void SetGlobalVector(string name, Vector4 value) { globalVectors[name] = value; }
-        public static void SetGlobalFloat(string name, float value) { globalFloats[name] = value; }
-        public static void SetGlobalTexture(string name, Texture value) { globalTextures[name] = value; }
         public static Color GetGlobalColor(string name) { return globalVectors.TryGetValue(name, out Vector4 v) ? (Color)v : Color.clear; }
-        public static Vector4 GetGlobalVector(string name) { return globalVectors.TryGetValue(name, out Vector4 v) ? v : Vector4.zero; }
-        public static float GetGlobalFloat(string name) { return globalFloats.TryGetValue(name, out float f) ? f : 0f; }
-        public static Texture GetGlobalTexture(string name) { return globalTextures.TryGetValue(name, out Texture t) ? t : null; }
 
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Hook() {
-            FrameLoop.OnReset += () => { globalVectors.Clear(); globalFloats.Clear(); globalTextures.Clear(); };
+            FrameLoop.OnReset += () => { globalVectors.Clear(); };
         }
     }
 
@@ -64,11 +56,8 @@ namespace UnityEngine {
         public float GetFloat(string name) { return floats.TryGetValue(name, out float f) ? f : 0f; }
         public void SetTexture(string name, Texture value) { textures[name] = value; }
         public Texture GetTexture(string name) { return textures.TryGetValue(name, out Texture t) ? t : null; }
-        // Without shader files, a material has the properties that were set on it (and its main colour).
-        public bool HasProperty(string name) { return name == "_Color" || vectors.ContainsKey(name) || floats.ContainsKey(name) || textures.ContainsKey(name); }
 
         public void EnableKeyword(string keyword) { if (!keywords.Contains(keyword)) keywords.Add(keyword); }
-        public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
         public bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
     }
 }

@@ -3,9 +3,9 @@
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine.Rendering {
-    public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
+    public enum AmbientMode { Skybox = 0, Trilight = 1 }
     public enum ReflectionProbeMode { Baked = 0, Realtime = 1, Custom = 2 }
-    public enum ReflectionProbeTimeSlicingMode { AllFacesAtOnce = 0, IndividualFaces = 1, NoTimeSlicing = 2 }
+    public enum ReflectionProbeTimeSlicingMode { AllFacesAtOnce = 0, IndividualFaces = 1 }
 }
 
 namespace UnityEngine {

@@ -7,10 +7,7 @@ namespace UnityEngine {
         // Which renderer made a material as its own copy; kept outside the fields so that Instantiate doesn't copy it.
         static readonly ConditionalWeakTable<Material, Renderer> owners = new ConditionalWeakTable<Material, Renderer>();
 
-        bool isEnabled = true;
         Material[] slots = new Material[0];
-
-        public bool enabled { get { return isEnabled; } set { isEnabled = value; } }
 
         public Material sharedMaterial {
             get { return slots.Length > 0 ? slots[0] : null; }

@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.Terrain, TerrainData, SplatPrototype and DetailPrototype: a terrain holds its height
-// grid, texture weights (alphamaps) and detail (grass) density maps; set them with Unity's own setters and read them back.
+// Stand-in for Unity's UnityEngine.Terrain, TerrainData, SplatPrototype and DetailPrototype: a terrain holds its texture
+// weights (alphamaps) and detail (grass) density maps; set them with Unity's own setters and read them back.
 // Maps are indexed [y, x] as in Unity, y running along the terrain's z axis.
 using System;
 
@@ -8,10 +8,7 @@ namespace UnityEngine {
         public Texture2D texture;
     }
 
-    public class DetailPrototype {
-        public Texture2D prototypeTexture;
-        public GameObject prototype;
-    }
+    public class DetailPrototype { }
 
     public class Terrain : Behaviour {
         public TerrainData terrainData;
@@ -23,21 +20,9 @@ namespace UnityEngine {
                 return null;
             }
         }
-
-        public Vector3 GetPosition() { return transform.position; }
-
-        // The terrain's height under a world position, relative to the terrain's own position (as Unity returns it).
-        public float SampleHeight(Vector3 worldPosition) {
-            if (terrainData == null) return 0f;
-            Vector3 local = worldPosition - GetPosition();
-            Vector3 size = terrainData.size;
-            return terrainData.GetInterpolatedHeight(Mathf.Clamp01(local.x / size.x), Mathf.Clamp01(local.z / size.z));
-        }
     }
 
     public class TerrainData : Object {
-        int heightRes = 33;
-        float[,] heights = new float[33, 33];
         Vector3 terrainSize = new Vector3(1000f, 600f, 1000f);
         int alphaRes = 16;
         float[,,] alphamaps = new float[16, 16, 0];
@@ -50,42 +35,6 @@ namespace UnityEngine {
 
         public Vector3 size { get { return terrainSize; } set { terrainSize = value; } }
 
-        // ---- heights: normalized samples (0..1 of size.y) on a (resolution x resolution) grid ----
-        // As in Unity, a power of two plus one between 33 and 4097; a new resolution starts flat.
-        public int heightmapResolution {
-            get { return heightRes; }
-            set {
-                int cells = 32;
-                while (cells + 1 < value && cells < 4096) cells *= 2;
-                heightRes = cells + 1;
-                heights = new float[heightRes, heightRes];
-            }
-        }
-        public float[,] GetHeights(int xBase, int yBase, int width, int height) {
-            CheckRegion(xBase, yBase, width, height, heightRes, heightRes, "GetHeights");
-            var r = new float[height, width];
-            for (int y = 0; y < height; y++) for (int x = 0; x < width; x++) r[y, x] = heights[yBase + y, xBase + x];
-            return r;
-        }
-        public void SetHeights(int xBase, int yBase, float[,] values) {
-            CheckRegion(xBase, yBase, values.GetLength(1), values.GetLength(0), heightRes, heightRes, "SetHeights");
-            for (int y = 0; y < values.GetLength(0); y++)
-                for (int x = 0; x < values.GetLength(1); x++) heights[yBase + y, xBase + x] = Mathf.Clamp01(values[y, x]);
-        }
-        // Height in world units at a grid sample.
-        public float GetHeight(int x, int y) {
-            return heights[Mathf.Clamp(y, 0, heightRes - 1), Mathf.Clamp(x, 0, heightRes - 1)] * terrainSize.y;
-        }
-        // Height in world units at normalized coordinates (0..1 across the terrain), bilinear between the samples.
-        public float GetInterpolatedHeight(float x, float y) {
-            float fx = Mathf.Clamp01(x) * (heightRes - 1), fy = Mathf.Clamp01(y) * (heightRes - 1);
-            int x0 = Mathf.Min((int)fx, heightRes - 2), y0 = Mathf.Min((int)fy, heightRes - 2);
-            float tx = fx - x0, ty = fy - y0;
-            float a = Mathf.Lerp(heights[y0, x0], heights[y0, x0 + 1], tx);
-            float b = Mathf.Lerp(heights[y0 + 1, x0], heights[y0 + 1, x0 + 1], tx);
-            return Mathf.Lerp(a, b, ty) * terrainSize.y;
-        }
-
         // ---- alphamaps: one weight per splat texture at each cell ----
         public SplatPrototype[] splatPrototypes {
             get { return (SplatPrototype[])splats.Clone(); }
@@ -94,8 +43,6 @@ namespace UnityEngine {
                 ResizeAlphamaps(alphaRes, splats.Length);
             }
         }
-        public int alphamapLayers { get { return splats.Length; } }
-        public int alphamapResolution { get { return alphaRes; } set { ResizeAlphamaps(Mathf.Max(16, value), splats.Length); } }
         public int alphamapWidth { get { return alphaRes; } }
         public int alphamapHeight { get { return alphaRes; } }
 
@@ -141,7 +88,6 @@ namespace UnityEngine {
         }
         public int detailWidth { get { return detailRes; } }
         public int detailHeight { get { return detailRes; } }
-        public int detailResolution { get { return detailRes; } }
         public void SetDetailResolution(int detailResolution, int resolutionPerPatch) {
             detailRes = Mathf.Clamp(detailResolution, 0, 4048);
             for (int l = 0; l < details.Length; l++) details[l] = new int[detailRes, detailRes];

@@ -1,42 +1,31 @@
-// Stand-in for Unity's UnityEngine.UI.ScrollRect: the content rect scrolls within the viewport. A normalized position
-// (0 = bottom/left edges aligned, 1 = top/right edges aligned) is read from where the content lies in the viewport and,
-// when set, moves the content there. Scrollbars follow the position and size, and moving a scrollbar scrolls.
+// Stand-in for Unity's UnityEngine.UI.ScrollRect: the content rect scrolls within the scroll rect's own rectangle (the
+// view). The vertical normalized position (0 = bottom edges aligned, 1 = top edges aligned) is read from where the
+// content lies in the view and, when set, moves the content there. The vertical scrollbar follows the position, and
+// moving it scrolls.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI {
     [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour {
-        RectTransform contentRect, viewRect;
-        Scrollbar vBar, hBar;
+        RectTransform contentRect;
+        Scrollbar vBar;
         bool updatingBars;
 
         public RectTransform content { get { return contentRect; } set { contentRect = value; } }
-        // Without a viewport the scroll rect's own rectangle is the view.
-        public RectTransform viewport { get { return viewRect; } set { viewRect = value; } }
 
         public Scrollbar verticalScrollbar {
             get { return vBar; }
             set { Unhook(vBar, SetVerticalNormalizedPosition); vBar = value; if (isActiveAndEnabled) Hook(vBar, SetVerticalNormalizedPosition); UpdateScrollbars(); }
         }
-        public Scrollbar horizontalScrollbar {
-            get { return hBar; }
-            set { Unhook(hBar, SetHorizontalNormalizedPosition); hBar = value; if (isActiveAndEnabled) Hook(hBar, SetHorizontalNormalizedPosition); UpdateScrollbars(); }
-        }
 
-        public Vector2 normalizedPosition {
-            get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); }
-            set { SetNormalizedPosition(value.x, 0); SetNormalizedPosition(value.y, 1); }
-        }
-        public float horizontalNormalizedPosition { get { return GetNormalizedPosition(0); } set { SetNormalizedPosition(value, 0); } }
         public float verticalNormalizedPosition { get { return GetNormalizedPosition(1); } set { SetNormalizedPosition(value, 1); } }
 
-        void SetHorizontalNormalizedPosition(float v) { if (!updatingBars) SetNormalizedPosition(v, 0); }
         void SetVerticalNormalizedPosition(float v) { if (!updatingBars) SetNormalizedPosition(v, 1); }
 
         static void Hook(Scrollbar bar, Events.UnityAction<float> call) { if (bar != null) bar.onValueChanged.AddListener(call); }
         static void Unhook(Scrollbar bar, Events.UnityAction<float> call) { if (bar != null) bar.onValueChanged.RemoveListener(call); }
 
-        RectTransform View { get { return viewRect != null ? viewRect : transform as RectTransform; } }
+        RectTransform View { get { return transform as RectTransform; } }
 
         // Content and view rectangles, both in the view's local space.
         bool Bounds(out Rect contentBounds, out Rect viewBounds) {
@@ -75,20 +64,19 @@ namespace UnityEngine.UI {
             UpdateScrollbars();
         }
 
-        // Scrollbars show the position, and the viewed part of the content as their size.
+        // The scrollbar shows the position.
         void UpdateScrollbars() {
             if (updatingBars || !Bounds(out Rect c, out Rect v)) return;
             updatingBars = true;
             try {
-                if (hBar != null) { hBar.size = c.width > 0f ? Mathf.Clamp01(v.width / c.width) : 1f; hBar.value = GetNormalizedPosition(0); }
-                if (vBar != null) { vBar.size = c.height > 0f ? Mathf.Clamp01(v.height / c.height) : 1f; vBar.value = GetNormalizedPosition(1); }
+                if (vBar != null) { vBar.value = GetNormalizedPosition(1); }
             } finally {
                 updatingBars = false;
             }
         }
 
-        protected virtual void OnEnable() { Hook(hBar, SetHorizontalNormalizedPosition); Hook(vBar, SetVerticalNormalizedPosition); }
-        protected virtual void OnDisable() { Unhook(hBar, SetHorizontalNormalizedPosition); Unhook(vBar, SetVerticalNormalizedPosition); }
+        protected virtual void OnEnable() { Hook(vBar, SetVerticalNormalizedPosition); }
+        protected virtual void OnDisable() { Unhook(vBar, SetVerticalNormalizedPosition); }
         protected virtual void LateUpdate() { UpdateScrollbars(); }
     }
 }

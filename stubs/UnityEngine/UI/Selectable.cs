@@ -36,12 +36,6 @@ namespace UnityEngine.UI {
 
         public virtual bool IsInteractable() { return isInteractable; }
 
-        public virtual void Select() {
-            EventSystem es = EventSystem.current;
-            if (es == null || es.alreadySelecting) return;
-            es.SetSelectedGameObject(gameObject);
-        }
-
         protected virtual void OnEnable() { if (!active.Contains(this)) active.Add(this); }
         protected virtual void OnDisable() { active.Remove(this); }
 

@@ -1,6 +1,6 @@
-// Stand-in for Unity's UnityEngine.UI.Slider and Scrollbar: a value kept in its range (a slider's between minValue and
-// maxValue, rounded with wholeNumbers; a scrollbar's between 0 and 1 in numberOfSteps steps), onValueChanged on every
-// change, and a move event along the control's own axis steps the value when there is nothing to navigate to that way.
+// Stand-in for Unity's UnityEngine.UI.Slider and Scrollbar: a value kept in its range (a slider's between 0 and
+// maxValue, rounded with wholeNumbers; a scrollbar's between 0 and 1), onValueChanged on every change, and a move
+// event along the control's own axis steps the value when there is nothing to navigate to that way.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -8,25 +8,24 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI {
     [RequireComponent(typeof(RectTransform))]
     public class Slider : Selectable {
-        public enum Direction { LeftToRight = 0, RightToLeft = 1, BottomToTop = 2, TopToBottom = 3 }
+        public enum Direction { LeftToRight = 0, RightToLeft = 1, TopToBottom = 3 }
 
         [Serializable]
         public class SliderEvent : UnityEvent<float> { }
 
-        float min, max = 1f, current;
+        float max = 1f, current;
         bool whole;
         Direction dir = Direction.LeftToRight;
         SliderEvent changed = new SliderEvent();
 
         public SliderEvent onValueChanged { get { return changed; } set { changed = value; } }
         public Direction direction { get { return dir; } set { dir = value; } }
-        public float minValue { get { return min; } set { if (min == value) return; min = value; Set(current); } }
         public float maxValue { get { return max; } set { if (max == value) return; max = value; Set(current); } }
         public bool wholeNumbers { get { return whole; } set { if (whole == value) return; whole = value; Set(current); } }
         public float value { get { return current; } set { Set(value); } }
 
         void Set(float v) {
-            float lo = Mathf.Min(min, max), hi = Mathf.Max(min, max);
+            float lo = Mathf.Min(0f, max), hi = Mathf.Max(0f, max);
             v = Mathf.Clamp(v, lo, hi);
             if (whole) v = Mathf.Round(v);
             if (current == v) return;
@@ -36,7 +35,7 @@ namespace UnityEngine.UI {
 
         bool Horizontal { get { return dir == Direction.LeftToRight || dir == Direction.RightToLeft; } }
         bool Reversed { get { return dir == Direction.RightToLeft || dir == Direction.TopToBottom; } }
-        float StepSize { get { return whole ? 1f : (max - min) * 0.1f; } }
+        float StepSize { get { return whole ? 1f : max * 0.1f; } }
 
         // Along the slider's own axis automatic navigation finds nothing, so moves there change the value.
         public override Selectable FindSelectableOnLeft() { return navigation.mode == Navigation.Mode.Automatic && Horizontal ? null : base.FindSelectableOnLeft(); }
@@ -54,27 +53,20 @@ namespace UnityEngine.UI {
 
     [RequireComponent(typeof(RectTransform))]
     public class Scrollbar : Selectable {
-        public enum Direction { LeftToRight = 0, RightToLeft = 1, BottomToTop = 2, TopToBottom = 3 }
+        public enum Direction { LeftToRight = 0, RightToLeft = 1, TopToBottom = 3 }
 
         [Serializable]
         public class ScrollEvent : UnityEvent<float> { }
 
-        float current, handleSize = 0.2f;
-        int steps;
+        float current;
         Direction dir = Direction.LeftToRight;
         ScrollEvent changed = new ScrollEvent();
 
         public ScrollEvent onValueChanged { get { return changed; } set { changed = value; } }
-        public Direction direction { get { return dir; } set { dir = value; } }
-        // Size of the handle as a fraction of the whole bar.
-        public float size { get { return handleSize; } set { handleSize = Mathf.Clamp01(value); } }
-        // 0 or 1: continuous; more: the value snaps to that many evenly spaced positions.
-        public int numberOfSteps { get { return steps; } set { if (steps == value) return; steps = value; Set(current); } }
-        public float value { get { return Snap(current); } set { Set(value); } }
+        public float value { get { return current; } set { Set(value); } }
 
-        float Snap(float v) { return steps > 1 ? Mathf.Round(v * (steps - 1)) / (steps - 1) : v; }
         void Set(float v) {
-            v = Snap(Mathf.Clamp01(v));
+            v = Mathf.Clamp01(v);
             if (current == v) return;
             current = v;
             changed.Invoke(v);
@@ -92,7 +84,7 @@ namespace UnityEngine.UI {
             if (!IsActive() || !IsInteractable()) { base.OnMove(eventData); return; }
             float towardsMax = UIMove.Step(eventData.moveDir, Horizontal, Reversed, this);
             if (towardsMax == 0f) base.OnMove(eventData);
-            else Set(current + towardsMax * (steps > 1 ? 1f / (steps - 1) : 0.1f));
+            else Set(current + towardsMax * 0.1f);
         }
     }
 
