@@ -82,10 +82,6 @@ public class SettingsTests : World {
 }
 
 public class SteamTests : World {
-	static void SteamManagerInScene() {
-		Build("SteamManager", g => g.AddComponent(typeof(SceneHandler).Assembly.GetType("SteamManager")));
-	}
-
 	[Fact]
 	public void AchievementsAndStatsReachSteam() {
 		SteamManagerInScene();
@@ -100,9 +96,7 @@ public class SteamTests : World {
 	[Fact]
 	public void TheSavedProgressionUnlocksTheChaptersItEarnedAndNoOthers() {
 		SteamManagerInScene();
-		SaveManager.SaveFile save = SaveManager.ReadSaveFile();
-		save.Progression = 52;
-		SaveManager.WriteSaveFile(save);
+		Save(52, 0);
 		AchievementsAndStats.UpdateAllProgress();
 		Assert.Equal(new[] { "COMPLETE_STAGE0", "COMPLETE_STAGE1", "COMPLETE_STAGE2" }, SteamUserStats.StoredAchievements);
 		Assert.Equal(3, SteamUserStats.StoredStats["chapter_complete"]);

@@ -1,85 +1,20 @@
 // The creatures of issue 7 that this file covers: the NPC base (Character, AIFlag, AIHearingSystem), the troll and the wolf.
+// The player is as round as the creatures (0.4 m): the troll's reach depends on it.
 using System;
 using System.Collections.Generic;
 using RootMotion.FinalIK;
 using UnityEngine;
 using Xunit;
 
-public abstract class CreatureWorld : World {
-	// A body as the game's characters have it: capsule, rigidbody, animator and MovementBiped walking on the Default layer.
-	protected static void Body(GameObject g) {
-		var c = g.AddComponent<CapsuleCollider>();
-		c.height = 2f; c.radius = 0.4f; c.center = Vector3.up;
-		g.AddComponent<Animator>();
-		var m = g.AddComponent<MovementBiped>();
-		m.walkableLayers = LayersAndTags.AllWalkableLayers_Mask;
-		m.ForwardFromScript = 1f;
-		m.TurnFromScript = 1f;
-	}
-
-	// The smallest player the game's Player accepts: body, flashlight (light and mesh holder) and a torch, in hand or not.
-	protected static Player BuildPlayer(Vector3 at, bool withTorch = false) {
-		GameObject go = Build("Player", at, g => {
-			g.tag = LayersAndTags.Player_Tag;
-			g.layer = LayersAndTags.Player_Layer;
-			Body(g);
-			var light = new GameObject("Light").AddComponent<Light>();
-			light.transform.SetParent(g.transform, false);
-			light.transform.localPosition = new Vector3(0, 1.5f, 0);
-			light.type = LightType.Spot; light.range = 30f; light.spotAngle = 40f;
-			var holder = new GameObject("FlashlightMesh");
-			holder.transform.SetParent(g.transform, false);
-			g.GetComponent<VirtualGamepad>().ReadPlayerInput(true);
-			var f = g.AddComponent<Flashlight>();
-			f.lightSource = light; f.MeshHolder = holder;
-			g.AddComponent<Player>();
-			var t = g.AddComponent<Torch>();
-			t.animator = g.GetComponent<Animator>();
-			t.torchParticleSystems = new ParticleSystem[0];
-			t.startWithTorch = withTorch;
-		});
-		return go.GetComponent<Player>();
-	}
-
-	// The sound events the creatures play (long clips, so a test sees them playing), their manager and the listener.
-	protected static void Sounds(params string[] names) {
-		Build("Camera", g => { g.tag = "MainCamera"; g.AddComponent<Camera>(); });
-		foreach (string n in names) Build(n, g => { g.AddComponent<AudioSource>(); g.AddComponent<UnfabricEvent>().randomClips.Add(AudioClip.Create(n, 60000, 1, 1000, false)); });
-		Build("UnfabricManager", g => g.AddComponent<UnfabricManager>());
-	}
-
-	// The troll as its prefab holds it: a big body on the Enemy layer, the head bone (its eyes look along up - right).
-	protected static CH_TrollAI BuildTroll(Vector3 at, Action<CH_TrollAI> setup = null) {
-		return Build("Troll", at, g => {
-			g.layer = LayersAndTags.Enemy_Layer;
-			Body(g);
-			var c = g.GetComponent<CapsuleCollider>();
-			c.height = 4f; c.radius = 0.8f; c.center = new Vector3(0, 2f, 0);
-			var head = new GameObject("Head").transform;
-			head.SetParent(g.transform, false);
-			head.localPosition = new Vector3(0, 3.6f, 0.3f);
-			head.localRotation = Quaternion.LookRotation(Vector3.down, new Vector3(1, 0, 1));
-			var troll = g.AddComponent<CH_TrollAI>();
-			troll.headTransform = head;
-			setup?.Invoke(troll);
-		}).GetComponent<CH_TrollAI>();
-	}
-}
-
-public class CreatureNpcTests : CreatureWorld {
+public class CreatureNpcTests : World {
 	// A plain NPC: the Character base on a body, with its look-at IK (head bone and target).
 	static Character BuildNpc(Vector3 at) {
 		return Build("Npc", at, g => {
 			g.layer = LayersAndTags.Enemy_Layer;
 			Body(g);
-			var head = new GameObject("Head").transform;
-			head.SetParent(g.transform, false);
-			head.localPosition = new Vector3(0, 1.8f, 0);
-			var target = new GameObject("LookTarget").transform;
-			target.SetParent(g.transform, false);
-			target.localPosition = new Vector3(0, 1.8f, 2f);
 			var ik = g.AddComponent<LookAtIK>();
-			ik.solver.head.transform = head; ik.solver.target = target;
+			ik.solver.head.transform = Child(g, "Head", new Vector3(0, 1.8f, 0)).transform;
+			ik.solver.target = Child(g, "LookTarget", new Vector3(0, 1.8f, 2f)).transform;
 			g.AddComponent<Character>();
 		}).GetComponent<Character>();
 	}
@@ -87,7 +22,7 @@ public class CreatureNpcTests : CreatureWorld {
 	[Fact]
 	public void MoveToWalksThePathToItsEndGoToTransformFollowsAndTheHeadLooksThenLetsGo() {
 		Ground();
-		BuildPlayer(new Vector3(50, 0, 50));
+		BuildPlayer(new Vector3(50, 0, 50), radius: 0.4f);
 		Character npc = BuildNpc(Vector3.zero);
 		FrameLoop.Step();
 		var ends = new List<Character.MoveCompleteStatus>();
@@ -111,7 +46,7 @@ public class CreatureNpcTests : CreatureWorld {
 		FrameLoop.Run(1.5f);
 		Assert.Equal(0f, ik.solver.IKPositionWeight);
 
-		GameObject mover = Build("Mover", npc.transform.position + new Vector3(0, 0, 8), g => { });
+		GameObject mover = Empty("Mover", npc.transform.position + new Vector3(0, 0, 8));
 		npc.GoToTransform(mover.transform);
 		for (int i = 0; i < 20; i++) {
 			mover.transform.position += new Vector3(0.2f, 0, 0);
@@ -125,8 +60,8 @@ public class CreatureNpcTests : CreatureWorld {
 	[Fact]
 	public void AWalkWithoutProgressTimesOutAnEndOffTheGraphFindsNoPathAndANewWalkInterruptsTheLast() {
 		Ground();
-		BuildPlayer(new Vector3(50, 0, 50));
-		Build("Wall", new Vector3(0, 1.5f, 4), g => g.AddComponent<BoxCollider>().size = new Vector3(20, 3, 1));
+		BuildPlayer(new Vector3(50, 0, 50), radius: 0.4f);
+		Box("Wall", new Vector3(0, 1.5f, 4), new Vector3(20, 3, 1));
 		Character npc = BuildNpc(Vector3.zero);
 		FrameLoop.Step();
 		var ends = new List<Character.MoveCompleteStatus>();
@@ -154,13 +89,13 @@ public class CreatureNpcTests : CreatureWorld {
 	[Fact]
 	public void ThePlayerIsChargableInSightAndHuntableOnTheGraphUnlessBusyOrSafeAndSoundsFade() {
 		Ground();
-		Player player = BuildPlayer(new Vector3(0, 0, 10));
+		Player player = BuildPlayer(new Vector3(0, 0, 10), radius: 0.4f);
 		Character npc = BuildNpc(Vector3.zero);
 		FrameLoop.Run(0.5f);
 		Assert.True(npc.playerChargable.IsTrue);
 		Assert.True(npc.playerIsHuntable.IsTrue);
 
-		GameObject wall = Build("Wall", new Vector3(0, 1.5f, 5), g => g.AddComponent<BoxCollider>().size = new Vector3(6, 3, 1));
+		GameObject wall = Box("Wall", new Vector3(0, 1.5f, 5), new Vector3(6, 3, 1));
 		FrameLoop.Step();
 		Assert.False(npc.playerChargable.IsTrue);
 		Assert.True(npc.playerIsHuntable.IsTrue);
@@ -196,7 +131,21 @@ public class CreatureNpcTests : CreatureWorld {
 	}
 }
 
-public class CreatureTrollTests : CreatureWorld {
+public class CreatureTrollTests : World {
+	// The troll as its prefab holds it: a big body on the Enemy layer, the head bone (its eyes look along up - right).
+	static CH_TrollAI BuildTroll(Vector3 at, Action<CH_TrollAI> setup = null) {
+		return Build("Troll", at, g => {
+			g.layer = LayersAndTags.Enemy_Layer;
+			Body(g);
+			var c = g.GetComponent<CapsuleCollider>();
+			c.height = 4f; c.radius = 0.8f; c.center = new Vector3(0, 2f, 0);
+			Transform head = Child(g, "Head", new Vector3(0, 3.6f, 0.3f)).transform;
+			head.localRotation = Quaternion.LookRotation(Vector3.down, new Vector3(1, 0, 1));
+			var troll = g.AddComponent<CH_TrollAI>();
+			troll.headTransform = head;
+			setup?.Invoke(troll);
+		}).GetComponent<CH_TrollAI>();
+	}
 	static string State(CH_TrollAI troll) { return troll.myFSM != null ? troll.myFSM.currentState.stateName : ""; }
 	static bool RunUntilState(CH_TrollAI troll, string state, float seconds) { return FrameLoop.RunUntil(() => State(troll) == state, seconds); }
 
@@ -204,8 +153,9 @@ public class CreatureTrollTests : CreatureWorld {
 	public void AloneItWandersThenStandsThenSitsDownGroaning() {
 		UnityEngine.Random.InitState(3);
 		Ground();
-		Sounds("TrollGroan");
-		BuildPlayer(new Vector3(90, 0, 0));
+		MainCamera();
+		Sounds(new[] { "TrollGroan" });
+		BuildPlayer(new Vector3(90, 0, 0), radius: 0.4f);
 		CH_TrollAI troll = BuildTroll(Vector3.zero);
 		FrameLoop.Step();
 		Assert.Equal("state_LoiterWander", State(troll));
@@ -225,8 +175,9 @@ public class CreatureTrollTests : CreatureWorld {
 	[Fact]
 	public void SeenItInvestigatesThenChasesAndKillsThePlayerInReach() {
 		Ground();
-		Sounds("TrollAnger", "DeathFromTroll", "DeathMusic");
-		Player player = BuildPlayer(new Vector3(0, 0, 25));
+		MainCamera();
+		Sounds(new[] { "TrollAnger", "DeathFromTroll", "DeathMusic" });
+		Player player = BuildPlayer(new Vector3(0, 0, 25), radius: 0.4f);
 		CH_TrollAI troll = BuildTroll(Vector3.zero);
 		Assert.True(RunUntilState(troll, "state_Investigate", 3f));
 		Assert.True(RunUntilState(troll, "state_Chase", 10f));
@@ -246,8 +197,9 @@ public class CreatureTrollTests : CreatureWorld {
 	[Fact]
 	public void HeardOrLitItInvestigatesAndLosingThePlayerItSearchesThenMakesPeace() {
 		Ground();
+		MainCamera();
 		Sounds();
-		Player player = BuildPlayer(new Vector3(0, 0, -20));
+		Player player = BuildPlayer(new Vector3(0, 0, -20), radius: 0.4f);
 		UnityEngine.Random.InitState(1);
 		CH_TrollAI troll = BuildTroll(Vector3.zero, t => t.wanderRange = 2f);
 		FrameLoop.Run(3f);
@@ -278,9 +230,10 @@ public class CreatureTrollTests : CreatureWorld {
 	[Fact]
 	public void TravelToSendsItToItsGoalWhereItSitsDown() {
 		Ground();
+		MainCamera();
 		Sounds();
-		BuildPlayer(new Vector3(90, 0, 0));
-		GameObject goal = Build("Goal", new Vector3(0, 0, -20), g => { });
+		BuildPlayer(new Vector3(90, 0, 0), radius: 0.4f);
+		GameObject goal = Empty("Goal", new Vector3(0, 0, -20));
 		CH_TrollAI troll = BuildTroll(Vector3.zero, t => t.travelGoal = goal);
 		FrameLoop.Run(3f);
 		troll.SendMessage("TravelTo", SendMessageOptions.DontRequireReceiver);
@@ -293,14 +246,11 @@ public class CreatureTrollTests : CreatureWorld {
 
 	[Fact]
 	public void TouchEnvironmentPutsTheLeftHandOnAWallBesideTheShoulderAndLetsGoWhenItIsBehind() {
-		Build("Wall", new Vector3(-1f, 1.5f, 0), g => g.AddComponent<BoxCollider>().size = new Vector3(1.1f, 3, 10));
+		Box("Wall", new Vector3(-1f, 1.5f, 0), new Vector3(1.1f, 3, 10));
 		FullBodyBipedIK ik = null;
 		GameObject troll = Build("TrollRig", g => {
-			var shoulder = new GameObject("LeftShoulder").transform;
-			shoulder.SetParent(g.transform, false);
-			shoulder.localPosition = new Vector3(-0.3f, 1.5f, 0);
 			ik = g.AddComponent<FullBodyBipedIK>();
-			ik.solver.leftArmChain.nodes[0].transform = shoulder;
+			ik.solver.leftArmChain.nodes[0].transform = Child(g, "LeftShoulder", new Vector3(-0.3f, 1.5f, 0)).transform;
 			g.AddComponent<TouchEnvironment>().bodyIK = ik;
 		});
 		FrameLoop.Run(2f);
@@ -316,27 +266,24 @@ public class CreatureTrollTests : CreatureWorld {
 	}
 }
 
-public class CreatureWolfTests : CreatureWorld {
+public class CreatureWolfTests : World {
 	// The wolf as its prefab holds it: body on the Enemy layer, look-at IK on its head, its renderer and fire particles.
 	static Wolf BuildWolf(Vector3 at, Vector3 waitAt, params Vector3[] hideAt) {
 		return Build("Wolf", at, g => {
 			g.layer = LayersAndTags.Enemy_Layer;
 			Body(g);
-			var head = new GameObject("Head").transform;
-			head.SetParent(g.transform, false);
-			head.localPosition = new Vector3(0, 0.8f, 0.6f);
 			var ik = g.AddComponent<LookAtIK>();
-			ik.solver.head.transform = head;
+			ik.solver.head.transform = Child(g, "Head", new Vector3(0, 0.8f, 0.6f)).transform;
 			ik.solver.target = new GameObject("LookTarget").transform;
 			var r = g.AddComponent<SkinnedMeshRenderer>();
-			r.sharedMaterial = new Material(Shader.Find("Standard"));
+			r.sharedMaterial = Mat();
 			var fire = new GameObject("Fire").AddComponent<ParticleSystem>();
 			fire.transform.SetParent(g.transform, false);
 			var w = g.AddComponent<Wolf>();
 			w.wolfRenderer = r; w.lookIK = ik; w.particles = new List<ParticleSystem> { fire };
-			w.waitingSpots = new List<Transform> { Build("WaitingSpot", waitAt, s => { }).transform };
+			w.waitingSpots = new List<Transform> { Empty("WaitingSpot", waitAt).transform };
 			w.hidingSpots = new List<Transform>();
-			foreach (Vector3 h in hideAt) w.hidingSpots.Add(Build("HidingSpot", h, s => { }).transform);
+			foreach (Vector3 h in hideAt) w.hidingSpots.Add(Empty("HidingSpot", h).transform);
 		}).GetComponent<Wolf>();
 	}
 	static string State(Wolf wolf) { return wolf.GetComponent<FSMMachine>().currentState.stateName; }
@@ -346,8 +293,9 @@ public class CreatureWolfTests : CreatureWorld {
 	[Fact]
 	public void ItWaitsAtItsSpotThenStalksAndCirclesTheHuntablePlayerAndKillsInReach() {
 		Ground();
-		Sounds("DeathFromWolf", "DeathMusic");
-		Player player = BuildPlayer(Vector3.zero);
+		MainCamera();
+		Sounds(new[] { "DeathFromWolf", "DeathMusic" });
+		Player player = BuildPlayer(Vector3.zero, radius: 0.4f);
 		GlobalVariables.Instance.SetValue("PlayerInSafeZone", 1);
 		Vector3 spot = new Vector3(15, 0, 10);
 		Wolf wolf = BuildWolf(new Vector3(20, 0, 0), spot);
@@ -379,8 +327,9 @@ public class CreatureWolfTests : CreatureWorld {
 	[Fact]
 	public void TheWavedTorchSetsItOnFireItFleesToTheFarthestHidingSpotAndStalksAgainWhenTheFireIsOut() {
 		Ground();
-		Sounds("WolfBurnIce", "WolfPain");
-		Player player = BuildPlayer(Vector3.zero, true);
+		MainCamera();
+		Sounds(new[] { "WolfBurnIce", "WolfPain" });
+		Player player = BuildPlayer(Vector3.zero, g => g.GetComponent<Torch>().startWithTorch = true, radius: 0.4f);
 		Vector3 far = new Vector3(30, 0, 30);
 		Wolf wolf = BuildWolf(new Vector3(0, 0, 8), new Vector3(0, 0, 8), new Vector3(5, 0, 5), new Vector3(-20, 0, 0), far);
 		FrameLoop.Step();
@@ -405,8 +354,9 @@ public class CreatureWolfTests : CreatureWorld {
 	[Fact]
 	public void TheFlashlightBurnsItOnlyWhileThePlayerIsHuntable() {
 		Ground();
-		Sounds("WolfBurnIce");
-		Player player = BuildPlayer(Vector3.zero);
+		MainCamera();
+		Sounds(new[] { "WolfBurnIce" });
+		Player player = BuildPlayer(Vector3.zero, radius: 0.4f);
 		GlobalVariables.Instance.SetValue("PlayerInSafeZone", 1);
 		Wolf wolf = BuildWolf(new Vector3(0, 0, 10), new Vector3(0, 0, 10), new Vector3(0, 0, 40));
 		FrameLoop.Step();

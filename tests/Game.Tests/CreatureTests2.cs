@@ -9,41 +9,13 @@ using Xunit;
 public abstract class Creatures2World : World {
 	protected Player player;
 
-	// A body as the game's characters have it: capsule, rigidbody, animator and MovementBiped (moved by script, since
-	// the stand-in's animator gives no root motion) walking on the Default layer.
-	protected static void Body(GameObject g) {
-		var c = g.AddComponent<CapsuleCollider>();
-		c.height = 2f; c.radius = 0.4f; c.center = Vector3.up;
-		g.AddComponent<Animator>();
-		var m = g.AddComponent<MovementBiped>();
-		m.walkableLayers = LayersAndTags.AllWalkableLayers_Mask;
-		m.ForwardFromScript = 1f;
-		m.TurnFromScript = 1f;
-	}
-
-	// The ground, the camera, the sound events the creatures play and the smallest player the game accepts: body,
-	// gamepad reading the player's input, flashlight (light and mesh holder) and an unlit torch.
+	// The ground, the camera, the sound events the creatures play (short clips: some replay once one ends) and the player,
+	// as round as the creatures.
 	protected void Scene(params string[] sounds) {
 		Ground();
-		Build("Camera", new Vector3(0, 2, -2), g => { g.tag = "MainCamera"; g.AddComponent<Camera>(); });
-		foreach (string n in sounds)
-			Build(n, g => { g.AddComponent<AudioSource>(); g.AddComponent<UnfabricEvent>().randomClips.Add(AudioClip.Create(n, 3000, 1, 1000, false)); });
-		Build("UnfabricManager", g => g.AddComponent<UnfabricManager>());
-		player = Build("Player", g => {
-			g.tag = LayersAndTags.Player_Tag;
-			g.layer = LayersAndTags.Player_Layer;
-			Body(g);
-			g.GetComponent<VirtualGamepad>().ReadPlayerInput(true);
-			var light = Point("Light", new Vector3(0, 1.5f, 0)).gameObject.AddComponent<Light>();
-			light.transform.SetParent(g.transform, true);
-			light.type = LightType.Spot; light.range = 30f; light.spotAngle = 40f;
-			var f = g.AddComponent<Flashlight>();
-			f.lightSource = light; f.MeshHolder = Point("FlashlightMesh", Vector3.zero).gameObject;
-			g.AddComponent<Player>().CameraHook = Point("CameraHook", new Vector3(0, 1.6f, 0)).gameObject;
-			g.GetComponent<Player>().CameraHook.transform.SetParent(g.transform, true);
-			var t = g.AddComponent<Torch>();
-			t.animator = g.GetComponent<Animator>();
-		}).GetComponent<Player>();
+		MainCamera(new Vector3(0, 2, -2));
+		Sounds(sounds, 3f);
+		player = BuildPlayer(Vector3.zero, radius: 0.4f);
 	}
 
 	protected static T Creature<T>(string name, Vector3 at, System.Action<T> setup) where T : Component {
@@ -57,13 +29,10 @@ public abstract class Creatures2World : World {
 	// A head look-at as the creatures' rigs hold it (target and head bone set).
 	protected static LookAtIK Head(GameObject g) {
 		var ik = g.AddComponent<LookAtIK>();
-		ik.solver.target = Point(g.name + "LookAt", g.transform.position);
-		ik.solver.head.transform = Point("Head", g.transform.position + Vector3.up * 1.5f);
-		ik.solver.head.transform.SetParent(g.transform, true);
+		ik.solver.target = Empty(g.name + "LookAt", g.transform.position).transform;
+		ik.solver.head.transform = Child(g, "Head", Vector3.up * 1.5f).transform;
 		return ik;
 	}
-
-	protected static Transform Point(string name, Vector3 at) { return Build(name, at, g => { }).transform; }
 
 	protected void MovePlayer(Vector3 to) { player.transform.position = to; FrameLoop.Step(); }
 	protected static string State(Component c) { return c.GetComponent<FSMMachine>().StateName_DEBUG; }
@@ -79,10 +48,10 @@ public class Creatures2Boar : Creatures2World {
 		Scene("BoarScream", "BoarScreech", "BoarGrunt", "DeathFromBoar", "DeathMusic");
 		boar = Creature<Boar>("Boar", Vector3.zero, b => {
 			b.LookAtIk = Head(b.gameObject);
-			b.lookAtTarget = Point("BoarLook", Vector3.zero);
-			b.homePoints.Add(Point("Home", home));
-			b.guardPoints.Add(Point("GuardN", new Vector3(0, 0, -6)));
-			b.guardPoints.Add(Point("GuardE", new Vector3(6, 0, 0)));
+			b.lookAtTarget = Empty("BoarLook", Vector3.zero).transform;
+			b.homePoints.Add(Empty("Home", home).transform);
+			b.guardPoints.Add(Empty("GuardN", new Vector3(0, 0, -6)).transform);
+			b.guardPoints.Add(Empty("GuardE", new Vector3(6, 0, 0)).transform);
 		});
 	}
 
@@ -131,7 +100,7 @@ public class Creatures2Huldra : Creatures2World {
 	void Setup() {
 		Scene("HuldraScream", "HuldraRandomHiss", "HuldraPain", "DeathFromHuldra", "DeathMusic");
 		huldra = Creature<Huldra>("Huldra", new Vector3(0, 0, 25), h =>
-			h.hidingSpots = new[] { Point("Hide1", new Vector3(0, 0, 45)), Point("Hide2", new Vector3(40, 0, 0)), Point("Hide3", new Vector3(-40, 0, 0)) });
+			h.hidingSpots = new[] { Empty("Hide1", new Vector3(0, 0, 45)).transform, Empty("Hide2", new Vector3(40, 0, 0)).transform, Empty("Hide3", new Vector3(-40, 0, 0)).transform });
 	}
 
 	[Fact]
@@ -189,8 +158,8 @@ public class Creatures2Draug : Creatures2World {
 		Resources.Load<GameObject>("Objects/DraugClean").AddComponent<Animator>();
 		draug = Creature<Draug>("Draug", at, d => {
 			d.Renderer = d.gameObject.AddComponent<MeshRenderer>();
-			d.Renderer.sharedMaterial = new Material(Shader.Find("Standard"));
-			Point("Mist", at).SetParent(d.transform, true);
+			d.Renderer.sharedMaterial = Mat();
+			Empty("Mist", at).transform.SetParent(d.transform, true);
 			d.transform.GetChild(0).gameObject.AddComponent<ParticleSystem>();
 		});
 	}
@@ -263,11 +232,11 @@ public class Creatures2DraugPatrol : Creatures2World {
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Stage0");
 		FrameLoop.Step();
 		Scene("DraugMumble", "DeathFromDraug", "DeathMusic");
-		Transform ghost = Point("CameraGhost", Camera.main.transform.position);
+		Transform ghost = Empty("CameraGhost", Camera.main.transform.position).transform;
 		Camera.main.transform.SetParent(ghost, true);
 		CameraControl control = Build("CameraRig", g => { g.AddComponent<LookAtTarget>(); g.AddComponent<CameraControl>().actors.Add(player); }).GetComponent<CameraControl>();
 		Build("Checkpoint0", g => { var c = g.AddComponent<Checkpoint>(); c.spawnLocation = g; });
-		SceneHandler handler = Build("SceneHandler", g => { var h = g.AddComponent<SceneHandler>(); h.player = player; h.playerCamera = control; }).GetComponent<SceneHandler>();
+		SceneHandler handler = BuildSceneHandler(player, control);
 		GameObject actor = Build("KarenKillActor", g => g.AddComponent<Animator>());
 		actor.SetActive(false);
 		DraugPatrol patrol = Build("DraugPatrol", new Vector3(0, 0, 10), g => {
@@ -275,7 +244,7 @@ public class Creatures2DraugPatrol : Creatures2World {
 			g.transform.rotation = Quaternion.LookRotation(Vector3.back);
 			var d = g.AddComponent<DraugPatrol>();
 			d.Panim = actor.GetComponent<Animator>(); d.cameraControl = control; d.Player = player; d.SceneHandler = handler;
-			d.attachTarget = Point("KillCamera", new Vector3(0, 1.6f, 11));
+			d.attachTarget = Empty("KillCamera", new Vector3(0, 1.6f, 11)).transform;
 			d.attachTarget.SetParent(g.transform, true);
 		}).GetComponent<DraugPatrol>();
 		FrameLoop.Run(1f);
@@ -309,7 +278,7 @@ public class Creatures2Nokken : Creatures2World {
 		Scene();
 		MultiTrigger water = Build("Water", new Vector3(0, 0, 20), g => { g.AddComponent<BoxCollider>().size = new Vector3(20, 4, 20); g.AddComponent<MultiTrigger>(); }).GetComponent<MultiTrigger>();
 		Nokken nokken = Creature<Nokken>("Nokken", new Vector3(0, 0, 25), n => {
-			Point("Body", new Vector3(0, 0, 25)).SetParent(n.transform, true);
+			Empty("Body", new Vector3(0, 0, 25)).transform.SetParent(n.transform, true);
 			n.waterzone = water;
 			n.SearchLayer = LayersAndTags.Player_Mask | LayersAndTags.Default_Mask;
 		});
@@ -339,7 +308,7 @@ public class Creatures2Goblin : Creatures2World {
 	[Fact]
 	public void ItHidesTauntingThenJumpsOutWhenAHoleIsOutOfThePlayersSightAndLoiters() {
 		Scene();
-		Build("Wall", new Vector3(0, 1, 35), g => g.AddComponent<BoxCollider>().size = new Vector3(10, 2, 1));
+		Box("Wall", new Vector3(0, 1, 35), new Vector3(10, 2, 1));
 		Build("Hole1", new Vector3(0, 0, 40), g => g.tag = LayersAndTags.GoblinHidingPlace_Tag);
 		Build("Hole2", new Vector3(30, 0, 0), g => g.tag = LayersAndTags.GoblinHidingPlace_Tag);
 		Goblin goblin = Creature<Goblin>("Goblin", new Vector3(0, 0, 40), g => { });
@@ -362,7 +331,7 @@ public class Creatures2FairyTreantHealth : Creatures2World {
 	[Fact]
 	public void TheFairyFliesToItsGuideAndAfterTwoSecondsInTheFlashlightFliesAway() {
 		Scene();
-		GameObject guide = Build("Guide", new Vector3(0, 1.5f, 12), g => { });
+		GameObject guide = Empty("Guide", new Vector3(0, 1.5f, 12));
 		Fairy fairy = Build("Fairy", new Vector3(-4, 1.5f, 12), g => g.AddComponent<Fairy>().GuidingObjects = new List<GameObject> { guide }).GetComponent<Fairy>();
 		FrameLoop.Run(3f);
 		Assert.Equal(guide.transform.position, fairy.transform.position);

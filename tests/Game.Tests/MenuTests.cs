@@ -10,17 +10,13 @@ using UnityEngine.UI;
 using Xunit;
 
 public abstract class MenuWorld : World {
-	protected static void Events() { Build("EventSystem", g => g.AddComponent<EventSystem>()); }
 	protected static GameObject Selected { get { return EventSystem.current.currentSelectedGameObject; } }
 	protected static int Scene { get { return SceneManager.GetActiveScene().buildIndex; } }
 
-	// A child of an object still being built (its Awake waits for the scene's activation); when the parent has an
-	// Inspector field of that name, the child is set in it, as the scene would.
+	// A child of a component's object; when the component has an Inspector field of that name, the child is set in it,
+	// as the scene would.
 	protected static T Child<T>(Component parent, string name, bool active = true) where T : Component {
-		var g = new GameObject(name);
-		g.transform.SetParent(parent.transform, false);
-		g.SetActive(active);
-		T c = g.AddComponent<T>();
+		T c = Child<T>(parent.gameObject, name, active);
 		var f = parent.GetType().GetField(name);
 		if (f != null && f.FieldType.IsInstanceOfType(c)) f.SetValue(parent, c);
 		return c;
@@ -31,11 +27,8 @@ public abstract class MenuWorld : World {
 	// Every UI field of a panel gets its own child object, as the scene's panel has them.
 	protected static void Controls(Component panel) {
 		foreach (System.Reflection.FieldInfo f in panel.GetType().GetFields())
-			if (typeof(UIBehaviour).IsAssignableFrom(f.FieldType) && f.GetValue(panel) == null) {
-				var g = new GameObject(f.Name);
-				g.transform.SetParent(panel.transform, false);
-				f.SetValue(panel, g.AddComponent(f.FieldType));
-			}
+			if (typeof(UIBehaviour).IsAssignableFrom(f.FieldType) && f.GetValue(panel) == null)
+				f.SetValue(panel, Child(panel.gameObject, f.Name).AddComponent(f.FieldType));
 	}
 	// A prefab: an asset object, which never runs itself; Instantiate gives running copies.
 	protected static T Prefab<T>(string name, System.Action<T> setup) where T : Component {
@@ -46,12 +39,6 @@ public abstract class MenuWorld : World {
 	protected static void Click(Component c) { ExecuteEvents.Execute(c.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler); }
 	protected static void Submit(Component c) { ExecuteEvents.Execute(c.gameObject, new BaseEventData(EventSystem.current), ExecuteEvents.submitHandler); }
 	protected static void Move(Component c, MoveDirection dir) { ExecuteEvents.Execute(c.gameObject, new AxisEventData(EventSystem.current) { moveDir = dir }, ExecuteEvents.moveHandler); }
-	protected static void Save(int progression, int current) {
-		SaveManager.SaveFile save = SaveManager.ReadSaveFile();
-		save.Progression = progression;
-		save.Current = current;
-		SaveManager.WriteSaveFile(save);
-	}
 }
 
 public class MenuPauseTests : MenuWorld {
@@ -480,7 +467,7 @@ public class MenuCreditsTests : MenuWorld {
 	[Fact]
 	public void TheCreditsUnlockTheLastItemsScrollWithTheMusicThenGoToTheSplash() {
 		Save(90, 90);
-		Build("SteamManager", g => g.AddComponent(typeof(SceneHandler).Assembly.GetType("SteamManager")));
+		SteamManagerInScene();
 		FrameLoop.Step();
 		AudioSource music = null;
 		ScrollRect scroll = null;

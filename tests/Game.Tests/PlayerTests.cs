@@ -1,81 +1,13 @@
 // The player: gamepad input, walking, movement-limit zones, camera, flashlight and torch, breathing and fear.
-using System;
 using RootMotion.FinalIK;
 using UnityEngine;
 using Xunit;
 
-public abstract class PlayerWorld : World {
-	protected static GameObject Child(GameObject parent, string name, Vector3 at) {
-		var c = new GameObject(name);
-		c.transform.SetParent(parent.transform, false);
-		c.transform.localPosition = at;
-		return c;
-	}
-
-	// The player as the scene holds it: capsule, body, a gamepad reading the player's input, MovementBiped (speed from
-	// script: no root motion here), the model's animator, the flashlight, the camera hook; `more` adds a test's parts.
-	protected static Player BuildPlayer(Vector3 position, Action<GameObject> more = null) {
-		return Build("Player", position, g => {
-			g.tag = "Player";
-			g.layer = LayersAndTags.Player_Layer;
-			CapsuleCollider capsule = g.AddComponent<CapsuleCollider>();
-			capsule.height = 1.8f; capsule.radius = 0.3f; capsule.center = new Vector3(0, 0.9f, 0);
-			g.AddComponent<VirtualGamepad>().ReadPlayerInput(true);
-			MovementBiped movement = g.AddComponent<MovementBiped>();
-			movement.walkableLayers = LayersAndTags.AllWalkableLayers_Mask;
-			movement.blockingLayers = LayersAndTags.AllStoppingLayers_Mask;
-			movement.ForwardFromScript = 1f;
-			GameObject model = Child(g, "Model", Vector3.zero);
-			model.AddComponent<Animator>();
-			model.AddComponent<SendAnimatorCallbacksToParent>();
-			Flashlight flashlight = g.AddComponent<Flashlight>();
-			flashlight.lightSource = Child(g, "FlashlightTip", new Vector3(0.2f, 1.3f, 0.3f)).AddComponent<Light>();
-			flashlight.lightSource.type = LightType.Spot;
-			flashlight.MeshHolder = Child(g, "FlashlightMesh", Vector3.zero);
-			Child(g, "FlashlightTarget", new Vector3(0, 1.5f, 3f));
-			g.AddComponent<Player>().CameraHook = Child(g, "CameraHook", new Vector3(0, 1.6f, 0));
-			if (more != null) more(g);
-		}).GetComponent<Player>();
-	}
-	protected static Animator ModelAnimator(GameObject player) { return player.transform.Find("Model").GetComponent<Animator>(); }
-
-	// The camera rig: CameraControl with its LookAtTarget and CameraShake, the camera itself nested under it.
-	protected static CameraControl BuildCamera(Player player, Vector3 position) {
-		return Build("CameraRig", position, g => {
-			GameObject nested = Child(g, "MainCamera", Vector3.zero);
-			nested.tag = "MainCamera";
-			nested.AddComponent<Camera>();
-			g.AddComponent<LookAtTarget>();
-			g.AddComponent<CameraShake>().nestedMainCamera = nested.transform;
-			CameraControl control = g.AddComponent<CameraControl>();
-			control.actors.Add(player);
-			control.cameraBlockingLayers = LayersAndTags.AllStoppingLayers_Mask;
-		}).GetComponent<CameraControl>();
-	}
-
-	// Looping sound events under an UnfabricManager.
-	protected static void Sounds(params string[] events) {
-		if (Camera.main == null) Build("Listener", g => { g.tag = "MainCamera"; g.AddComponent<Camera>(); });
-		foreach (string name in events)
-			Build(name, g => {
-				AudioSource source = g.AddComponent<AudioSource>();
-				source.clip = AudioClip.Create(name, 2000, 1, 1000, false);
-				source.loop = true;
-				g.AddComponent<UnfabricEvent>();
-			});
-		Build("UnfabricManager", g => g.AddComponent<UnfabricManager>());
-	}
-
-	protected static GameObject Box(string name, Vector3 at, Vector3 size) {
-		return Build(name, at, g => g.AddComponent<BoxCollider>().size = size);
-	}
-}
-
-public class PlayerGamepadTests : PlayerWorld {
+public class PlayerGamepadTests : World {
 	[Fact]
 	public void KeysReachMovementAndFlashlightUntilInputIsTakenAwayThenScriptsMoveThePlayer() {
 		Ground();
-		Build("Camera", g => { g.tag = "MainCamera"; g.AddComponent<Camera>(); g.transform.rotation = Quaternion.Euler(0, 90, 0); });
+		MainCamera(Vector3.zero, g => g.transform.rotation = Quaternion.Euler(0, 90, 0));
 		Sounds();
 		Player player = BuildPlayer(new Vector3(0, 0.07f, 0));
 		FrameLoop.Run(0.5f);
@@ -109,7 +41,7 @@ public class PlayerGamepadTests : PlayerWorld {
 	}
 }
 
-public class PlayerWalkingTests : PlayerWorld {
+public class PlayerWalkingTests : World {
 	class AnimatorMoves : MonoBehaviour { public int count; void OnAnimatorMove() { count++; } }
 
 	float Speed(Player player) {
@@ -174,7 +106,7 @@ public class PlayerWalkingTests : PlayerWorld {
 	}
 }
 
-public class PlayerLimitMovementTests : PlayerWorld {
+public class PlayerLimitMovementTests : World {
 	[Fact]
 	public void InsideTheZoneTheListedPlayerCanNeitherSprintNorSneakAndWadesInWater() {
 		Ground();
@@ -206,7 +138,7 @@ public class PlayerLimitMovementTests : PlayerWorld {
 	}
 }
 
-public class PlayerCameraTests : PlayerWorld {
+public class PlayerCameraTests : World {
 	static Vector3 FromOrbit(CameraControl cam) { return cam.transform.position - (Vector3)Get(cam, "orbitPoint"); }
 	static float Yaw(CameraControl cam) { Vector3 d = FromOrbit(cam); return Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg; }
 	static float Pitch(CameraControl cam) { return Mathf.Asin(FromOrbit(cam).normalized.y) * Mathf.Rad2Deg; }
@@ -309,12 +241,13 @@ public class PlayerCameraTests : PlayerWorld {
 	}
 }
 
-public class PlayerFlashlightTests : PlayerWorld {
+public class PlayerFlashlightTests : World {
 	[Fact]
 	public void TheButtonTogglesTheLightButNotWhilePausedOrOccupiedAndItShinesOnlyOnWhatItReaches() {
 		Ground();
-		Sounds("FlashlightOn", "FlashlightOff");
-		Player player = BuildPlayer(new Vector3(0, 0.07f, 0));
+		MainCamera();
+		Sounds(new[] { "FlashlightOn", "FlashlightOff" });
+		Player player = BuildPlayer(new Vector3(0, 0.07f, 0), g => g.GetComponent<Flashlight>().lightSource.range = 10f);
 		Flashlight flashlight = player.Flashlight;
 		GameObject tip = flashlight.lightSource.gameObject;
 		FrameLoop.Run(0.2f);
@@ -353,13 +286,11 @@ public class PlayerFlashlightTests : PlayerWorld {
 		Torch torch = null;
 		GameObject flame = null;
 		Player player = BuildPlayer(new Vector3(0, 0.07f, 0), g => {
-			torch = g.AddComponent<Torch>();
-			torch.animator = ModelAnimator(g);
+			torch = g.GetComponent<Torch>();
 			torch.startWithTorch = true;
 			torch.torchObject = flame = Child(g, "TorchFlame", new Vector3(0.3f, 1.2f, 0.3f));
 		});
-		GameObject wolf = Build("Wolf", new Vector3(0, 0, 5), g => { });
-		GameObject behind = Build("Wolf", new Vector3(0, 0, -5), g => { });
+		GameObject wolf = Empty("Wolf", new Vector3(0, 0, 5)), behind = Empty("Wolf", new Vector3(0, 0, -5));
 		FrameLoop.Run(0.2f);
 		Assert.Equal(1f, torch.FireStrength);
 		Assert.Equal(1f - 5f / 9f, torch.BurnAmount(wolf), 3);
@@ -411,11 +342,12 @@ public class PlayerFlashlightTests : PlayerWorld {
 	}
 }
 
-public class PlayerBreathingTests : PlayerWorld {
+public class PlayerBreathingTests : World {
 	[Fact]
 	public void WalkingBreathTurnsToRunningBreathAfterSprintingAndStopsWhileOccupiedOrSpeaking() {
 		Ground();
-		Sounds("WalkingBreath", "RunningBreath");
+		MainCamera();
+		Sounds(new[] { "WalkingBreath", "RunningBreath" });
 		Player player = BuildPlayer(new Vector3(0, 0.07f, 0), g => g.AddComponent<Breathing>());
 		bool Breath(string name) { return UnfabricManager.IsEventActive(name, player.gameObject); }
 		Hold(KeyCode.W);
@@ -449,7 +381,7 @@ public class PlayerBreathingTests : PlayerWorld {
 	}
 }
 
-public class PlayerFearTests : PlayerWorld {
+public class PlayerFearTests : World {
 	[Fact]
 	public void InducedFearRisesHoldsAndThenDecays() {
 		Ground();

@@ -34,24 +34,12 @@ public abstract class ScenesAndDeathWorld : World {
 
 	void BuildStage(int firstId) {
 		Ground();
-		player = BuildPlayer(new Vector3(20, 0, -20));
-		CameraControl cam = Build("Camera", new Vector3(20, 2, -22), g => {
-			g.tag = "MainCamera";
-			g.AddComponent<Camera>();
-			g.AddComponent<LookAtTarget>();
-			g.AddComponent<CameraControl>().actors.Add(player);
-		}).GetComponent<CameraControl>();
+		// No walls: the checkpoints' triggers, on the Default layer, would hold her and the camera up.
+		player = BuildPlayer(new Vector3(20, 0, -20), walls: false);
+		CameraControl cam = BuildCamera(player, new Vector3(20, 2, -22), walls: false);
 		checkpoints = new[] { BuildCheckpoint(firstId, 0f), BuildCheckpoint(firstId + 1, 10f) };
-		Build("RunestoneActivate", g => {
-			g.AddComponent<AudioSource>();
-			g.AddComponent<UnfabricEvent>().randomClips.Add(AudioClip.Create("runestone", 3000, 1, 1000, false));
-		});
-		Build("UnfabricManager", g => g.AddComponent<UnfabricManager>());
-		handler = Build("SceneHandler", g => {
-			SceneHandler h = g.AddComponent<SceneHandler>();
-			h.player = player;
-			h.playerCamera = cam;
-		}).GetComponent<SceneHandler>();
+		Sounds(new[] { "RunestoneActivate" }, 3f);
+		handler = BuildSceneHandler(player, cam);
 	}
 
 	// A death zone (a deep drop, say) across the way ahead of the first checkpoint's spawn.
@@ -72,48 +60,11 @@ public abstract class ScenesAndDeathWorld : World {
 			box.size = new Vector3(3, 2, 1);
 			Checkpoint c = g.AddComponent<Checkpoint>();
 			c.ID = id;
-			c.spawnLocation = new GameObject("Spawn");
-			c.spawnLocation.transform.SetParent(g.transform, false);
-			c.spawnLocation.transform.localPosition = new Vector3(0, 0, 2);
+			c.spawnLocation = Child(g, "Spawn", new Vector3(0, 0, 2));
 			c.stoneRenderer = g.AddComponent<MeshRenderer>();
-			c.stoneRenderer.sharedMaterial = new Material(Shader.Find("Standard"));
-			var light = new GameObject("Light");
-			light.transform.SetParent(g.transform, false);
-			c.lightSource = light.AddComponent<Light>();
+			c.stoneRenderer.sharedMaterial = Mat();
+			c.lightSource = Child<Light>(g, "Light");
 		}).GetComponent<Checkpoint>();
-	}
-
-	// The smallest player the game's scripts accept: capsule, body, gamepad reading the player's input, movement
-	// (moved by script, since the stand-in's animator gives no root motion), animator and a flashlight.
-	static Player BuildPlayer(Vector3 at) {
-		return Build("Player", at, g => {
-			g.tag = "Player";
-			g.layer = LayersAndTags.Player_Layer;
-			g.transform.rotation = Quaternion.Euler(0, -90, 0);
-			CapsuleCollider capsule = g.AddComponent<CapsuleCollider>();
-			capsule.height = 1.8f;
-			capsule.radius = 0.3f;
-			capsule.center = new Vector3(0, 0.9f, 0);
-			g.AddComponent<Rigidbody>();
-			g.AddComponent<VirtualGamepad>().ReadPlayerInput(true);
-			g.AddComponent<Animator>();
-			MovementBiped movement = g.AddComponent<MovementBiped>();
-			movement.ForwardFromScript = 1f;
-			movement.walkableLayers = 1;
-			Flashlight flashlight = g.AddComponent<Flashlight>();
-			flashlight.lightSource = Child(g, "FlashlightLight", new Vector3(0, 1.4f, 0.3f)).AddComponent<Light>();
-			flashlight.MeshHolder = Child(g, "FlashlightMesh", new Vector3(0, 1.4f, 0.3f));
-			Player p = g.AddComponent<Player>();
-			p.CameraHook = Child(g, "CameraHook", new Vector3(0, 1.6f, 0));
-			p.HeadForward = Child(g, "Head", new Vector3(0, 1.7f, 0));
-		}).GetComponent<Player>();
-	}
-
-	static GameObject Child(GameObject parent, string name, Vector3 local) {
-		var c = new GameObject(name);
-		c.transform.SetParent(parent.transform, false);
-		c.transform.localPosition = local;
-		return c;
 	}
 
 	protected static SaveManager.SaveFile FileSave() {
@@ -189,9 +140,7 @@ public class ScenesAndDeathRoutingTests : ScenesAndDeathWorld {
 
 	[Fact]
 	public void ASpentCheckpointStaysLitAndAnEarlierOneNeverLowersProgression() {
-		SaveManager.SaveFile save = SaveManager.ReadSaveFile();
-		save.Progression = 21;
-		SaveManager.WriteSaveFile(save);
+		Save(21, 0);
 		StartAt(10);
 		Assert.Equal(new[] { 10, 21 }, new[] { FileSave().Current, FileSave().Progression });
 		Assert.Equal(0.5f, checkpoints[0].lightSource.intensity);

@@ -10,22 +10,8 @@ using Xunit;
 
 // Builders for the scenes these tests hold.
 public abstract class WorldStage : World {
-	protected static GameObject Empty(string name, Vector3 at = default(Vector3), bool active = true) {
-		GameObject g = Build(name, at, x => { });
-		g.SetActive(active);
-		return g;
-	}
-	protected static T Child<T>(GameObject parent, string name, bool active = true) where T : Component {
-		var g = new GameObject(name);
-		g.transform.SetParent(parent.transform, false);
-		g.SetActive(active);
-		return g.AddComponent<T>();
-	}
 	protected static ParticleSystem Particles(string name) {
 		return Build(name, g => g.AddComponent<ParticleSystem>().playOnAwake = false).GetComponent<ParticleSystem>();
-	}
-	protected static GameObject MainCamera(Vector3 at, Vector3 lookAt) {
-		return Build("Camera", at, g => { g.tag = "MainCamera"; g.AddComponent<Camera>(); g.transform.rotation = Quaternion.LookRotation(lookAt - at); });
 	}
 	protected static AudioSource Source(string name, float seconds = 5f) {
 		return Build(name, g => {
@@ -33,45 +19,6 @@ public abstract class WorldStage : World {
 			source.playOnAwake = false;
 			source.clip = AudioClip.Create(name, (int)(44100 * seconds), 1, 44100, false);
 		}).GetComponent<AudioSource>();
-	}
-	// The scene's sound events and their manager.
-	protected static void Sounds(params string[] events) {
-		foreach (string e in events) Source(e).gameObject.AddComponent<UnfabricEvent>();
-		Build("Unfabric", g => g.AddComponent<UnfabricManager>());
-	}
-	// The player as a scene holds her: capsule, body, gamepad reading the input, MovementBiped moving by script
-	// (the stand-in's animator has no root motion), an animator, maybe the flashlight, and the camera hook.
-	protected static Player Karen(Vector3 at, bool flashlight = false) {
-		return Build("Karen", at, g => {
-			g.tag = "Player";
-			g.layer = LayersAndTags.Player_Layer;
-			CapsuleCollider capsule = g.AddComponent<CapsuleCollider>();
-			capsule.height = 1.8f; capsule.radius = 0.3f; capsule.center = new Vector3(0, 0.9f, 0);
-			g.AddComponent<VirtualGamepad>().ReadPlayerInput(true);
-			MovementBiped movement = g.AddComponent<MovementBiped>();
-			movement.walkableLayers = LayersAndTags.AllWalkableLayers_Mask;
-			movement.blockingLayers = LayersAndTags.AllStoppingLayers_Mask;
-			movement.ForwardFromScript = 1f;
-			g.AddComponent<Animator>();
-			if (flashlight) {
-				Flashlight f = g.AddComponent<Flashlight>();
-				f.lightSource = Child<Light>(g, "Tip");
-				f.MeshHolder = f.lightSource.gameObject;
-			}
-			Transform hook = Child<Transform>(g, "CameraHook");
-			hook.localPosition = new Vector3(0, 1.6f, 0);
-			g.AddComponent<Player>().CameraHook = hook.gameObject;
-		}).GetComponent<Player>();
-	}
-	protected static CameraControl FollowCamera(Player karen) {
-		return Build("Camera", new Vector3(0, 2, -2), g => {
-			g.tag = "MainCamera";
-			g.AddComponent<Camera>();
-			g.AddComponent<LookAtTarget>();
-			CameraControl control = g.AddComponent<CameraControl>();
-			control.actors.Add(karen);
-			control.cameraBlockingLayers = LayersAndTags.AllStoppingLayers_Mask;
-		}).GetComponent<CameraControl>();
 	}
 	// Scene events with one step: one sets a global variable to 1, one sends a word to an object.
 	static EventPlay Event(string name, EventStep step) { return Build(name, g => g.AddComponent<EventPlay>().eventsToPlay.Add(step)).GetComponent<EventPlay>(); }
@@ -111,7 +58,7 @@ public class WorldRailsTests : WorldStage {
 	[Fact]
 	public void ARailSteersThePlayerToItsEndAndGivesControlBack() {
 		Ground();
-		Player karen = Karen(new Vector3(0, 0.05f, 0));
+		Player karen = BuildPlayer(new Vector3(0, 0.05f, 0));
 		VirtualGamepad pad = karen.GetComponent<VirtualGamepad>();
 		Cutscene end = Scene("End");
 		EventPlay done = Event("RailDone"), near = Event("NearDone");
@@ -160,7 +107,7 @@ public class WorldRailsTests : WorldStage {
 	[Fact]
 	public void APatrolRailWalksBackAndForth() {
 		Ground();
-		Player karen = Karen(new Vector3(0, 0.05f, 0));
+		Player karen = BuildPlayer(new Vector3(0, 0.05f, 0));
 		OnRails rail = Rail(karen, new[] { Vector3.zero, new Vector3(0, 0, 4), new Vector3(0, 0, 8) }, r => r.patrol = true);
 		Assert.True(FrameLoop.RunUntil(() => rail.reverse, 10f));
 		Assert.True(karen.transform.position.z > 5.9f);
@@ -200,7 +147,7 @@ public class WorldSetPieceTests : WorldStage {
 	[Fact]
 	public void ThePestaWalksAwayAndDisappearsOnceSeenWithinRange() {
 		GameObject pesta = Build("Pesta", g => g.AddComponent<PestaGoAway>());
-		GameObject cam = MainCamera(new Vector3(0, 1.8f, 30), new Vector3(0, 1.8f, 0));
+		GameObject cam = MainCamera(new Vector3(0, 1.8f, 30), g => g.transform.rotation = Quaternion.LookRotation(new Vector3(0, 0, -30)));
 		FrameLoop.Run(1f);
 		cam.transform.position = new Vector3(8, 1.8f, 10);
 		FrameLoop.Run(1f);
@@ -224,7 +171,7 @@ public class WorldSetPieceTests : WorldStage {
 			r.one = p[0]; r.two = p[1]; r.three = p[2]; r.four = p[3];
 		});
 		Vector3 away = new Vector3(0, 0, 10);
-		GameObject player = Build("Karen", away, g => { g.tag = "Player"; g.AddComponent<CapsuleCollider>(); g.AddComponent<Rigidbody>().isKinematic = true; });
+		GameObject player = Dummy(away);
 		FrameLoop.Step(2);
 		Assert.All(p, s => Assert.False(s.isPlaying));
 		player.transform.position = Vector3.zero;
@@ -321,7 +268,7 @@ public class WorldSetPieceTests : WorldStage {
 
 	[Fact]
 	public void TheResurrectionCountsPressesPlaysTheLinesAndEndsOnQuit() {
-		MainCamera(new Vector3(0, 1.6f, -3), Vector3.zero);
+		MainCamera(new Vector3(0, 1.6f, -3), g => g.transform.rotation = Quaternion.LookRotation(new Vector3(0, -1.6f, 3)));
 		Animator karen = Build("Karen", g => g.AddComponent<Animator>()).GetComponent<Animator>();
 		karen.AddStateBehaviour(new AnimStateHelper { identifier = "Pump" }, "Pump");
 		karen.AddStateBehaviour(new AnimStateHelper { identifier = "Variation" }, "Variation");
@@ -372,10 +319,10 @@ public class WorldSetPieceTests : WorldStage {
 	[Fact]
 	public void TheOuthouseSequenceWaitsForThePlayerAndScaresHerWithTheChild() {
 		Ground();
-		Sounds("DoorCreakOpen", "EspenToiletMusic");
+		Sounds(new[] { "DoorCreakOpen", "EspenToiletMusic" });
 		GameObject outhouse = Empty("Outhouse"), karen = Empty("Karen", new Vector3(0, 0, 3)), espen = Empty("Espen", new Vector3(0, 0, 2));
 		GameObject child = Empty("EspenScare", Vector3.zero, false);
-		GameObject cam = MainCamera(new Vector3(0, 1.6f, 5), Vector3.zero);
+		GameObject cam = MainCamera(new Vector3(0, 1.6f, 5), g => g.transform.rotation = Quaternion.LookRotation(new Vector3(0, -1.6f, -5)));
 		Cutscene escape = Scene("Escape"), scare = Scene("Scare");
 		GameObject helper = Build("Outhouse event", g => {
 			var o = g.AddComponent<OuthouseHelper>();
@@ -423,7 +370,7 @@ public class WorldDemoTests : WorldStage {
 	public void TheSplashParksTheCameraAndOnSelectFliesItBackToThePlayer() {
 		SceneHandler.CurrentProgress = 10;
 		Ground();
-		CameraControl cam = FollowCamera(Karen(new Vector3(0, 0.05f, 0)));
+		CameraControl cam = BuildCamera(BuildPlayer(new Vector3(0, 0.05f, 0)), new Vector3(0, 2, -2));
 		GameObject start = Build("SplashStart", new Vector3(10, 20, -30), g => g.transform.rotation = Quaternion.Euler(20, 0, 0));
 		Renderer logo = Build("Logo", g => g.AddComponent<MeshRenderer>().sharedMaterial = new Material()).GetComponent<MeshRenderer>();
 		AudioSource music = Source("Music", 60f), voice = Source("Voice"), tape = Source("Tape");
@@ -462,9 +409,9 @@ public class WorldDemoTests : WorldStage {
 	[Fact]
 	public void TheGdcEndingTakesTheCameraToItsGoalAndLoadsCheckpointTwenty() {
 		Ground();
-		Sounds("FlashlightOn", "FlashlightOff");
-		Player karen = Karen(new Vector3(0, 0.05f, 0), true);
-		CameraControl cam = FollowCamera(karen);
+		Sounds(new[] { "FlashlightOn", "FlashlightOff" });
+		Player karen = BuildPlayer(new Vector3(0, 0.05f, 0));
+		CameraControl cam = BuildCamera(karen, new Vector3(0, 2, -2));
 		Transform goal = Build("Goal", new Vector3(5, 3, 20), g => g.transform.rotation = Quaternion.Euler(10, 90, 0)).transform;
 		Transform jacket = Empty("Jacket", new Vector3(2, 0.2f, 12)).transform;
 		GameObject lookAt = Empty("LookAt", new Vector3(0, 1, 5));
@@ -520,9 +467,7 @@ public class WorldDemoTests : WorldStage {
 
 	[Fact]
 	public void ThePreviewEndWaitsForTheDialogueAndAKeyThenGoesToTheSplash() {
-		SaveManager.SaveFile save = SaveManager.ReadSaveFile();
-		save.Current = 31;
-		SaveManager.WriteSaveFile(save);
+		Save(0, 31);
 		GameObject karen = Empty("Karen");
 		OctoberPreviewEnd end = Build("PreviewEnd", g => {
 			var e = g.AddComponent<OctoberPreviewEnd>();
@@ -557,10 +502,10 @@ public class WorldCollectiblesTests : WorldStage {
 	[Fact]
 	public void PickingUpAPageShowsItThenUnlocksItOnBack() {
 		Ground();
-		Sounds("PagePickup", "PagePickupStinger");
-		Build("EventSystem", g => g.AddComponent<EventSystem>());
-		Player karen = Karen(new Vector3(0, 0.05f, 0), true);
-		CameraControl cam = FollowCamera(karen);
+		Sounds(new[] { "PagePickup", "PagePickupStinger" });
+		Events();
+		Player karen = BuildPlayer(new Vector3(0, 0.05f, 0));
+		CameraControl cam = BuildCamera(karen, new Vector3(0, 2, -2));
 		Behaviour[] control = { cam, karen.Movement, karen.GetComponent<VirtualGamepad>(), cam.GetComponent<LookAtTarget>() };
 		EventPlay read = Event("PageRead");
 		PickUp page = Build("Page", new Vector3(1, 1, 3), g => {
@@ -657,8 +602,8 @@ public class WorldCollectiblesTests : WorldStage {
 	[Fact]
 	public void ThePanViewTakesTheCameraToTheOverviewPansZoomsAndGivesControlBack() {
 		Ground();
-		Player karen = Karen(new Vector3(0, 0.05f, 0));
-		CameraControl cam = FollowCamera(karen);
+		Player karen = BuildPlayer(new Vector3(0, 0.05f, 0));
+		CameraControl cam = BuildCamera(karen, new Vector3(0, 2, -2));
 		GameObject gui = Empty("MapGui", Vector3.zero, false), map = Empty("Map");
 		EventPlay trigger = Sender(map, "Activate");
 		map.SetActive(false);

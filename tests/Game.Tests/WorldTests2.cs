@@ -8,21 +8,7 @@ using UnityEngine.UI;
 using UnityStandardAssets.CinematicEffects;
 using Xunit;
 
-// Small builders the classes below share.
-public abstract class WorldPieces : World {
-	protected static GameObject Child(GameObject parent, string name, Vector3 local = default(Vector3)) {
-		var c = new GameObject(name);
-		c.transform.SetParent(parent.transform, false);
-		c.transform.localPosition = local;
-		return c;
-	}
-	protected static Material Mat(string name) { return new Material(Shader.Find("Standard")) { name = name }; }
-	protected static GameObject MainCamera(System.Action<GameObject> setup = null) {
-		return Build("Main Camera", g => { g.tag = "MainCamera"; g.AddComponent<Camera>(); setup?.Invoke(g); });
-	}
-}
-
-public class WorldCrowTests : WorldPieces {
+public class WorldCrowTests : World {
 	// A zone as the scene holds it: a trigger the player walks into, its fly centre as first child.
 	static GameObject Zone(Vector3 at) {
 		return Build("CrowZone", at, g => {
@@ -45,21 +31,13 @@ public class WorldCrowTests : WorldPieces {
 			Child(g, "Model").AddComponent<Animator>();
 		}).GetComponent<CrowLogic>();
 	}
-	static GameObject Walker(Vector3 at) {
-		return Build("Player", at, g => {
-			g.tag = "Player";
-			g.layer = LayersAndTags.Player_Layer;
-			g.AddComponent<CapsuleCollider>();
-			g.AddComponent<Rigidbody>().isKinematic = true;
-		});
-	}
 
 	[Fact]
 	public void ACrowLeavesThePerchThePlayerStepsOnAndLandsInThePlayersNextZone() {
 		Zone(Vector3.zero);
 		Zone(new Vector3(100, 0, 0));
 		GameObject perchA = Perch(new Vector3(3, 4, 0)), perchB = Perch(new Vector3(102, 4, 0));
-		GameObject player = Walker(new Vector3(0, 0, -10));
+		GameObject player = Dummy(new Vector3(0, 0, -10));
 		CrowLogic crow = Crow(new Vector3(0, 4, 0));
 		Animator animator = crow.GetComponentInChildren<Animator>();
 
@@ -98,7 +76,7 @@ public class WorldCrowTests : WorldPieces {
 	}
 }
 
-public class WorldSkyTests : WorldPieces {
+public class WorldSkyTests : World {
 	static Gradient Fade(Color from, Color to) {
 		var g = new Gradient();
 		g.SetKeys(new[] { new GradientColorKey(from, 0f), new GradientColorKey(to, 1f) }, new[] { new GradientAlphaKey(from.a, 0f), new GradientAlphaKey(to.a, 1f) });
@@ -172,7 +150,7 @@ public class WorldSkyTests : WorldPieces {
 	}
 }
 
-public class WorldPropsTests : WorldPieces {
+public class WorldPropsTests : World {
 	[Fact]
 	public void EventStepsTurnAChandeliersLightAndCandlesOffAndOneCandleBackOn() {
 		Material on = Mat("Lit"), off = Mat("Unlit");
@@ -270,7 +248,7 @@ public class WorldPropsTests : WorldPieces {
 
 	[Fact]
 	public void TheShadowPeopleFollowTheTrackedPlayersPosition() {
-		GameObject player = Build("Player", new Vector3(1, 2, 3), g => { });
+		GameObject player = Empty("Player", new Vector3(1, 2, 3));
 		Build("ShadowPeople", g => g.AddComponent<ShadowPeopleController>().Tracker = player.transform);
 		FrameLoop.Step();
 		Assert.Equal(new Color(1, 2, 3, 1), Shader.GetGlobalColor("_PlayerPos"));
@@ -281,8 +259,8 @@ public class WorldPropsTests : WorldPieces {
 
 	[Fact]
 	public void TheFocusDistanceIsWhatTheCameraLooksAtOrElseTheFarPlane() {
-		GameObject wall = Build("Wall", new Vector3(0, 0, 8), g => g.AddComponent<BoxCollider>().size = new Vector3(10, 10, 1));
-		DepthOfFieldController dof = MainCamera(g => {
+		GameObject wall = Box("Wall", new Vector3(0, 0, 8), new Vector3(10, 10, 1));
+		DepthOfFieldController dof = MainCamera(Vector3.zero, g => {
 			g.AddComponent<DepthOfField>();
 			DepthOfFieldController c = g.AddComponent<DepthOfFieldController>();
 			c.Simulate = true;
@@ -351,7 +329,7 @@ public class WorldPropsTests : WorldPieces {
 	}
 }
 
-public class WorldDebugTests : WorldPieces {
+public class WorldDebugTests : World {
 	// A game scene (chapter 1) as it holds the debug tools: a checkpoint, the player, the camera rig with its free
 	// camera, and the SceneHandler.
 	static SceneHandler GameScene() {
@@ -368,16 +346,7 @@ public class WorldDebugTests : WorldPieces {
 			g.AddComponent<CapsuleCollider>();
 			g.AddComponent<Player>().CameraHook = Child(g, "CameraHook", new Vector3(0, 1.6f, 0));
 		}).GetComponent<Player>();
-		CameraControl camera = MainCamera(g => {
-			g.AddComponent<LookAtTarget>();
-			g.AddComponent<CameraControl>().actors.Add(player);
-			g.AddComponent<ScreenshotMode>();
-		}).GetComponent<CameraControl>();
-		return Build("SceneHandler", g => {
-			SceneHandler h = g.AddComponent<SceneHandler>();
-			h.player = player;
-			h.playerCamera = camera;
-		}).GetComponent<SceneHandler>();
+		return BuildSceneHandler(player, BuildCamera(player, Vector3.zero, nested: false, more: g => g.AddComponent<ScreenshotMode>()));
 	}
 
 	static void Type(string keys) { foreach (char k in keys) Tap(KeyCode.A + (k - 'A')); }
@@ -478,9 +447,7 @@ public class WorldDebugTests : WorldPieces {
 
 	[Fact]
 	public void TheOrganizerGathersTheRootObjectsWhoseNamesHoldItsString() {
-		GameObject forest = Build("Forest", g => { });
-		GameObject rock = Build("Rock", g => { });
-		GameObject pine = Build("Tree_Pine", g => { }), birch = Build("Tree_Birch", g => { });
+		GameObject forest = Empty("Forest"), rock = Empty("Rock"), pine = Empty("Tree_Pine"), birch = Empty("Tree_Birch");
 		GameObject stump = Build("Tree_Stump", g => g.transform.SetParent(rock.transform));
 		SceneOrganizer organizer = Build("Organizer", g => {
 			SceneOrganizer o = g.AddComponent<SceneOrganizer>();
