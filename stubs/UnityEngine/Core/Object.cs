@@ -1,10 +1,8 @@
 // Stand-in for Unity's UnityEngine.Object: names, instance ids, Unity's "a destroyed object equals null",
 // Instantiate (copies a hierarchy and its components' serialized fields), Destroy and the Find calls.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine {
     public class Object {
@@ -35,12 +33,12 @@ namespace UnityEngine {
             if (go != null) go.transform.root.gameObject.sceneData = SceneManagement.SceneManager.dontDestroyScene;
         }
 
-        public static Object Instantiate(Object original) { return CloneObject(original, null, null, null, false); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return CloneObject(original, null, position, rotation, true); }
+        public static Object Instantiate(Object original) { return CloneObject(original, null, null); }
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return CloneObject(original, position, rotation); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
 
-        static Object CloneObject(Object original, Transform parent, Vector3? position, Quaternion? rotation, bool worldSpace) {
+        static Object CloneObject(Object original, Vector3? position, Quaternion? rotation) {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject sourceGo = original as GameObject ?? (original as Component)?.gameObject;
             if (sourceGo == null) {
@@ -53,9 +51,8 @@ namespace UnityEngine {
             GameObject clone = GameObject.CloneHierarchy(sourceGo, map);
             clone.name = sourceGo.name + "(Clone)";
             Transform t = clone.transform;
-            if (parent != null) t.SetParent(parent, worldSpace);
-            if (position.HasValue) { t.position = position.Value; t.rotation = rotation.Value; }
-            else if (parent == null || worldSpace) { t.position = sourceGo.transform.position; t.rotation = sourceGo.transform.rotation; }
+            t.position = position ?? sourceGo.transform.position;
+            t.rotation = rotation ?? sourceGo.transform.rotation;
             foreach (var pair in map) if (pair.Key is Component) Serialization.CopyFields(pair.Key, pair.Value, map);
             clone.ActivateOnCreate();
             return original is GameObject ? clone : map[original];

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.ParticleSystem: play state and particle count over time (scaled). A playing system
-// emits at its rate while its duration runs, wraps if looping, else stops emitting; it counts as playing until its
-// last particle has lived out its start lifetime. Modules are structs whose setters write through to the system.
+// emits at its rate, looping over its duration (Unity's defaults: the game sets neither); once stopped it counts as
+// playing until its last particle has lived out its start lifetime. Modules are structs that write through to it.
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -9,15 +9,15 @@ namespace UnityEngine {
     public class ParticleSystem : Component {
         const int maxParticles = 1000;
 
-        bool playing, paused, emitting;
+        bool playing, emitting;
         // Whether activation should start the system: a script's own Play/Stop before that decides instead.
         bool awakePlay = true;
         float systemTime, emitRemainder;
         readonly List<float> lifeLeft = new List<float>();
 
         // Module settings (Unity's defaults for a new system).
-        float duration = 5f;
-        bool loop = true, awakeStart = true, emissionEnabled = true;
+        const float duration = 5f;
+        bool awakeStart = true;
         MinMaxCurve startLifetime = new MinMaxCurve(5f), emissionRate = new MinMaxCurve(10f);
 
         public struct MinMaxCurve {
@@ -38,8 +38,8 @@ namespace UnityEngine {
         // Seconds into the current cycle of the duration.
         public float time { get { return systemTime; } set { systemTime = Mathf.Clamp(value, 0f, duration); } }
 
-        public bool isPlaying { get { return playing && !paused; } }
-        public bool isEmitting { get { return playing && !paused && emitting; } }
+        public bool isPlaying { get { return playing; } }
+        public bool isEmitting { get { return playing && emitting; } }
 
         public void Play() { Play(true); }
         public void Play(bool withChildren) { foreach (ParticleSystem s in Systems(withChildren)) s.PlaySelf(); }
@@ -58,7 +58,6 @@ namespace UnityEngine {
         void PlaySelf() {
             if (!gameObject.activeInHierarchy) return;
             awakePlay = false;
-            if (paused) { paused = false; return; }
             if (playing && emitting) return;
             systemTime = 0f; emitRemainder = 0f;
             playing = true;
@@ -66,7 +65,6 @@ namespace UnityEngine {
         }
         void StopSelf(ParticleSystemStopBehavior behavior) {
             awakePlay = false;
-            paused = false;
             emitting = false;
             systemTime = 0f;
             if (behavior == ParticleSystemStopBehavior.StopEmittingAndClear) lifeLeft.Clear();
@@ -79,25 +77,19 @@ namespace UnityEngine {
         void OnDisable() { StopSelf(ParticleSystemStopBehavior.StopEmittingAndClear); awakePlay = true; }
 
         void Update() {
-            if (paused) return;
             float dt = Time.deltaTime;
             for (int i = lifeLeft.Count - 1; i >= 0; i--) {
                 lifeLeft[i] -= dt;
                 if (lifeLeft[i] <= 0f) lifeLeft.RemoveAt(i);
             }
             if (playing && emitting) {
-                float emitTime = loop ? dt : Mathf.Min(dt, duration - systemTime);
-                if (emissionEnabled && emitTime > 0f) {
-                    emitRemainder += emissionRate.constant * emitTime;
+                if (dt > 0f) {
+                    emitRemainder += emissionRate.constant * dt;
                     int n = (int)emitRemainder;
                     emitRemainder -= n;
                     Emit(n);
                 }
-                systemTime += dt;
-                if (systemTime >= duration) {
-                    if (loop) systemTime %= duration;
-                    else { systemTime = duration; emitting = false; }
-                }
+                systemTime = (systemTime + dt) % duration;
             }
             if (playing && !emitting && lifeLeft.Count == 0) playing = false;
         }
