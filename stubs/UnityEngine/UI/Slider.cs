@@ -53,13 +53,10 @@ namespace UnityEngine.UI {
 
     [RequireComponent(typeof(RectTransform))]
     public class Scrollbar : Selectable {
-        public enum Direction { LeftToRight = 0, RightToLeft = 1, TopToBottom = 3 }
-
         [Serializable]
         public class ScrollEvent : UnityEvent<float> { }
 
         float current;
-        Direction dir = Direction.LeftToRight;
         ScrollEvent changed = new ScrollEvent();
 
         public ScrollEvent onValueChanged { get { return changed; } set { changed = value; } }
@@ -72,17 +69,13 @@ namespace UnityEngine.UI {
             changed.Invoke(v);
         }
 
-        bool Horizontal { get { return dir == Direction.LeftToRight || dir == Direction.RightToLeft; } }
-        bool Reversed { get { return dir == Direction.RightToLeft || dir == Direction.TopToBottom; } }
-
-        public override Selectable FindSelectableOnLeft() { return navigation.mode == Navigation.Mode.Automatic && Horizontal ? null : base.FindSelectableOnLeft(); }
-        public override Selectable FindSelectableOnRight() { return navigation.mode == Navigation.Mode.Automatic && Horizontal ? null : base.FindSelectableOnRight(); }
-        public override Selectable FindSelectableOnUp() { return navigation.mode == Navigation.Mode.Automatic && !Horizontal ? null : base.FindSelectableOnUp(); }
-        public override Selectable FindSelectableOnDown() { return navigation.mode == Navigation.Mode.Automatic && !Horizontal ? null : base.FindSelectableOnDown(); }
+        // Nothing sets a scrollbar's direction, so it keeps Unity's default: left to right.
+        public override Selectable FindSelectableOnLeft() { return navigation.mode == Navigation.Mode.Automatic ? null : base.FindSelectableOnLeft(); }
+        public override Selectable FindSelectableOnRight() { return navigation.mode == Navigation.Mode.Automatic ? null : base.FindSelectableOnRight(); }
 
         public override void OnMove(AxisEventData eventData) {
             if (!IsActive() || !IsInteractable()) { base.OnMove(eventData); return; }
-            float towardsMax = UIMove.Step(eventData.moveDir, Horizontal, Reversed, this);
+            float towardsMax = UIMove.Step(eventData.moveDir, true, false, this);
             if (towardsMax == 0f) base.OnMove(eventData);
             else Set(current + towardsMax * 0.1f);
         }
