@@ -227,6 +227,7 @@ public class MenuCollectionTests : MenuWorld {
 	[Fact]
 	public void GroupsOpenAndUnlockedItemsShowTheirText() {
 		SaveManager.ReadSaveFile().UnlockItem(39);
+		GameManager.Instance.GamePaused = true;
 		Events();
 		CollectionPanel panel = null;
 		SliderForScrollbar scroller = null;
@@ -263,6 +264,8 @@ public class MenuCollectionTests : MenuWorld {
 		Assert.Equal(journal.items[1].Selectable, villagers.selector.navigation.selectOnUp);
 		Move(journal, MoveDirection.Down);
 		Assert.Equal(journal.items[0].gameObject, Selected);
+		FrameLoop.Run(2f);
+		Assert.Equal(0.667f, panel.buttonContainerHelper.GetComponent<ScrollRect>().verticalNormalizedPosition, 0.01f);
 		Submit(journal.items[0]);
 		Assert.Equal("", panel.ContentHeader.text);
 		Move(scroller, MoveDirection.Down);
@@ -285,6 +288,7 @@ public class MenuSettingsTests : MenuWorld {
 	public void TheGeneralPanelShowsTheSettingsChangesThemAndSavesOnClose() {
 		GameSettings.Instance.CameraSensitivity = 1.05f;
 		GameSettings.Instance.SubtitleLanguage = GameSettings.subtitleType.DEU;
+		CameraControl cam = BuildCamera(BuildPlayer(Vector3.zero), new Vector3(0, 2, -2));
 		Events();
 		GeneralPanel p = Build("General", g => {
 			GeneralPanel q = g.AddComponent<GeneralPanel>();
@@ -303,6 +307,7 @@ public class MenuSettingsTests : MenuWorld {
 		p.Brightness.value = 2f;
 		foreach (Toggle t in new[] { p.InvertVertAxis, p.Subtitles, p.audioNor, p.subNor }) Click(t);
 		Assert.Equal(GameSettings.subtitleType.NOR, GameSettings.Instance.SubtitleLanguage);
+		Assert.Equal(new object[] { 0.4f, 0.1f, true }, new object[] { AudioListener.volume, cam.inputSensitivity, cam.invertYMovement });
 
 		p.gameObject.SetActive(false);
 		Set(typeof(GameSettings), "_instance", null);
@@ -350,6 +355,8 @@ public class MenuSettingsTests : MenuWorld {
 		p.ShadowDistance.value = 120f;
 		p.gameObject.SetActive(false);
 		Assert.Equal(120f, QualitySettings.shadowDistance);
+		GraphicSettings.LoadGraphicsFile();
+		Assert.Equal(new object[] { 120f, 0, 1.5f }, new object[] { GraphicSettings.Instance.ShadowDistance, GraphicSettings.Instance.ResolutionIndex, GraphicSettings.Instance.LodMultiplier });
 		Assert.Equal("", Errors());
 	}
 }
@@ -392,12 +399,15 @@ public class MenuHandlerTests : MenuWorld {
 		Click(toGraphics);
 		ResolutionButtonInfo[] buttons = graphics.contentPanel.GetComponentsInChildren<ResolutionButtonInfo>();
 		Assert.Equal(Screen.resolutions.Length, buttons.Length);
-		Assert.Equal(new object[] { "900 x 1600", buttons[0].gameObject, false }, new object[] { buttons[1].textField.text, Selected, settings.gameObject.activeSelf });
+		Assert.Equal(new object[] { "1600 x 900", buttons[0].gameObject, false }, new object[] { buttons[1].textField.text, Selected, settings.gameObject.activeSelf });
 		EventSystem.current.SetSelectedGameObject(buttons[1].gameObject);
 		Click(buttons[1]);
 		Click(low);
 		Click(apply);
 		Assert.Equal(new[] { 1, 1600, 0 }, new[] { GraphicSettings.Instance.ResolutionIndex, Screen.width, QualitySettings.GetQualityLevel() });
+		graphics.CloseThisMenu(true);
+		Click(toGraphics);
+		Assert.Equal(buttons.Length, graphics.contentPanel.GetComponentsInChildren<ResolutionButtonInfo>().Length);
 		graphics.CloseThisMenu(true);
 		Click(back);
 		Assert.Equal(new[] { true, false, false }, new[] { main.gameObject.activeSelf, settings.gameObject.activeSelf, graphics.gameObject.activeSelf });

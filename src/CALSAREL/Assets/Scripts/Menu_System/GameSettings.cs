@@ -60,13 +60,13 @@ public class GameSettings
     public float MasterVolume
     {
         get { return masterVolume; }
-        set { masterVolume = value; }
+        set { masterVolume = value; ApplyAllSettingsInScene(); }
     }
 
     public float CameraSensitivity
     {
         get { return cameraSensitivity; }
-        set { cameraSensitivity = value; }
+        set { cameraSensitivity = value; ApplyAllSettingsInScene(); }
     }
 
     public float GameBrightness
@@ -78,13 +78,13 @@ public class GameSettings
     public bool InvertCameraX
     {
         get { return invertCameraX; }
-        set { invertCameraX = value; }
+        set { invertCameraX = value; ApplyAllSettingsInScene(); }
     }
 
     public bool InvertCameraY
     {
         get { return invertCameraY; }
-        set { invertCameraY = value; }
+        set { invertCameraY = value; ApplyAllSettingsInScene(); }
     }
 
     public bool DisplaySubtitles

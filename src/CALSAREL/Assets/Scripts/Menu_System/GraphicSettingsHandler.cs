@@ -10,15 +10,20 @@ public class GraphicSettingsHandler : MenuHandlerBase
 
     public GameObject resolutionButtonPrefab;
 
+    bool rowsBuilt;
+
     void OnEnable()
     {
+        if (rowsBuilt)
+            return;
+        rowsBuilt = true;
         for (int i = 0; i < GraphicSettings.Instance.AllResolutions.Length; i++)
         {
             var button = Instantiate(resolutionButtonPrefab);
             var resBtnInfo = button.GetComponent<ResolutionButtonInfo>();
             resBtnInfo.index = i;
             resBtnInfo.resolution = GraphicSettings.Instance.AllResolutions[i];
-            resBtnInfo.textField.text = resBtnInfo.resolution.height + " x " + resBtnInfo.resolution.width;
+            resBtnInfo.textField.text = resBtnInfo.resolution.width + " x " + resBtnInfo.resolution.height;
             resBtnInfo.button.onClick.AddListener(() => { this.ResolutionSelect();  });
             button.name = resBtnInfo.textField.text;
             button.transform.SetParent(contentPanel,false);

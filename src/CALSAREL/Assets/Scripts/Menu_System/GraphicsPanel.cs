@@ -101,6 +101,7 @@ public class GraphicsPanel : BasePanel {
     void OnDisable()
     {
         GraphicSettings.Instance.ApplyAllSettings();
+        GraphicSettings.SaveGraphicsFile();
     }
 
     #endregion

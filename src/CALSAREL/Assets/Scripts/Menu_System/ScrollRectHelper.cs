@@ -51,7 +51,7 @@ public class ScrollRectHelper : MonoBehaviour
         velocityref = 0f;
         while (Math.Abs(scrollrect.verticalNormalizedPosition - targetpos) > 0.01f)
         {
-            float newpos = Mathf.SmoothDamp(scrollrect.verticalNormalizedPosition, targetpos, ref velocityref, time);
+            float newpos = Mathf.SmoothDamp(scrollrect.verticalNormalizedPosition, targetpos, ref velocityref, time, Mathf.Infinity, Time.unscaledDeltaTime);
             scrollrect.verticalNormalizedPosition = newpos;
             yield return new WaitForEndOfFrame();
         }
