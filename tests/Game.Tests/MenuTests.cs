@@ -488,6 +488,7 @@ public class MenuCreditsTests : MenuWorld {
 			scroll.content.sizeDelta = new Vector2(100f, 2000f);
 			credits.backgroundMusic = music = g.AddComponent<AudioSource>();
 			music.clip = AudioClip.Create("Credits", 44100 * 8, 2, 44100, false);
+			music.playOnAwake = false;
 			credits.mainCreditsDuration = 4f;
 			credits.endDelay = 2f;
 		});
@@ -500,6 +501,7 @@ public class MenuCreditsTests : MenuWorld {
 		Assert.Equal(1f, scroll.verticalNormalizedPosition, 0.01f);
 		FrameLoop.Run(4f);
 		Assert.Equal(0.75f, scroll.verticalNormalizedPosition, 0.01f);
+		Assert.True(music.isPlaying);
 		FrameLoop.Run(6f);
 		Assert.Equal(0f, scroll.verticalNormalizedPosition, 0.01f);
 		Assert.Equal(0, Scene);

@@ -38,7 +38,7 @@ public abstract class ScenesAndDeathWorld : World {
 		player = BuildPlayer(new Vector3(20, 0, -20), walls: false);
 		CameraControl cam = BuildCamera(player, new Vector3(20, 2, -22), walls: false);
 		checkpoints = new[] { BuildCheckpoint(firstId, 0f), BuildCheckpoint(firstId + 1, 10f) };
-		Sounds(new[] { "RunestoneActivate" }, 3f);
+		Sounds(new[] { "RunestoneActivate", "Theme" });
 		handler = BuildSceneHandler(player, cam);
 	}
 
@@ -181,6 +181,7 @@ public class ScenesAndDeathDeathTests : ScenesAndDeathWorld {
 	public void WalkingIntoADeathZoneKillsThePlayerAndReloadsTheCheckpoint() {
 		StartAt(10);
 		Player first = player;
+		UnfabricPlayProcess theme = UnfabricManager.PlayEvent("Theme");
 		BuildDeathZone(6f);
 		Hold(KeyCode.W);
 		Assert.True(FrameLoop.RunUntil(() => first.IsDead, 10f));
@@ -195,9 +196,10 @@ public class ScenesAndDeathDeathTests : ScenesAndDeathWorld {
 		Assert.True(Black() < 0.5f); // still the spawn's fade-out
 		FrameLoop.Run(0.2f);
 		Assert.Equal(1f, Black(), 3);
-		Assert.Equal(0f, AudioManager.Instance.GetVolume(AudioManager.VolumeType.AmbienceVolume));
+		Assert.Equal(new[] { 0f, 0f }, new[] { AudioManager.Instance.GetVolume(AudioManager.VolumeType.AmbienceVolume), theme.audioSource.volume });
 		Assert.True(FrameLoop.RunUntil(() => player != first, 4f));
 		FrameLoop.Step();
+		theme = UnfabricManager.PlayEvent("Theme");
 		Assert.Equal("Stage1", SceneManager.GetActiveScene().name);
 		Assert.True(Vector3.Distance(checkpoints[0].spawnLocation.transform.position, player.transform.position) < 0.05f);
 		Assert.False(player.IsDead || GameManager.Instance.PlayerOccupied);
@@ -205,7 +207,7 @@ public class ScenesAndDeathDeathTests : ScenesAndDeathWorld {
 		FrameLoop.Run(0.5f);
 		Assert.InRange(AudioManager.Instance.GetVolume(AudioManager.VolumeType.AmbienceVolume), 0.3f, 0.7f);
 		FrameLoop.Run(0.6f);
-		Assert.Equal(1f, AudioManager.Instance.GetVolume(AudioManager.VolumeType.AmbienceVolume));
+		Assert.Equal(new[] { 1f, 1f }, new[] { AudioManager.Instance.GetVolume(AudioManager.VolumeType.AmbienceVolume), theme.audioSource.volume });
 		Assert.Equal(1, FileSave().Deaths);
 		Assert.Equal("", Errors());
 	}

@@ -84,8 +84,8 @@ namespace UnityEngine {
             else Stop();
         }
 
-        // A copy made by Instantiate starts stopped, like a fresh one.
-        void Awake() { isPlayingNow = false; position = 0f; }
+        // A copy made by Instantiate starts stopped, like a fresh one; a source already started before its Awake plays on.
+        void Awake() { if (!playing.Contains(this)) { isPlayingNow = false; position = 0f; } }
         void OnEnable() { if (playOnAwake && currentClip != null) Play(); }
         void OnDisable() { Stop(); }
     }

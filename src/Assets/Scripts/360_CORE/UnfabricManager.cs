@@ -356,7 +356,7 @@ public class UnfabricManager : MonoBehaviour
             float fadeLerp = (Time.time - playProcesses[pIndex].startFadeTime) / Mathf.Max((playProcesses[pIndex].volumeFadeFrom < playProcesses[pIndex].volumeMltpFadeTo) ? playSettings.fadeInTime : playSettings.fadeOutTime, 0.01f);
             fadeLerp = Mathf.Clamp01(fadeLerp);
             float fadeMultiplier = Mathf.Lerp(playProcesses[pIndex].volumeFadeFrom, playProcesses[pIndex].volumeMltpFadeTo, fadeLerp);
-            float currentVolume = maxVolume * fadeMultiplier;
+            float currentVolume = maxVolume * fadeMultiplier * AudioManager.Instance.GetVolume(AudioManager.VolumeType.SFXVolume);
 
             if (distFactor > 0.5f && playProcesses[pIndex].audioSource.rolloffMode == AudioRolloffMode.Logarithmic)
             {
