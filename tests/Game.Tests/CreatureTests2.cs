@@ -153,9 +153,6 @@ public class Creatures2Draug : Creatures2World {
 
 	void Setup(Vector3 at) {
 		Scene();
-		// The kill figures' prefabs hold their animators.
-		Resources.Load<GameObject>("Objects/KarenClean").AddComponent<Animator>();
-		Resources.Load<GameObject>("Objects/DraugClean").AddComponent<Animator>();
 		draug = Creature<Draug>("Draug", at, d => {
 			d.Renderer = d.gameObject.AddComponent<MeshRenderer>();
 			d.Renderer.sharedMaterial = Mat();
@@ -305,13 +302,19 @@ public class Creatures2Nokken : Creatures2World {
 }
 
 public class Creatures2Goblin : Creatures2World {
+	// The goblin, noting the hole its hiding state sends it out through.
+	class WatchedGoblin : Goblin, StateHiding.ICanHide {
+		public GameObject exit;
+		public new System.Collections.IEnumerator GoOutOfHiding(GameObject hole) { exit = hole; return base.GoOutOfHiding(hole); }
+	}
+
 	[Fact]
 	public void ItHidesTauntingThenJumpsOutWhenAHoleIsOutOfThePlayersSightAndLoiters() {
 		Scene();
 		Box("Wall", new Vector3(0, 1, 35), new Vector3(10, 2, 1));
-		Build("Hole1", new Vector3(0, 0, 40), g => g.tag = LayersAndTags.GoblinHidingPlace_Tag);
+		GameObject behindWall = Build("Hole1", new Vector3(0, 0, 40), g => g.tag = LayersAndTags.GoblinHidingPlace_Tag);
 		Build("Hole2", new Vector3(30, 0, 0), g => g.tag = LayersAndTags.GoblinHidingPlace_Tag);
-		Goblin goblin = Creature<Goblin>("Goblin", new Vector3(0, 0, 40), g => { });
+		WatchedGoblin goblin = Creature<WatchedGoblin>("Goblin", new Vector3(0, 0, 40), g => { });
 		FrameLoop.Run(9f);
 		Assert.Equal("Hiding", State(goblin));
 		Assert.True(Trigger(goblin, Goblin.TauntTrigger));
@@ -319,6 +322,7 @@ public class Creatures2Goblin : Creatures2World {
 		Assert.False(Trigger(goblin, Goblin.JumpTrigger));
 
 		Assert.True(FrameLoop.RunUntil(() => Trigger(goblin, Goblin.JumpTrigger), 3f));
+		Assert.Same(behindWall, goblin.exit); // the one out of the player's sight
 		Assert.True(FrameLoop.RunUntil(() => State(goblin) == "Loiter", 3f));
 		Assert.Equal(Color.green, goblin.GetComponent<Light>().color);
 		FrameLoop.Run(2f);

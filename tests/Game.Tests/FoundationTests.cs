@@ -90,4 +90,26 @@ public class StateMachineTests : World {
 		Assert.Equal(1, first.exits);
 		Assert.Equal(1, second.enters);
 	}
+
+	[Fact]
+	public void AnEmptyGroupFallsBackToTheFirstStateUnderTheDefaultGroup() {
+		FSMMachine fsm = Build("Machine", g => g.AddComponent<FSMMachine>()).GetComponent<FSMMachine>();
+		var calm = new FSMStateGroup(fsm, "Calm");
+		var idle = new FSMStateGroup(fsm, "Idle");
+		var rest = new CountingState(fsm, "Rest");
+		var empty = new FSMStateGroup(fsm, "Empty");
+		idle.SetParentGroup(calm);
+		rest.SetParentGroup(idle);
+		bool leave = false;
+		new FSMTransition(fsm, rest, empty, false).SetDelegates(null, () => { bool go = leave; leave = false; return go; });
+		fsm.StartMachine();
+		FrameLoop.Run(2f);
+		Assert.Same(rest, fsm.currentState);
+
+		leave = true;
+		FrameLoop.Run(2f);
+		Assert.Same(rest, fsm.currentState);
+		Assert.Equal(new[] { 2, 1 }, new[] { rest.enters, rest.exits });
+		Assert.Single(fsm.relevantTransitions);
+	}
 }

@@ -129,7 +129,7 @@ public class StateHiding : CharacterBaseState
                     }
                 }
 
-            yield return character.StartCoroutine(charICanHide.GoOutOfHiding(charICanHide.CurrentHidingPlace));
+            yield return character.StartCoroutine(charICanHide.GoOutOfHiding(closestPoint));
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.Resources. Data files are read from Assets/Resources beside the game's assembly (the
 // game ships them under src/Assets/Resources); a missing data file is an error and gives null. Art is not here:
-// textures, sprites, fonts, clips, materials and prefabs come back as blank placeholders named after their path.
+// textures, sprites, fonts, clips, materials and prefabs come back as blank placeholders named after their path. A
+// prefab the game ships as data (a .prefab file: its components' type names, one a line) is built with those components.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,7 +25,10 @@ namespace UnityEngine {
                 if (file == null) { Debug.LogError("Resources.Load: no data file at Resources/" + path); return null; }
                 asset = new TextAsset(File.ReadAllText(file));
             } else if (systemTypeInstance == typeof(GameObject)) {
-                asset = new GameObject(Path.GetFileName(path), true);
+                GameObject prefab = new GameObject(Path.GetFileName(path), true);
+                string file = Path.Combine(folder, path + ".prefab");
+                if (File.Exists(file)) foreach (string type in File.ReadAllLines(file)) prefab.AddComponent(typeof(Object).Assembly.GetType(type, true));
+                asset = prefab;
             } else {
                 asset = (Object)Activator.CreateInstance(systemTypeInstance, true);
             }

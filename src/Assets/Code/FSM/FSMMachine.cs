@@ -123,7 +123,9 @@ public class FSMMachine : MonoBehaviour
                 {
                     Debug.LogError(tmpState.stateName + " does not contain any sub states!");
                     nextState = defaultState;
-                    break;
+                    if (tmpState == defaultState)
+                        break;
+                    tmpState = defaultState;
                 }
             }
 
