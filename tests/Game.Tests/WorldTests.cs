@@ -190,13 +190,14 @@ public class WorldSetPieceTests : WorldStage {
 	[Fact]
 	public void TheSwimIntroMovesTheBoatAndSetsForwardFromTheInput() {
 		Animator swimmer = Build("Espen", g => g.AddComponent<Animator>()).GetComponent<Animator>();
-		GameObject boat = Empty("Boat");
+		GameObject boat = Empty("Boat", new Vector3(2, 0, 10));
+		boat.transform.rotation = Quaternion.Euler(0, 90, 0);
 		Build("SwimIntro", g => {
 			var s = g.AddComponent<SwimIntroHandler>();
 			s.SwimAnimator = swimmer; s.boat = boat.transform; s.constantSwimSpeed = 0.2f; s.boatspeed = 0.5f;
 		});
 		FrameLoop.Run(2f);
-		Assert.Equal(1f, boat.transform.position.z, 1);
+		Assert.True(Near(new Vector3(3, 0, 10), boat.transform.position, 0.05f));
 		Assert.Equal(0.2f, swimmer.GetFloat("Forward"), 3);
 		Hold(KeyCode.W);
 		FrameLoop.Run(2f);
@@ -380,6 +381,7 @@ public class WorldDemoTests : WorldStage {
 			s.musicSource = music; s.voiceSource = voice; s.tapeSource = tape;
 		}).GetComponent<SplashScreenGDC2016>();
 		Vector3 goal = cam.transform.position;
+		Quaternion aim = cam.transform.rotation;
 		FrameLoop.Step();
 		Assert.False(cam.enabled);
 		Assert.Equal(start.transform.position, cam.transform.position);
@@ -398,6 +400,7 @@ public class WorldDemoTests : WorldStage {
 		Assert.InRange(left, total * 0.2f, total * 0.8f);
 		Assert.True(FrameLoop.RunUntil(() => cam.enabled, 7f));
 		Assert.True(Near(cam.transform.position, goal, 0.5f));
+		Assert.True(Quaternion.Angle(aim, cam.transform.rotation) < 1f);
 		Assert.False(logo.gameObject.activeSelf);
 		FrameLoop.Run(0.5f);
 		Assert.Equal(0f, music.volume, 3);
@@ -522,7 +525,7 @@ public class WorldCollectiblesTests : WorldStage {
 		Build("PickUpManager", g => {
 			var m = g.AddComponent<PickUpManager>();
 			m.PlayerGhost = cam.gameObject;
-			m.DisableBehaviours = new List<MonoBehaviour> { cam.GetComponent<LookAtTarget>() };
+			m.DisableBehaviours = new List<MonoBehaviour> { cam.GetComponent<LookAtTarget>(), null }; // and an empty slot
 			m.OverlayGameObject = overlay = Child<RectTransform>(g, "Overlay", false).gameObject;
 			m.Title = title = Child<Text>(overlay, "Title");
 			m.Subtitle = subtitle = Child<Text>(overlay, "Subtitle");

@@ -87,7 +87,7 @@ public class WorldSkyTests : World {
 	public void TheSkyProgressSetsTheDomeSunLightAndFogAndFadesForwardOverTime() {
 		MainCamera();
 		RenderSettings.ambientMode = UnityEngine.Rendering.AmbientMode.Trilight;
-		Light sunLight = null;
+		Light sunLight = null, moonLight = null;
 		GameObject sun = null;
 		FogVolume fog = null;
 		Material domeMaterial = Mat("Clouds");
@@ -97,11 +97,14 @@ public class WorldSkyTests : World {
 			sun = new GameObject("Sun");
 			sunLight = new GameObject("SunLight").AddComponent<Light>();
 			sunLight.type = LightType.Directional;
+			moonLight = new GameObject("MoonLight").AddComponent<Light>();
+			moonLight.type = LightType.Directional;
 			fog = new GameObject("Fog").AddComponent<FogVolume>();
 			Skydome s = g.AddComponent<Skydome>();
 			s.domeObjects = new List<Dome> { new Dome { GameObject = dome, Renderer = dome.GetComponent<Renderer>(), RotationSpeed = 10, ColorCycle = Fade(Color.black, Color.white) } };
 			s.celestialBodies = new List<CelestialBody> { new CelestialBody { gameObject = sun, positions = { Vector3.forward, Vector3.up, Vector3.back } } };
-			s.lights = new List<SkydomeLight> { new SkydomeLight { lightSource = sunLight, lightColor = Fade(Color.red, Color.blue), lightIntensity = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 2)) } };
+			s.lights = new List<SkydomeLight> { new SkydomeLight { lightSource = moonLight, lightColor = Fade(Color.white, Color.white), lightIntensity = new AnimationCurve(new Keyframe(0, 0.5f), new Keyframe(1, 0.5f)) },
+				new SkydomeLight { lightSource = sunLight, lightColor = Fade(Color.red, Color.blue), lightIntensity = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 2)) } };
 			s.ambientFog = fog;
 			s.fogCycle = Fade(new Color(1, 1, 1, 0), new Color(0, 0, 0, 1));
 			s.skyAmbience = Fade(Color.black, Color.white);
@@ -128,6 +131,14 @@ public class WorldSkyTests : World {
 		Assert.Equal(1f, sky.skyProgress);
 		Assert.Equal(new Vector3(0, 0, -10), sun.transform.position);
 		Assert.Equal(2f, sunLight.intensity, 3);
+
+		// Only the brightest directional light casts shadows: the moon early on, the sun late.
+		Skydome.SetSkyProgress(0.1f);
+		FrameLoop.Step();
+		Assert.Equal(new[] { LightShadows.Soft, LightShadows.None }, new[] { moonLight.shadows, sunLight.shadows });
+		Skydome.SetSkyProgress(0.9f);
+		FrameLoop.Step();
+		Assert.Equal(new[] { LightShadows.None, LightShadows.Soft }, new[] { moonLight.shadows, sunLight.shadows });
 		Assert.Equal("", Errors());
 	}
 
@@ -459,5 +470,9 @@ public class WorldDebugTests : World {
 		Assert.Same(forest.transform, birch.transform.parent);
 		Assert.Same(rock.transform, stump.transform.parent);
 		Assert.Null(rock.transform.parent);
+
+		organizer.SortByString("Rock", null); // a new parent, whose own name holds the string
+		Assert.Equal("Parent for: Rock", rock.transform.parent.name);
+		Assert.Null(rock.transform.parent.parent);
 	}
 }

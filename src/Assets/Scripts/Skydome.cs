@@ -168,11 +168,10 @@ public class Skydome : MonoBehaviour {
 				lights[i].lightSource.color = lights[i].lightColor.Evaluate(skyProgress);
 				lights[i].lightSource.intensity = lights[i].lightIntensity.Evaluate(skyProgress);
 				lights[i].lightSource.enabled = (lights[i].lightIntensity.Evaluate(skyProgress) > 0.04f);
+				lights[i].lightSource.shadows = LightShadows.None;
 				if (lights[i].lightSource.type == LightType.Directional && lights[i].lightSource.intensity > currentHighestLight) {
 					indexOfCurrentShadowLight = i;
 					currentHighestLight = lights[i].lightSource.intensity;
-				} else {
-					lights[i].lightSource.shadows = LightShadows.None;
 				}
 			}
 		}

@@ -44,6 +44,7 @@ namespace UnityEngine {
         public void SetParent(Transform parent) { SetParent(parent, true); }
         public void SetParent(Transform newParent, bool worldPositionStays) {
             if (newParent == parentTransform) return;
+            if (newParent != null && newParent.IsChildOf(this)) { Debug.LogError("Can't set the parent of " + name + " to itself or one of its children"); return; }
             Vector3 p = position; Quaternion r = rotation; Vector3 s = lossyScale;
             bool wasActive = gameObject.activeInHierarchy;
             var before = gameObject.Subtree().Where(g => g.activeInHierarchy).ToList();

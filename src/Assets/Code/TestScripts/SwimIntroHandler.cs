@@ -25,7 +25,7 @@ public class SwimIntroHandler : MonoBehaviour
         //Move boat forward.
         if (boat != null)
         {
-            boat.Translate(boat.forward * Time.deltaTime * boatspeed);
+            boat.Translate(boat.forward * Time.deltaTime * boatspeed, Space.World);
         }
 
         //Get input from the player input script. Input recognized while holding the touch input and not just as each swipe.

@@ -11,6 +11,7 @@ public class SplashScreenGDC2016 : MonoBehaviour {
 	public AudioSource tapeSource;
 
 	Vector3 goalPos;
+	Quaternion goalRot;
 	CameraControl cameraScript;
 	bool setUp, ready;
 
@@ -26,6 +27,7 @@ public class SplashScreenGDC2016 : MonoBehaviour {
 	void Update() {
 		if (ready && !setUp) {
 			goalPos = cameraObject.transform.position;
+			goalRot = cameraObject.transform.rotation;
 			cameraScript.enabled = false;
 			cameraObject.transform.position = startPosition.transform.position;
 			cameraObject.transform.rotation = startPosition.transform.rotation;
@@ -72,7 +74,7 @@ public class SplashScreenGDC2016 : MonoBehaviour {
 
 			cameraScript.SetOrbitPoint(1f);
 			cameraObject.transform.position = Vector3.Lerp(startPosition.transform.position, goalPos, moveSmoothProgress);
-			cameraObject.transform.rotation = Quaternion.Slerp(startPosition.transform.rotation, cameraObject.transform.rotation, moveSmoothProgress);
+			cameraObject.transform.rotation = Quaternion.Slerp(startPosition.transform.rotation, goalRot, moveSmoothProgress);
 			if(logoProgress >= 0.75f && !voStarted) {
 				voiceSource.Play();
 				tapeSource.Play();

@@ -115,7 +115,8 @@ public class PickUpManager : MonoBehaviour
 
         foreach (MonoBehaviour behaviour in DisableBehaviours)
         {
-            behaviour.enabled = true;
+            if (behaviour != null)
+                behaviour.enabled = true;
         }
 
         yield return StartCoroutine(MoveTransformTo(PlayerGhost.transform, target, original, CameraSnapSpeed));
