@@ -64,8 +64,8 @@ public class TerrainDetailMap  {
 		if (!completedFetch) return 0.0f; 
 		
 		//worldPos - terrainPos
-		int terrainXCoord = (int)(((xCoord - terrainPos.x) / terrainData.size.x) * terrainData.detailWidth);
-		int terrainZCoord = (int)(((zCoord - terrainPos.z) / terrainData.size.z) * terrainData.detailHeight);
+		int terrainXCoord = Mathf.Clamp((int)(((xCoord - terrainPos.x) / terrainData.size.x) * terrainData.detailWidth), 0, terrainData.detailWidth - 1);
+		int terrainZCoord = Mathf.Clamp((int)(((zCoord - terrainPos.z) / terrainData.size.z) * terrainData.detailHeight), 0, terrainData.detailHeight - 1);
 		
 		float returnValue = Mathf.Clamp01(totalDetailMap[terrainZCoord,terrainXCoord]);
 		

@@ -29,6 +29,7 @@ public class TriggerDissolveOnClick : MonoBehaviour
         if(didHit && targetEffect != null && Input.GetMouseButtonUp(0)){
 			//The dissolve is triggered through the target effect.
             targetEffect.TriggerDissolve(point, 1f, false);
+            didHit = false;
         }
     }
 }

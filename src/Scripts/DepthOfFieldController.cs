@@ -36,5 +36,6 @@ public class DepthOfFieldController : MonoBehaviour {
                 distanceOfObject = Camera.main.farClipPlane;
             }
         }
+        dof.focus.focusPlane = Mathf.SmoothDamp(dof.focus.focusPlane, distanceOfObject, ref focalVelocity, SmoothTime);
     }
 }

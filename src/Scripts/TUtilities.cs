@@ -151,11 +151,10 @@ public class TUtilities
     public static Vector2 OverlapPointOfTwoLineSegments(Vector2 line1Start, Vector2 line1Direction, Vector2 line2Start, Vector2 line2Direction)
     {
         float t = Cross2D(line2Start - line1Start, line2Direction) / Cross2D(line1Direction, line2Direction);
-        float u = Vector2.Dot(line2Start - line1Start, line1Direction);
-        float v = Vector2.Dot(line1Start - line2Start, line2Direction);
+        float u = Cross2D(line2Start - line1Start, line1Direction) / Cross2D(line1Direction, line2Direction);
 
-        if ((0f <= u && u <= Vector2.Dot(line1Direction, line1Direction)) ||
-            (0f <= v && v <= Vector2.Dot(line2Direction, line2Direction)))
+        // Parallel lines give an infinite or NaN t and u, which no range holds.
+        if (0f <= t && t <= 1f && 0f <= u && u <= 1f)
             return line1Start + line1Direction * t;
         else
             return Vector2.zero;

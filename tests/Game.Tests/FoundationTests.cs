@@ -1,4 +1,4 @@
-// The jobs the rest stands on: the save file, PlayerInput through the stand-in's input, the FSM runtime.
+// The jobs the rest stands on: the save file, PlayerInput through the stand-in's input, the FSM runtime, a geometry helper.
 using System.Collections;
 using System.IO;
 using UnityEngine;
@@ -111,5 +111,16 @@ public class StateMachineTests : World {
 		Assert.Same(rest, fsm.currentState);
 		Assert.Equal(new[] { 2, 1 }, new[] { rest.enters, rest.exits });
 		Assert.Single(fsm.relevantTransitions);
+	}
+}
+
+public class UtilitiesTests {
+	[Fact]
+	public void TwoSegmentsMeetOnlyWhereBothReachAndParallelOnesNever() {
+		Assert.Equal(new Vector2(5, 0), TUtilities.OverlapPointOfTwoLineSegments(Vector2.zero, new Vector2(10, 0), new Vector2(5, -5), new Vector2(0, 10)));
+		// The lines cross at (6, 0), past the second segment's end, though its start lies over the first segment.
+		Assert.Equal(Vector2.zero, TUtilities.OverlapPointOfTwoLineSegments(Vector2.zero, new Vector2(10, 0), new Vector2(1, 5), new Vector2(2, -2)));
+		Assert.Equal(Vector2.zero, TUtilities.OverlapPointOfTwoLineSegments(Vector2.zero, new Vector2(10, 0), new Vector2(0, 1), new Vector2(10, 0)));
+		Assert.Equal(Vector2.zero, TUtilities.OverlapPointOfTwoLineSegments(Vector2.zero, new Vector2(10, 0), new Vector2(2, 0), new Vector2(3, 0)));
 	}
 }

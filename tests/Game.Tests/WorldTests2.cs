@@ -139,6 +139,11 @@ public class WorldSkyTests : World {
 		Skydome.SetSkyProgress(0.9f);
 		FrameLoop.Step();
 		Assert.Equal(new[] { LightShadows.None, LightShadows.Soft }, new[] { moonLight.shadows, sunLight.shadows });
+		// No directional light left: the first entry has no light and the other is a point light, so none casts shadows.
+		sky.lights[0].lightSource = null;
+		sunLight.type = LightType.Point;
+		FrameLoop.Step();
+		Assert.Equal(LightShadows.None, sunLight.shadows);
 		Assert.Equal("", Errors());
 	}
 
@@ -254,6 +259,11 @@ public class WorldPropsTests : World {
 		Assert.Same(frames[3], image.sprite);
 		FrameLoop.Run(0.35f);
 		Assert.Same(frames[0], image.sprite);
+		SpriteAnimation empty = image.GetComponent<SpriteAnimation>();
+		empty.sprites = new Sprite[0];
+		empty.Play();
+		FrameLoop.Step();
+		Assert.Same(frames[0], image.sprite);
 		Assert.Equal("", Errors());
 	}
 
@@ -279,6 +289,8 @@ public class WorldPropsTests : World {
 		}).GetComponent<DepthOfFieldController>();
 		FrameLoop.Step();
 		Assert.Equal(6.5f, (float)Get(dof, "distanceOfObject"), 1);
+		FrameLoop.Run(3f);
+		Assert.Equal(6.5f, dof.GetComponent<DepthOfField>().focus.focusPlane, 1);
 		wall.SetActive(false);
 		FrameLoop.Step();
 		Assert.Equal(1000f, (float)Get(dof, "distanceOfObject"));

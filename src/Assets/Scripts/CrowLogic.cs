@@ -179,6 +179,7 @@ public class CrowLogic : MonoBehaviour {
 
             if(currentSitLocation == null || timeInState > 15.0f)
             {
+                ReleaseSitLocation();
                 currentCrowState = CrowStates.FLYING_FREE;
             }
             else if((flyGoal - transform.position).sqrMagnitude <= 10)

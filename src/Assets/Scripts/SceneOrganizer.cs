@@ -17,7 +17,7 @@ public class SceneOrganizer : MonoBehaviour {
                 if (checkParent && go.transform.parent != null)
                     continue;
 
-				if(go.name.Contains(name)){
+				if(go.name.Contains(name) && go != parent){
                     go.transform.parent = parent.transform;
 				}	
 			}		

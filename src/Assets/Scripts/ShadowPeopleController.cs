@@ -10,6 +10,8 @@ public class ShadowPeopleController : MonoBehaviour {
 	// Update is called once per frame
 	void Update ()
 	{
+		if (Tracker == null)
+			return;
 		Shader.SetGlobalColor(Variable, new Color(Tracker.position.x,Tracker.position.y,Tracker.position.z));
 	}
 }

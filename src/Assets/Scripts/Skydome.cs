@@ -158,7 +158,7 @@ public class Skydome : MonoBehaviour {
 			}
 		}
 	
-		int indexOfCurrentShadowLight = 0;
+		int indexOfCurrentShadowLight = lights.Count;
 		
 		float currentHighestLight = -1;
 		for(int i = 0; i < lights.Count; i ++)

@@ -40,7 +40,7 @@ public class SpriteAnimation : MonoBehaviour {
 			yield return new WaitForSeconds(AnimationSpeed / sprites.Length);
 		}
 
-		if (Loop) {
+		if (Loop && sprites.Length > 0) {
 			routine = StartCoroutine(PlayRoutine());
 		}
 	}

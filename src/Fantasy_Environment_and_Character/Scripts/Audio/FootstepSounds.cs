@@ -133,8 +133,8 @@ public class FootstepSounds : MonoBehaviour {
 			
 			if (ray.collider.GetType() == typeof(TerrainCollider)) {
 				
-				int mapX = (int)(((movement.TopPos.x - terrainPos.x) / terrainData.size.x) * terrainData.alphamapWidth);
-				int mapZ = (int)(((movement.TopPos.z - terrainPos.z) / terrainData.size.z) * terrainData.alphamapHeight);
+				int mapX = Mathf.Clamp((int)(((movement.TopPos.x - terrainPos.x) / terrainData.size.x) * terrainData.alphamapWidth), 0, terrainData.alphamapWidth - 1);
+				int mapZ = Mathf.Clamp((int)(((movement.TopPos.z - terrainPos.z) / terrainData.size.z) * terrainData.alphamapHeight), 0, terrainData.alphamapHeight - 1);
 				
 				float[,,] splatmapData = terrainData.GetAlphamaps(mapX, mapZ, 1, 1);
 				
