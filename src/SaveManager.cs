@@ -129,7 +129,7 @@ public class SaveManager {
 
     static string DataPath {
         get {
-            return System.IO.Path.Combine(Application.dataPath, _datapath);
+            return System.IO.Path.Combine(Application.persistentDataPath, _datapath);
         }
     }
 

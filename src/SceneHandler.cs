@@ -149,7 +149,7 @@ public class SceneHandler : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		//Put the player in the correct checkpoint
-		if (player != null) {
+		if (player != null && checkpoints.Count > 0) {
 			int idx = Mathf.Clamp(CheckpointIndex(CurrentProgress), 0, checkpoints.Count - 1); //In case checkpoint doesn't even exist! Less errors!
 			CurrentProgress = checkpoints[idx].ID;
 			checkpoints[idx].SpawnPlayer(player.gameObject);

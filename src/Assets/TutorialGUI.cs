@@ -27,6 +27,11 @@ public class TutorialGUI : MonoBehaviour
         trans.anchoredPosition = new Vector3(0, trans.anchoredPosition.y);
     }
 
+    void OnDestroy()
+    {
+        tutorialQueue.Remove(this);
+    }
+
 	public void Activate()
 	{
         tutorialQueue.RemoveAll(x => x == null);

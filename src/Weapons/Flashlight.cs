@@ -368,6 +368,7 @@ public class Flashlight : MonoBehaviour {
 		probeCookie.SetPixels(clearBuffer, CubemapFace.NegativeX);
 		probeCookie.SetPixels(clearBuffer, CubemapFace.NegativeY);
 		probeCookie.SetPixels(clearBuffer, CubemapFace.PositiveY);
+		probeCookie.Apply();
 	}
 
 	private void ManageGIProbes() {

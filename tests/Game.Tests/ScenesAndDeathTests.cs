@@ -68,7 +68,7 @@ public abstract class ScenesAndDeathWorld : World {
 	}
 
 	protected static SaveManager.SaveFile FileSave() {
-		return JsonUtility.FromJson<SaveManager.SaveFile>(File.ReadAllText(Path.Combine(Application.dataPath, "Savefile.json")));
+		return JsonUtility.FromJson<SaveManager.SaveFile>(File.ReadAllText(Path.Combine(Application.persistentDataPath, "Savefile.json")));
 	}
 
 	// The black overlay's opacity as the last OnGUI pass drew it.

@@ -179,7 +179,7 @@ public class RessurectionAttempt : MonoBehaviour {
 		if (ended)
 			return;
 
-		if (buttonPress > 5 && elapsed > 10) {
+		if (buttonPress >= minAttempts && elapsed > idleToEnd) {
 			
 			canEnd = true;
 		}
@@ -255,7 +255,7 @@ public class RessurectionAttempt : MonoBehaviour {
 
 	private void Variation() {
 		elapsed = 0;
-		variation = Random.Range(variationMin, variationMax + 1);
+		variation = Random.Range(variationMin, variationMax);
 		canInteract = false;
 
 		foreach (Animator animator in actors) {

@@ -51,6 +51,8 @@ public class ScreenshotMode : MonoBehaviour {
         {
             modeEnabled = false;
             cameraControl.enabled = true;
+            timeFrozen = false;
+            lookAt.enabled = true;
         }
 
         //debug controls
@@ -61,7 +63,7 @@ public class ScreenshotMode : MonoBehaviour {
                 modeEnabled = !modeEnabled;
                 cameraControl.enabled = !modeEnabled;
 
-                timeFrozen = !timeFrozen;
+                timeFrozen = modeEnabled;
                 Time.timeScale = timeFrozen ? 0.001f : 1;
                 lookAt.enabled = timeFrozen ? false : true;
 

@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.Application. dataPath points at the folder that the host or a test chooses
-// (FrameLoop.Reset); Quit asks the host to end (FrameLoop.quitRequested).
+// Stand-in for Unity's UnityEngine.Application. dataPath and persistentDataPath point at the folder that the host or a
+// test chooses (FrameLoop.Reset); Quit asks the host to end (FrameLoop.quitRequested).
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -7,6 +7,7 @@ using System.IO.Compression;
 namespace UnityEngine {
     public static class Application {
         public static string dataPath { get; internal set; } = Directory.GetCurrentDirectory();
+        public static string persistentDataPath { get { return dataPath; } }
         public static bool isEditor { get { return false; } }
         public static void Quit() { FrameLoop.quitRequested = true; Debug.Log("Application.Quit"); }
 

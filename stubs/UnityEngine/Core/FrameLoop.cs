@@ -31,7 +31,7 @@ namespace UnityEngine {
         static float fixedAccumulator;
 
         // Starts a fresh run: no objects, time zero, input released, the given scenes as the build list
-        // (the first one open), and Application.dataPath pointed at dataPath.
+        // (the first one open), and Application.dataPath and persistentDataPath pointed at dataPath.
         public static void Reset(string dataPath = null, params string[] buildScenes) {
             foreach (GameObject g in sceneObjects.ToArray()) g.destroyed = true;
             foreach (Component c in live) c.destroyed = true;

@@ -46,12 +46,13 @@ namespace UnityEngine {
         internal Cubemap() { }
         public Cubemap(int width, TextureFormat format, bool mipmap) { base.width = width; base.height = width; }
 
-        // No pixels are kept: as in Unity, the array must hold one colour per pixel of the face.
+        // No pixels are kept (Apply uploads nothing): as in Unity, the array must hold one colour per pixel of the face.
         public void SetPixels(Color[] colors, CubemapFace face) { SetPixels(colors, face, 0); }
         public void SetPixels(Color[] colors, CubemapFace face, int miplevel) {
             if (face == CubemapFace.Unknown || miplevel != 0) return;
             if (colors.Length != width * height) { Debug.LogError("SetPixels: the array contains the wrong number of pixels"); return; }
         }
+        public void Apply() { }
     }
 }
 

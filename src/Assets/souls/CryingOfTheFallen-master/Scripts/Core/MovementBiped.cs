@@ -972,9 +972,9 @@ public class MovementBiped : MonoBehaviour {
 															 //applies walkCastDistance if walking, or sprintCastDistance if sprinting
 		float sprintScale = !isSliding ? outputInfo.sprintAmount * 2f : 1f;
 		float castDistance =
-			ScaledRadius + Mathf.Lerp(advancedBehaviour.walkWallDetectDistance, advancedBehaviour.sprintWallDetectDistance, outputInfo.sprintAmount * 2f);
+			ScaledRadius + Mathf.Lerp(advancedBehaviour.walkWallDetectDistance, advancedBehaviour.sprintWallDetectDistance, sprintScale);
 		float radiusThicknessWithBuffer =
-			ScaledRadius + Mathf.Lerp(advancedBehaviour.walkWallPadding, advancedBehaviour.sprintWallPadding, outputInfo.sprintAmount * 2f);
+			ScaledRadius + Mathf.Lerp(advancedBehaviour.walkWallPadding, advancedBehaviour.sprintWallPadding, sprintScale);
 		float sectionIncrementer = (BottomPos + Vector3.up * maxStepHeight - TopPos).magnitude / (raycastPerformance.upDownIterations - 1);
 		List<RaycastHit> hits = new List<RaycastHit>();
 		//when the direction at some points doesn't hit anything walls with shadows can occur
