@@ -45,7 +45,7 @@ public class GameSettings
 
     static string FilePath
     {
-        get { return Path.Combine(Application.dataPath, _fileName); }
+        get { return Path.Combine(Application.persistentDataPath, _fileName); }
     }
 
     [SerializeField] float masterVolume = 1f;

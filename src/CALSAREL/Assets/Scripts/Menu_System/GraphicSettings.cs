@@ -31,7 +31,7 @@ public class GraphicSettings
 
     static string FilePath
     {
-        get { return Path.Combine(Application.dataPath, _fileName); }
+        get { return Path.Combine(Application.persistentDataPath, _fileName); }
     }
 
     //Without a file, start from what the engine runs with now
