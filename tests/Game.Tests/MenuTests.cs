@@ -192,6 +192,11 @@ public class MenuChapterTests : MenuWorld {
 		FrameLoop.Run(2f);
 		Assert.Equal(0f, list.verticalNormalizedPosition, 0.05f);
 
+		GameSettings.Instance.SubtitleLanguage = GameSettings.subtitleType.DEU;
+		panel.gameObject.SetActive(false);
+		panel.gameObject.SetActive(true);
+		Tap(KeyCode.D);
+		Assert.Equal(new object[] { "Kapitel: 1", buttons[2].gameObject }, new object[] { panel.textfield.text, Selected });
 		Click(buttons[4]);
 		FrameLoop.Step(3);
 		Assert.Equal(Menu.MenuTypes.Main, Menu.MenuType);
@@ -409,8 +414,10 @@ public class MenuHandlerTests : MenuWorld {
 		Click(toGraphics);
 		Assert.Equal(buttons.Length, graphics.contentPanel.GetComponentsInChildren<ResolutionButtonInfo>().Length);
 		graphics.CloseThisMenu(true);
+		Assert.Equal(toGraphics.gameObject, Selected);
 		Click(back);
-		Assert.Equal(new[] { true, false, false }, new[] { main.gameObject.activeSelf, settings.gameObject.activeSelf, graphics.gameObject.activeSelf });
+		Assert.Equal(new object[] { true, false, false, open.gameObject }, new object[] { main.gameObject.activeSelf, settings.gameObject.activeSelf,
+			graphics.gameObject.activeSelf, Selected });
 		Click(exitGame);
 		Assert.True(FrameLoop.quitRequested);
 
@@ -439,7 +446,7 @@ public class MenuLabelTests : MenuWorld {
 	public void LabelsFollowTheLanguageAndTheLastInputDevice() {
 		GameSettings.Instance.SubtitleLanguage = GameSettings.subtitleType.NOR;
 		Sprite pad = new Sprite { name = "Pad" }, keys = new Sprite { name = "Keys" };
-		Text settings = null, quit = null, device = null;
+		Text settings = null, quit = null, device = null, torch = null, lamp = null;
 		Image image = null;
 		Animator animator = null;
 		Build("Menu", g => {
@@ -449,6 +456,8 @@ public class MenuLabelTests : MenuWorld {
 		Build("Hud", g => {
 			settings = Label(g.transform, TextLanguageSupport.TextLabel.Settings, TextLanguageSupport.StringType.upper);
 			quit = Label(g.transform, TextLanguageSupport.TextLabel.Quit, TextLanguageSupport.StringType.lower);
+			torch = Label(g.transform, TextLanguageSupport.TextLabel.TorchTutorialKeyboard, TextLanguageSupport.StringType.None);
+			lamp = Label(g.transform, TextLanguageSupport.TextLabel.FlashlightTutorialGamepad, TextLanguageSupport.StringType.None);
 			device = Child<TextDeviceDependant>(g.transform, "Device").GetComponent<Text>();
 			image = Child<Image>(g.transform, "Icon");
 			image.gameObject.AddComponent<ImageDeviceDependant>().Default = new ImageDeviceDependant.SpritePair { gamepad = pad, keyboard = keys };
@@ -462,6 +471,7 @@ public class MenuLabelTests : MenuWorld {
 		GameSettings.Instance.SubtitleLanguage = GameSettings.subtitleType.DEU;
 		Assert.Equal(new[] { "EINSTELLUNGEN", "beenden", "Espen retten" }, new[] { settings.text, quit.text,
 			InteractionDescription.GetDescription(InteractionDescription.DescriptionTypes.SAVE_ESPEN) });
+		Assert.Equal(new[] { "drücken sie E zum schwenken die fackel", "drücken sie RECHTER STICK für taschenlampe" }, new[] { torch.text, lamp.text });
 
 		Input.SetJoystickAxis(1, -1f);
 		FrameLoop.Step();

@@ -14,6 +14,7 @@ public class SliderForScrollbar : MonoBehaviour {
 	}
 
 	void Reset() {
-		slider.value = 0;
+		if(slider != null)
+			slider.value = 0;
 	}
 }

@@ -88,6 +88,7 @@ public class EventPlay : MonoBehaviour {
 				if(RequirementsFulfilled()) {
 					if(reqsFulfilledFor >= secondsToTrigger) {
 						TriggerEvent();
+						reqsFulfilledFor = 0;
 					}
 					reqsFulfilledFor += Time.deltaTime;
 				}
@@ -261,6 +262,8 @@ public class EventPlay : MonoBehaviour {
 	{
 		if(activeEventCoroutine != null) {
 			StopCoroutine(activeEventCoroutine);
+			activeEventCoroutine = null;
+			isPlaying = false;
 		}
 	}
 

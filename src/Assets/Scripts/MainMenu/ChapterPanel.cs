@@ -221,7 +221,7 @@ public class ChapterPanel : BasePanel
             }
         }
 
-        eventSystem.SetSelectedGameObject(chapters[index].Checkpoints[0].gameobject);
+        eventSystem.SetSelectedGameObject(checkpointHelpers[index][0].gameObject);
     }
 
 

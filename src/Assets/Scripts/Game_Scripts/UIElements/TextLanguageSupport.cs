@@ -103,7 +103,8 @@ public class TextLanguageSupport : MonoBehaviour
 		"按住CTRL潜行",
 		"按住SHIFT跑动",
 		"按E摇动火把",
-		"按LMB使用手电筒"
+		"按LMB使用手电筒",
+		"使用LEFT STICK移动"
         };
 
 	
@@ -165,7 +166,8 @@ public class TextLanguageSupport : MonoBehaviour
 		"hold CTRL for å snike",
 		"hold SHIFT for å løpe",
 		"trykk E for å veive fakkelen",
-		"trykk VMT for lommelykt"
+		"trykk VMT for lommelykt",
+		"bruk VENSTRE ANALOG for å gå"
         };
 
 	
@@ -228,7 +230,8 @@ public class TextLanguageSupport : MonoBehaviour
 		"удерживайте CTRL, чтобы красться",
 		"удерживайте SHIFT, чтобы бежать",
 		"нажмите E, чтобы взмахнуть факелом",
-		"нажмите левую кнопку мыши, чтобы включить фонарик"
+		"нажмите левую кнопку мыши, чтобы включить фонарик",
+		"используйте ЛЕВЫЙ МИНИ-ДЖОЙСТИК, чтобы идти"
         };
 
 	private static string[] descriptionsFRA = { 
@@ -290,7 +293,8 @@ public class TextLanguageSupport : MonoBehaviour
 		"maintenez CTRL pour se faufiler",
 		"maintenez SHIFT pour courir",
 		"appuyez sur E pour agiter le flambeau",
-		"appuyez sur BGS pour la lampe"
+		"appuyez sur BGS pour la lampe",
+		"utilisez STICK GAUCHE pour marcher"
 	};
 
 	private static string[] descriptionsDEU = { 
@@ -352,7 +356,8 @@ public class TextLanguageSupport : MonoBehaviour
 		"halten CTRL zu schleichen",
 		"halten SHIFT zu laufen",
 		"drücken sie E zum schwenken die fackel",
-		"drücken sie LMT für taschenlampe"
+		"drücken sie LMT für taschenlampe",
+		"benutzen sie LINKER STICK zum gehen"
 	};
 
 
@@ -416,7 +421,8 @@ public class TextLanguageSupport : MonoBehaviour
 		"mantener pulsado CTRL para modo sigiloso",
 		"mantener pulsado SHIFT para esprintar",
 		"presione E para agitar la antorcha",
-		"presione BOTÓN IZQUIERDO del ratón para encender/apagar la linterna"
+		"presione BOTÓN IZQUIERDO del ratón para encender/apagar la linterna",
+		"usar STICK IZQUIERDO para caminar"
 	};
 	
 	private static string[] descriptionsITA = { 
@@ -478,7 +484,8 @@ public class TextLanguageSupport : MonoBehaviour
 		"tenere premuto CTRL di nascosto",
 		"tenere SHIFT DESTRO per correre",
 		"premete E per onda il fuoco",
-		"premete TSM per correre"
+		"premete TSM per correre",
+		"usare LEVETTA SINISTRA per muoversi"
 	};
 
 
@@ -536,16 +543,17 @@ public class TextLanguageSupport : MonoBehaviour
 		Zoom,
 		ZoomOut,
 		Pan,
+		WesternNorway,
+		SneakTutorialGamepad,
+		RunTutorialGamepad,
+		TorchTutorialGamepad,
+		FlashlightTutorialGamepad,
 		WalkTutorialKeyboard,
 		SneakTutorialKeyboard,
 		RunTutorialKeyboard,
-		FlashlightTutorialKeyboard,
 		TorchTutorialKeyboard,
-		WalkTutorialGamepad,
-		SneakTutorialGamepad,
-		RunTutorialGamepad,
-		FlashlightTutorialGamepad,
-		TorchTutorialGamepad
+		FlashlightTutorialKeyboard,
+		WalkTutorialGamepad
 	}
 
 	public enum StringType

@@ -26,6 +26,7 @@ public class MenuHandlerBase : MonoBehaviour {
         if (parent!= null && activateParent)
         {
             OpenMenu(parent);
+            return;
         }
         SetSelected(null);
         gameObject.SetActive(false);

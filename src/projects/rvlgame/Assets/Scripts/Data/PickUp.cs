@@ -114,17 +114,17 @@ public class CollectibleInfo
             type = StoryID.StoryType.Journal
         },
         new StoryID() {
-            id = 1,
+            id = 2,
             title = "Villagers",
             type = StoryID.StoryType.Journal
         },
         new StoryID() {
-            id = 1,
+            id = 3,
             title = "Veslefrikk",
             type = StoryID.StoryType.Story
         },
         new StoryID() {
-            id = 1,
+            id = 4,
             title = "Troll eating contest",
             type = StoryID.StoryType.Story
         }

@@ -161,7 +161,7 @@ public class PickUpManager : MonoBehaviour
         {
             t = duration / delay;
 
-            ob.position = Vector3.Slerp(start.position, target.position, t);
+            ob.position = Vector3.Lerp(start.position, target.position, t);
             ob.rotation = Quaternion.Slerp(start.rotation, target.rotation, t);
 
             yield return new WaitForEndOfFrame();
