@@ -85,7 +85,7 @@ public class UnfabricEvent : MonoBehaviour, IUnfabricEvent {
 		int n = randomClips.Count; //Shuffle algoritme
 		while (n > 1) {
 			n--;
-			int k = UnityEngine.Random.Range(0,n);
+			int k = UnityEngine.Random.Range(0,n+1);
 			AudioClip value = randomClips[k];
 			randomClips[k] = randomClips[n];
 			randomClips[n] = value;

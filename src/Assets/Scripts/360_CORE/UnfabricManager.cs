@@ -124,8 +124,8 @@ public class UnfabricManager : MonoBehaviour
                     }
                     else if (instance.playProcesses[i].volumeMltpFadeTo > 0)
                     {
+                        instance.playProcesses[i].volumeFadeFrom = Mathf.Lerp(instance.playProcesses[i].volumeFadeFrom, instance.playProcesses[i].volumeMltpFadeTo, Mathf.Clamp01((Time.time - instance.playProcesses[i].startFadeTime) / Mathf.Max(instance.playProcesses[i].eventType.GetPlaySettings().fadeInTime, 0.01f)));
                         instance.playProcesses[i].startFadeTime = Time.time;
-                        instance.playProcesses[i].volumeFadeFrom = instance.playProcesses[i].audioSource.volume;
                         instance.playProcesses[i].volumeMltpFadeTo = 0;
                     }
                 }
@@ -223,9 +223,6 @@ public class UnfabricManager : MonoBehaviour
 
         UnfabricPlaySettings settings = audioEvent.GetPlaySettings();
 
-        process.audioSource.gameObject.SetActive(true);
-        process.audioSource.gameObject.name = audioEvent.EventName();
-
         process.startFadeTime = Time.time;
         process.volumeFadeFrom = 0;
         process.volumeMltpFadeTo = 1;
@@ -236,6 +233,9 @@ public class UnfabricManager : MonoBehaviour
         {
             return null;
         }
+
+        process.audioSource.gameObject.SetActive(true);
+        process.audioSource.gameObject.name = audioEvent.EventName();
 
         //Make sure clips load!
         if (!clip.preloadAudioData && clip.loadState == AudioDataLoadState.Unloaded)
@@ -308,7 +308,7 @@ public class UnfabricManager : MonoBehaviour
         process.location = null;
         process.active = false;
 
-        if (process.eventType.GetType() == typeof(UnfabricResourceEvent))
+        if (process.eventType.GetType() == typeof(UnfabricResourceEvent) && !Array.Exists(playProcesses, x => x.active && x.audioSource.clip == stopClip))
         {
             stopClip.UnloadAudioData();
         }
@@ -338,7 +338,7 @@ public class UnfabricManager : MonoBehaviour
         float playStartTime = Time.time;
 
         float audioDuration = playProcesses[pIndex].audioSource.clip.length / playProcesses[pIndex].audioSource.pitch;
-        float endTime = playStartTime + audioDuration - playProcesses[pIndex].audioSource.time;
+        float endTime = playStartTime + audioDuration - playProcesses[pIndex].audioSource.time / playProcesses[pIndex].audioSource.pitch;
         bool audioEnabled = true;
         UnfabricPlaySettings playSettings = playProcesses[pIndex].eventType.GetPlaySettings();
         float maxVolume = playProcesses[pIndex].eventType.GetMaxVolume() + UnityEngine.Random.Range(playSettings.randomVolumeVariance.x, playSettings.randomVolumeVariance.y);
@@ -380,7 +380,7 @@ public class UnfabricManager : MonoBehaviour
             {
                 playProcesses[pIndex].audioSource.gameObject.SetActive(true);
                 playProcesses[pIndex].audioSource.Play();
-                playProcesses[pIndex].audioSource.time = (Time.time - playStartTime) % audioDuration;
+                playProcesses[pIndex].audioSource.time = (Time.time - endTime + audioDuration) % audioDuration * playProcesses[pIndex].audioSource.pitch;
                 audioEnabled = true;
             }
 

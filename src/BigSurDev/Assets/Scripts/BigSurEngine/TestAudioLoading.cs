@@ -36,7 +36,7 @@ public class TestAudioLoading : MonoBehaviour {
             loading = true;
             loadStartTime = Time.unscaledTime;
             clip = Resources.Load<AudioClip>(fileName);
-            if(manualLoad) {
+            if(manualLoad && clip != null) {
                 if(loadEveryTime || (clip.loadState != AudioDataLoadState.Loaded && !clip.preloadAudioData)) {
                     clip.LoadAudioData();
                 }
