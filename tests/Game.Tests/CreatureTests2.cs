@@ -106,6 +106,7 @@ public class Creatures2Huldra : Creatures2World {
 	[Fact]
 	public void SheCirclesThePlayerAtHerPlayDistanceThenAttacksWhenPlayTimeRunsOutAndKills() {
 		Setup();
+		AstarPath.active.walkableArea = new Bounds(Vector3.zero, new Vector3(100, 10, 48)); // she starts off the graph
 		FrameLoop.Run(2f);
 		Assert.Equal("Play", State(huldra));
 		Assert.True(UnfabricManager.IsEventActive("HuldraScream", huldra.gameObject));
@@ -119,6 +120,10 @@ public class Creatures2Huldra : Creatures2World {
 		Assert.InRange(GlobalVariables.Instance.GetValue("HuldraDistance"), 10, 20);
 
 		Assert.True(FrameLoop.RunUntil(() => State(huldra) == "Attack", 10f));
+		GameObject rock = Box("Rock", Vector3.Lerp(huldra.transform.position, player.transform.position, 0.5f) + Vector3.up, Vector3.one * 3);
+		FrameLoop.Run(0.5f);
+		Assert.True(huldra.IsWalking.IsTrue); // out of her sight she walks a path to the player
+		Object.Destroy(rock);
 		Assert.True(FrameLoop.RunUntil(() => player.IsDead, 10f));
 		Assert.True(Flat(huldra.transform.position, player.transform.position) < huldra.killRange);
 		Assert.True(UnfabricManager.IsEventActive("DeathFromHuldra"));
@@ -343,6 +348,11 @@ public class Creatures2FairyTreantHealth : Creatures2World {
 		Tap(KeyCode.Mouse0);
 		FrameLoop.Run(1.5f);
 		Assert.Equal(guide.transform.position, fairy.transform.position);
+		Tap(KeyCode.Mouse0);
+		FrameLoop.Run(1f);
+		Tap(KeyCode.Mouse0); // lit anew: its two seconds start again
+		FrameLoop.Run(1.5f);
+		Assert.Equal(guide.transform.position, fairy.transform.position);
 		FrameLoop.Run(1.5f);
 		Assert.True(fairy.transform.position.z > 13.5f);
 		Assert.Equal("", Errors());
@@ -370,13 +380,15 @@ public class Creatures2FairyTreantHealth : Creatures2World {
 	public void HealthRegeneratesTakesDamageAndCallsDieAtZero() {
 		Scene();
 		Health health = Creature<Character>("Npc", new Vector3(10, 0, 0), c => c.gameObject.AddComponent<Health>()).GetComponent<Health>();
-		FrameLoop.Run(12f);
-		Assert.Equal(10f, health.HealthPoints, 0);
-		health.Damage(4f);
-		Assert.Equal(6f, health.HealthPoints, 0);
+		FrameLoop.Run(1f);
+		Assert.Equal(100f, health.HealthPoints); // born whole
+		health.Damage(64f);
+		Assert.Equal(36f, health.HealthPoints, 0);
 		Assert.True(health.Damaged);
+		FrameLoop.Run(12f);
+		Assert.Equal(46f, health.HealthPoints, 0);
 		Assert.DoesNotContain(FrameLoop.log, l => l.Contains("Die()"));
-		health.Damage(20f);
+		health.Damage(50f);
 		Assert.Equal(0f, health.HealthPoints);
 		Assert.Contains("Error: Npc Die() in Character base not implemented", FrameLoop.log);
 	}

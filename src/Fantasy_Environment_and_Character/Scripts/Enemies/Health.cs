@@ -58,6 +58,7 @@ public class Health : MonoBehaviour {
 	private void Awake () {
 		
 		character = GetComponent<Character>();
+		health = maxHealth;
 		
 	}
 	

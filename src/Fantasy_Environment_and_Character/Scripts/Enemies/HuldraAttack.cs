@@ -48,7 +48,7 @@ public class HuldraAttack : FSMState
             AchievementsAndStats.UnlockAchievement(AchievementsAndStats.Achievement.KILL_BY_HULDRA);
         }
 
-        if (huldra.playerChargable.TimeTrueFor > 0.5f || !kill)
+        if (huldra.playerChargable.TimeTrueFor > 0.5f || kill)
         {
             if (pathingRunning)
             {

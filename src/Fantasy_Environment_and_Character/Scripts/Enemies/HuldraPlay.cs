@@ -95,11 +95,11 @@ public class HuldraPlay : FSMState
                 if (Physics.Raycast(castOrigin, Vector3.down, out rayHit, 30 * 2, LayersAndTags.AllWalkableLayers_Mask))
                 {
                     playPosition = rayHit.point;
-                }
 
-                if (huldra.IsPointAccessible(playPosition))
-                {
-                    break;
+                    if (huldra.IsPointAccessible(playPosition))
+                    {
+                        break;
+                    }
                 }
 
                 if (i == 0)

@@ -236,7 +236,7 @@ public class Character : MonoBehaviour {
     public bool IsPointAccessible(Vector3 point)
     {
         NNInfo info = AstarPath.active.GetNearest(point, pathGridConstraint);
-        if (info.node != null && info.node.GraphIndex == lastValidNode.GraphIndex && info.node.Area == lastValidNode.Area)
+        if (info.node != null && lastValidNode != null && info.node.GraphIndex == lastValidNode.GraphIndex && info.node.Area == lastValidNode.Area)
         {
             return true;
         }
@@ -415,6 +415,13 @@ public class Character : MonoBehaviour {
         dummyPointTransform.position = point;
 
         pointTraveler = StartCoroutine(DirectToPoint(dummyPointTransform));
+    }
+    void OnDestroy()
+    {
+        if (dummyPointTransform != null)
+        {
+            Destroy(dummyPointTransform.gameObject);
+        }
     }
     public void GoToTransform(Transform t,bool stopwhenclose = true)
     {

@@ -37,6 +37,12 @@ public class Fairy : MonoBehaviour {
 	// Update is called once per frame
 	private void Update () {
 	
+		if (!Illuminated()) {
+			
+			illuminatedTime = 0;
+			
+		}
+		
 		if (Illuminated()) {
 			
 			illuminatedTime += Time.deltaTime;

@@ -6,6 +6,7 @@ public class Treant : MonoBehaviour {
 	private float speed = 2f;
 	
 	private bool animate;
+	private Coroutine turnAnimate;
 	
 	private Player player;
 	private Vector3 startPosition;
@@ -50,6 +51,12 @@ public class Treant : MonoBehaviour {
 	
 	public void Active(bool t) {
 		
+		if (!t && turnAnimate != null) {
+			
+			StopCoroutine(turnAnimate);
+			
+		}
+		
 		if (animate == t) {
 			
 			return;
@@ -58,7 +65,7 @@ public class Treant : MonoBehaviour {
 		
 		if (t) {
 			
-			StartCoroutine(TurnAnimate());
+			turnAnimate = StartCoroutine(TurnAnimate());
 			
 		} else {
 			
