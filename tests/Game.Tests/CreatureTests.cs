@@ -151,7 +151,7 @@ public class CreatureTrollTests : World {
 
 	[Fact]
 	public void AloneItWandersThenStandsThenSitsDownGroaning() {
-		UnityEngine.Random.InitState(3);
+		UnityEngine.Random.InitState(5);
 		Ground();
 		MainCamera();
 		Sounds(new[] { "TrollGroan" });
@@ -213,6 +213,7 @@ public class CreatureTrollTests : World {
 		Assert.True(RunUntilState(troll, "state_SearchForPlayer", 6f));
 		Assert.Equal(0, GlobalVariables.Instance.GetValue("TrollChasing"));
 		Assert.True(RunUntilState(troll, "state_LoiterWander", 25f));
+		Assert.True(FrameLoop.RunUntil(() => troll.transform.position.magnitude < 3f, 6f));
 
 		FrameLoop.Run(2f);
 		Vector3 behind = troll.transform.position - troll.transform.forward * 25f;
@@ -359,6 +360,8 @@ public class CreatureWolfTests : World {
 		Player player = BuildPlayer(Vector3.zero, radius: 0.4f);
 		GlobalVariables.Instance.SetValue("PlayerInSafeZone", 1);
 		Wolf wolf = BuildWolf(new Vector3(0, 0, 10), new Vector3(0, 0, 10), new Vector3(0, 0, 40));
+		Wolf other = BuildWolf(new Vector3(-30, 0, -30), new Vector3(-30, 0, -30));
+		other.wolfRenderer.sharedMaterial = wolf.wolfRenderer.sharedMaterial; // the same material, as prefab instances hold it
 		FrameLoop.Step();
 		Transform light = player.Flashlight.lightSource.transform;
 		light.rotation = Quaternion.LookRotation(wolf.transform.position + Vector3.up - light.position);
@@ -370,6 +373,8 @@ public class CreatureWolfTests : World {
 		GlobalVariables.Instance.SetValue("PlayerInSafeZone", 0);
 		Assert.True(RunUntilState(wolf, "Flee", 3f));
 		Assert.True(UnfabricManager.IsEventActive("WolfBurnIce", wolf.gameObject));
+		Assert.True(wolf.wolfRenderer.sharedMaterial.GetColor("_EmissionColor").r > 0.5f);
+		Assert.Equal(0f, other.wolfRenderer.sharedMaterial.GetColor("_EmissionColor").r);
 		Assert.Equal("", Errors());
 	}
 }

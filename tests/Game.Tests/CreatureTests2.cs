@@ -171,6 +171,11 @@ public class Creatures2Draug : Creatures2World {
 		Assert.True(FrameLoop.RunUntil(() => State(draug) == "DraugFollow", 2f));
 		FrameLoop.Run(15f);
 		Assert.InRange(Flat(draug.transform.position, player.transform.position), draug.ObserveRange - 1.5f, draug.ObserveRange * 1.1f);
+		MovePlayer(Vector3.zero);
+		FrameLoop.Run(3f);
+		MovePlayer(draug.transform.position + Vector3.back * 6); // into its way: it stops short of the player
+		FrameLoop.Run(2f);
+		Assert.InRange(Flat(draug.transform.position, player.transform.position), 4f, 6f);
 
 		MovePlayer(draug.transform.position + Vector3.back);
 		FrameLoop.Step(3);
@@ -314,7 +319,7 @@ public class Creatures2Goblin : Creatures2World {
 		Box("Wall", new Vector3(0, 1, 35), new Vector3(10, 2, 1));
 		GameObject behindWall = Build("Hole1", new Vector3(0, 0, 40), g => g.tag = LayersAndTags.GoblinHidingPlace_Tag);
 		Build("Hole2", new Vector3(30, 0, 0), g => g.tag = LayersAndTags.GoblinHidingPlace_Tag);
-		WatchedGoblin goblin = Creature<WatchedGoblin>("Goblin", new Vector3(0, 0, 40), g => { });
+		WatchedGoblin goblin = Creature<WatchedGoblin>("Goblin", new Vector3(30, 0, 0), g => { });
 		FrameLoop.Run(9f);
 		Assert.Equal("Hiding", State(goblin));
 		Assert.True(Trigger(goblin, Goblin.TauntTrigger));
@@ -326,7 +331,7 @@ public class Creatures2Goblin : Creatures2World {
 		Assert.True(FrameLoop.RunUntil(() => State(goblin) == "Loiter", 3f));
 		Assert.Equal(Color.green, goblin.GetComponent<Light>().color);
 		FrameLoop.Run(2f);
-		Assert.True(Flat(goblin.transform.position, new Vector3(0, 0, 40)) > 0.5f);
+		Assert.True(Flat(goblin.transform.position, new Vector3(30, 0, 0)) > 0.5f);
 		Assert.Equal("", Errors());
 	}
 }

@@ -42,6 +42,7 @@ public class StateFindHiding : FSMState
         if(path.error)
         {
             Debug.LogError("MultitargetPath: " + path.errorLog);
+            yield break;
         }
         else
         {

@@ -43,7 +43,7 @@ public class StateFlee : CharacterBaseState
         Vector3 direction = Vector3.ProjectOnPlane(character.transform.position - target.transform.position, Vector3.up);
         direction.Normalize();
         direction *= distance;
-        fleePath.aim = direction;
+        fleePath.aim = character.transform.position + direction;
         fleePath.aimStrength = 1;
         Pathfinding.Path path = character.pathfinder.StartPath(fleePath);
         yield return character.StartCoroutine(path.WaitForPath());

@@ -64,7 +64,7 @@ public class StateHiding : CharacterBaseState
             {
                 int otherMasks = LayersAndTags.Default_Mask  | LayersAndTags.Enemy_Mask;
                 LayerMask obstructionMask = (LayerMask)(otherMasks | LayersAndTags.GraphicsCollider_Mask | LayersAndTags.Terrain_Mask);
-                if(Physics.Raycast(point.transform.position, character.PlayerCharacter.transform.position - character.transform.position, SpawnDistance, obstructionMask))
+                if(Physics.Raycast(point.transform.position, hideFrom.transform.position - point.transform.position, SpawnDistance, obstructionMask))
                 {
                     Debug.Log("Found a hiding spot");
                     goodPoints.Add(point);

@@ -42,7 +42,7 @@ public class TrollState_LoiterWander : FSMState {
     void PathfindToRandomClosePos() {
         Vector3 goalPos = troll.HomePosition;
         float wanderRange = troll.wanderRange;
-        Vector3 randomReach = troll.positionOfFeet + new Vector3(
+        Vector3 randomReach = goalPos + new Vector3(
             Random.Range(-wanderRange, wanderRange),
             0,
             Random.Range(-wanderRange, wanderRange)

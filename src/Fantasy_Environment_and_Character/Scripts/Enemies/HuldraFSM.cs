@@ -4,7 +4,8 @@ public class HuldraFSM {
 
     public static FSMMachine CreateMachine(Huldra huldra){
 
-        FSMMachine fsm = huldra.GetComponent<FSMMachine>() ?? huldra.gameObject.AddComponent<FSMMachine>();
+        FSMMachine fsm = huldra.GetComponent<FSMMachine>();
+        if (fsm == null) fsm = huldra.gameObject.AddComponent<FSMMachine>();
 		
         HuldraPlay huldraPlay = new HuldraPlay(fsm, huldra);
         HuldraAttack huldraAttack = new HuldraAttack(fsm, huldra);

@@ -75,5 +75,6 @@ public class Draug : Character
             yield return new WaitForEndOfFrame();
             duration += Time.deltaTime;
         }
+        Renderer.material.SetFloat("Opacity", enable ? 1 : 0);
     }
 }

@@ -4,8 +4,8 @@ public class DraugFSM
 {
     public static FSMMachine CreateMachine(Draug draug)
     {
-        FSMMachine fsm = draug.GetComponent<FSMMachine>() ??
-                         draug.gameObject.AddComponent<FSMMachine>();
+        FSMMachine fsm = draug.GetComponent<FSMMachine>();
+        if (fsm == null) fsm = draug.gameObject.AddComponent<FSMMachine>();
 
         DraugIdle idle = new DraugIdle(fsm, draug);
         DraugFollow follow = new DraugFollow(fsm,draug);

@@ -36,7 +36,7 @@ public class DraugFollow : FSMState
         else{
             if (dist < draug.ObserveRange)
             {
-                if (!moving)
+                if (moving)
                 {
                     StopMove();
                 }

@@ -5,7 +5,8 @@ public class BoarFSM
 {
 	public static FSMMachine CreateBoarMachine(Boar boar)
 	{
-		var boarMachine = boar.GetComponent<FSMMachine>() ?? boar.gameObject.AddComponent<FSMMachine>();
+		var boarMachine = boar.GetComponent<FSMMachine>();
+		if (boarMachine == null) boarMachine = boar.gameObject.AddComponent<FSMMachine>();
 		var sleep = new BoarIdle(boarMachine, boar);
 		var defend = new BoarStateDefending(boarMachine, boar);
 		var attack = new BoarAttack(boarMachine, boar);

@@ -29,7 +29,7 @@ public class Wolf : Character {
     protected override void Awake () {
         base.Awake();
         AlwaysStayOnGrid = true;
-        wolfRenderer.sharedMaterial.EnableKeyword("_EMISSION");
+        wolfRenderer.material.EnableKeyword("_EMISSION");
 
         Animator = GetComponentInChildren<Animator>();
 
@@ -71,7 +71,7 @@ public class Wolf : Character {
         OnFire.IsTrue = OnFire.IsTrue ? onFireness > 0.4f : onFireness > 0.8f;
 
         Color emissColor = Color.white * (onFireness * onFireness * 1.2f);
-        wolfRenderer.sharedMaterial.SetColor("_EmissionColor", emissColor);
+        wolfRenderer.material.SetColor("_EmissionColor", emissColor);
         DynamicGI.SetEmissive(wolfRenderer, emissColor);
 
         foreach(ParticleSystem ps in particles) {

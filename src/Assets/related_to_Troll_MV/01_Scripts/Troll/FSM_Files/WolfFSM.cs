@@ -1,7 +1,8 @@
 public class WolfFSM {
 
     public static FSMMachine CreateWolfMachine(Wolf wolf) {
-        FSMMachine fsm = wolf.GetComponent<FSMMachine>() ?? wolf.gameObject.AddComponent<FSMMachine>();
+        FSMMachine fsm = wolf.GetComponent<FSMMachine>();
+        if (fsm == null) fsm = wolf.gameObject.AddComponent<FSMMachine>();
 
         WolfWait state_wait = new WolfWait(fsm, wolf);
         WolfStalk state_stalk = new WolfStalk(fsm, wolf);
