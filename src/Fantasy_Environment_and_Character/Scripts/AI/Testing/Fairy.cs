@@ -37,13 +37,15 @@ public class Fairy : MonoBehaviour {
 	// Update is called once per frame
 	private void Update () {
 	
-		if (!Illuminated()) {
+		bool illuminated = Illuminated();
+		
+		if (!illuminated) {
 			
 			illuminatedTime = 0;
 			
 		}
 		
-		if (Illuminated()) {
+		if (illuminated) {
 			
 			illuminatedTime += Time.deltaTime;
 			
