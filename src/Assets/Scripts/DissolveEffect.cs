@@ -34,6 +34,14 @@ public class DissolveEffect : MonoBehaviour
                 material.SetVector(v, vector4);
             }
         }
+
+        internal void Destroy()
+        {
+            foreach (Material material in materials)
+            {
+                Object.Destroy(material);
+            }
+        }
     }
 
     private MultipleMaterial _dissolveMaterial = new MultipleMaterial();
@@ -52,6 +60,11 @@ public class DissolveEffect : MonoBehaviour
 
         _dissolveMaterial.Add(GetComponentsInChildren<Renderer>());
         _dissolveMaterial.SetFloat("_DissolveValue", dissolveValue);        
+    }
+
+    void OnDestroy()
+    {
+        _dissolveMaterial.Destroy();
     }
 
     public void Reset()
