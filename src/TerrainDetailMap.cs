@@ -67,8 +67,6 @@ public class TerrainDetailMap  {
 		int terrainXCoord = Mathf.Clamp((int)(((xCoord - terrainPos.x) / terrainData.size.x) * terrainData.detailWidth), 0, terrainData.detailWidth - 1);
 		int terrainZCoord = Mathf.Clamp((int)(((zCoord - terrainPos.z) / terrainData.size.z) * terrainData.detailHeight), 0, terrainData.detailHeight - 1);
 		
-		float returnValue = Mathf.Clamp01(totalDetailMap[terrainZCoord,terrainXCoord]);
-		
-		return returnValue;
+		return Mathf.Clamp01(totalDetailMap[terrainZCoord,terrainXCoord]);
 	}
 }

@@ -140,8 +140,7 @@ public class UnfabricManager : MonoBehaviour
             Debug.LogError("No UnfabricManager in scene!");
             return null;
         }
-        UnfabricEvent ret = instance.eventList.Find(x => x.name == eventName);        
-        return ret;
+        return instance.eventList.Find(x => x.name == eventName);
     }
 
     #endregion
