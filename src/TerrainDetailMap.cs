@@ -43,7 +43,7 @@ public class TerrainDetailMap  {
 			if (varLayer == 2) continue; //Skip!
 			int[,] varLevelMap = terrainData.GetDetailLayer(0,0,terrainData.detailWidth,terrainData.detailHeight,varLayer);
 			
-			//Loop through this level map, and store the max of that values as my danger map!
+			//Loop through this level map, and store the max of that values as my detail map!
 			for(int x = 0; x < terrainData.detailWidth; x++) {
 				for(int y = 0; y < terrainData.detailHeight; y++) {
 					if (varLevelMap[x,y] > totalDetailMap[x,y]) {
