@@ -43,7 +43,7 @@ public class TerrainDetailMap  {
 			if (varLayer == 2) continue; //Skip!
 			int[,] varLevelMap = terrainData.GetDetailLayer(0,0,terrainData.detailWidth,terrainData.detailHeight,varLayer);
 			
-			//Loop through this level map, and store the max of that values as my danger map!
+			//Loop through this level map, and store the max of that values as my detail map!
 			for(int x = 0; x < terrainData.detailWidth; x++) {
 				for(int y = 0; y < terrainData.detailHeight; y++) {
 					if (varLevelMap[x,y] > totalDetailMap[x,y]) {
@@ -67,8 +67,6 @@ public class TerrainDetailMap  {
 		int terrainXCoord = Mathf.Clamp((int)(((xCoord - terrainPos.x) / terrainData.size.x) * terrainData.detailWidth), 0, terrainData.detailWidth - 1);
 		int terrainZCoord = Mathf.Clamp((int)(((zCoord - terrainPos.z) / terrainData.size.z) * terrainData.detailHeight), 0, terrainData.detailHeight - 1);
 		
-		float returnValue = Mathf.Clamp01(totalDetailMap[terrainZCoord,terrainXCoord]);
-		
-		return returnValue;
+		return Mathf.Clamp01(totalDetailMap[terrainZCoord,terrainXCoord]);
 	}
 }
