@@ -88,21 +88,21 @@ public class TutorialGUI : MonoBehaviour
     {
         animating = true;
         float width = trans.rect.width;
-        float duration = 0;
+        float elapsed = 0;
         float target = reverse? 0 : width;
         float start = reverse? width : 0;
-        while(duration < time)
+        while(elapsed < time)
         {
             width = trans.rect.width;
             target = reverse ? 0 : width;
             start = reverse ? width : 0;
 
-            float t = duration / time;
+            float t = elapsed / time;
             float val = Mathf.Lerp(start, target, t);
             Vector2 pos = trans.anchoredPosition;
             trans.anchoredPosition = new Vector3(val, pos.y);
             yield return new WaitForEndOfFrame();
-            duration += Time.deltaTime;
+            elapsed += Time.deltaTime;
         }
         Vector2 position = trans.anchoredPosition;
         width = trans.rect.width;
