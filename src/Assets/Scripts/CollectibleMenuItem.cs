@@ -34,10 +34,10 @@ public class CollectibleMenuItem : MonoBehaviour
 
     }
 
-    public void Initialize(Collectible i, CollectibleMenuGroup parent)
+    public void Initialize(Collectible collectible, CollectibleMenuGroup parent)
     {
         parentGroup = parent;
-        collectible = i;
+        this.collectible = collectible;
      
 
         Display();
