@@ -29,7 +29,7 @@ public class DraugAttack : FSMState
 
         Vector3 diff = dr.position - play.position;
         float dot = Vector3.Dot(diff, play.forward);
-        bool behind = dot > 0;
+        bool inFront = dot > 0;
 
         Debug.Log(dot);
 
@@ -39,7 +39,7 @@ public class DraugAttack : FSMState
         Animator karen = k.GetComponent<Animator>();
         Animator draugSuck = d.GetComponent<Animator>();
 
-        int index = draug.Standing ? (behind? 0 : 1) : (behind ? 3 : 4);
+        int index = draug.Standing ? (inFront? 0 : 1) : (inFront ? 3 : 4);
 
         karen.SetInteger("index", index);
         draugSuck.SetInteger("index", index);

@@ -7,12 +7,12 @@ public class DraugController : MonoBehaviour
     // Use this for initialization
     void Awake()
     {
-        Draug[] drains = FindObjectsOfType<Draug>();
+        Draug[] draugs = FindObjectsOfType<Draug>();
 
-        targetObjects = new GameObject[drains.Length];
-        for (int i = 0; i < drains.Length; i++)
+        targetObjects = new GameObject[draugs.Length];
+        for (int i = 0; i < draugs.Length; i++)
         {
-            targetObjects[i] = drains[i].gameObject;
+            targetObjects[i] = draugs[i].gameObject;
         }
     }
 
