@@ -63,7 +63,7 @@ public class StateHiding : CharacterBaseState
             if (Vector3.Distance(hideFrom.transform.position, point.transform.position) > spawnDistance)
             {
                 int otherMasks = LayersAndTags.Default_Mask  | LayersAndTags.Enemy_Mask;
-                LayerMask obstructionMask = (LayerMask)(otherMasks | LayersAndTags.GraphicsCollider_Mask | LayersAndTags.Terrain_Mask);
+                LayerMask obstructionMask = otherMasks | LayersAndTags.GraphicsCollider_Mask | LayersAndTags.Terrain_Mask;
                 if(Physics.Raycast(point.transform.position, hideFrom.transform.position - point.transform.position, SpawnDistance, obstructionMask))
                 {
                     Debug.Log("Found a hiding spot");

@@ -33,8 +33,8 @@ public class DraugAttack : FSMState
 
         Debug.Log(dot);
 
-        GameObject k = Object.Instantiate(Resources.Load<GameObject>("Objects/KarenClean"), play.position, play.rotation) as GameObject;
-        GameObject d = Object.Instantiate(Resources.Load<GameObject>("Objects/DraugClean"), play.position, play.rotation) as GameObject;
+        GameObject k = Object.Instantiate(Resources.Load<GameObject>("Objects/KarenClean"), play.position, play.rotation);
+        GameObject d = Object.Instantiate(Resources.Load<GameObject>("Objects/DraugClean"), play.position, play.rotation);
 
         Animator karen = k.GetComponent<Animator>();
         Animator draugSuck = d.GetComponent<Animator>();

@@ -151,7 +151,7 @@ public class Character : MonoBehaviour {
                 RaycastHit hit;
                 Vector3 from = transform.position + Vector3.up * (Movement.ScaledRadius + Movement.maxStepHeight);
 
-                canSeePlayer = !Physics.SphereCast(from, Movement.ScaledRadius, rayDirection, out hit, distance, (int)LayersAndTags.AllStoppingLayers_Mask);
+                canSeePlayer = !Physics.SphereCast(from, Movement.ScaledRadius, rayDirection, out hit, distance, LayersAndTags.AllStoppingLayers_Mask);
             }
         }
 

@@ -17,7 +17,7 @@ public class TouchEnvironment : MonoBehaviour {
 		FrontGoal
 	}
 
-	public LayerMask touchLayers = (LayerMask)1;
+	public LayerMask touchLayers = 1;
 	public float tooFar = 0.7f;
 	public float tooClose = 0.2f;
 	public float surfaceFloating = 0.1f;
