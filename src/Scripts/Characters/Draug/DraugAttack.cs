@@ -29,17 +29,17 @@ public class DraugAttack : FSMState
 
         Vector3 diff = dr.position - play.position;
         float dot = Vector3.Dot(diff, play.forward);
-        bool behind = dot > 0;
+        bool inFront = dot > 0;
 
         Debug.Log(dot);
 
-        GameObject k = Object.Instantiate(Resources.Load<GameObject>("Objects/KarenClean"), play.position, play.rotation) as GameObject;
-        GameObject d = Object.Instantiate(Resources.Load<GameObject>("Objects/DraugClean"), play.position, play.rotation) as GameObject;
+        GameObject k = Object.Instantiate(Resources.Load<GameObject>("Objects/KarenClean"), play.position, play.rotation);
+        GameObject d = Object.Instantiate(Resources.Load<GameObject>("Objects/DraugClean"), play.position, play.rotation);
 
         Animator karen = k.GetComponent<Animator>();
         Animator draugSuck = d.GetComponent<Animator>();
 
-        int index = draug.Standing ? (behind? 0 : 1) : (behind ? 3 : 4);
+        int index = draug.Standing ? (inFront? 0 : 1) : (inFront ? 3 : 4);
 
         karen.SetInteger("index", index);
         draugSuck.SetInteger("index", index);
