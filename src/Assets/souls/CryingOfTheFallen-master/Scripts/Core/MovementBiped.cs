@@ -521,15 +521,15 @@ public class MovementBiped : MonoBehaviour {
 				if(bodyForward.sqrMagnitude < 0.1f) { bodyForward = transform.forward; }
 				else { bodyForward.Normalize(); }
 
-				//find the direction that the player would big-dot earshot into a wall and push them when they get close
+				//find the direction that the player would run head on into a wall and push them when they get close
 				Vector3 dominantWall = Vector3.zero;
 				for(int i = 0; i < weightedWalls.Count; i++) {
 					Vector3 wallDirection = weightedWalls[i].normalized;
-					float bigdotAmount = Vector3.Dot(wallDirection, bodyForward) * -1f;
-					if(bigdotAmount > 0.5f) { //a little in front of the player, from anywhere is too difficult
+					float headOnAmount = Vector3.Dot(wallDirection, bodyForward) * -1f;
+					if(headOnAmount > 0.5f) { //a little in front of the player, from anywhere is too difficult
 						float distance = weightedWalls[i].magnitude;
-						if(distance + bigdotAmount > dominantWall.magnitude) {
-							dominantWall = wallDirection * (distance + bigdotAmount);
+						if(distance + headOnAmount > dominantWall.magnitude) {
+							dominantWall = wallDirection * (distance + headOnAmount);
 						}
 					}
 				}
@@ -563,7 +563,7 @@ public class MovementBiped : MonoBehaviour {
 				//smoothly lock player to the ground, raycast from before is used to make this stuff smooth and prevent jerkiness
 				float detectHeight = isOnRamp ? currentRampHeight : groundHeight;
 				groundHeightRelativeToAvg = detectHeight - avgGroundHeight;
-				Vector3 offset = ScaledHeight * 0.5f * Vector3.up - transform.TransformVector((Vector3)capsule.center);
+				Vector3 offset = ScaledHeight * 0.5f * Vector3.up - transform.TransformVector(capsule.center);
 				Vector3 target = new Vector3(
 				    body.position.x, //x not affected by rotation
 				    avgGroundHeight + groundHeightRelativeToAvg + groundFloatHeight, //y is average and corrective ground height
@@ -579,7 +579,7 @@ public class MovementBiped : MonoBehaviour {
 			//smoothly lock player to the ground, raycast from before is used to make this stuff smooth and prevent jerkiness
 			float detectHeight = isOnRamp ? currentRampHeight : groundHeight;
 			groundHeightRelativeToAvg = detectHeight - avgGroundHeight;
-			Vector3 offset = ScaledHeight * 0.5f * Vector3.up - transform.TransformVector((Vector3)capsule.center);
+			Vector3 offset = ScaledHeight * 0.5f * Vector3.up - transform.TransformVector(capsule.center);
 			Vector3 target = new Vector3(
 			    body.position.x, //x not affected by rotation
 			    avgGroundHeight + groundHeightRelativeToAvg + groundFloatHeight, //y is average and corrective ground height
@@ -691,7 +691,7 @@ public class MovementBiped : MonoBehaviour {
 		float distance = sphereRadius + maxStepHeight * 2f + 0.1f; //max step height distance cast
 		float rayAddIterations = 1f / raycastPerformance.rampCheckFineness;
 		//a rough value as to how close the ramp should be to the ground values to count as a ramp
-		float minRampumbleValue = ScaledRadius * 0.5f;
+		float minRampStepHeight = ScaledRadius * 0.5f;
 		//last raycast hit position used to determine ascertain the nature of the ground
 		Vector3 lastGoodHit = BottomPos;
 		//final position for ramp
@@ -719,7 +719,7 @@ public class MovementBiped : MonoBehaviour {
 					//if it is a big enough step, remember it
 					Debug.DrawLine(sphereOrigin, hitPoint);
 					float stepHeight = Mathf.Abs(hitPointHeight - lastGoodHit.y);
-					if(i != 0 && stepHeight >= minRampumbleValue) { //cast more times on the way down to check that it is a rampy shape and not just a ledge that needs to be fell off
+					if(i != 0 && stepHeight >= minRampStepHeight) { //cast more times on the way down to check that it is a rampy shape and not just a ledge that needs to be fell off
 						//want to now check if the step is a ramp or a step-type direction by casting down in the middle this time
 						if(goodRampFound && (rampGoalPosition.y - rampOriginPosition.y) * (hitPoint.y - lastGoodHit.y) < 0f) {
 							//want to continue in steps (step -> step -> step), so if any direction switches to ramps again, end at the current location and don't do the rest
@@ -794,15 +794,15 @@ public class MovementBiped : MonoBehaviour {
 		//if on ramp, do things with it
 		if(isOnRamp) {
 			Vector3 difference = (rampGoal - rampOrigin).normalized;
-			Vector3 dedifference = new Vector3(difference.x, 0f, difference.z).normalized;
+			Vector3 flatDifference = new Vector3(difference.x, 0f, difference.z).normalized;
 			Vector3 worldBackLocation = BottomPos - rampOrigin;
-			float straightUpMeasure = worldBackLocation.magnitude * (Vector3.Dot(worldBackLocation.normalized, dedifference) >= 0f ? 1f : -1f);
+			float straightUpMeasure = worldBackLocation.magnitude * (Vector3.Dot(worldBackLocation.normalized, flatDifference) >= 0f ? 1f : -1f);
 			float ratio = straightUpMeasure / (rampGoal - rampOrigin).magnitude; //whereabouts the character is along the ramp
 			float timeRatio = Mathf.Clamp01((Time.time - rampCreateTime) / advancedBehaviour.rampsLastFor);
-			float ductTape = TUtilities.PointDistanceFromLine(new Vector3(BottomPos.x, 0f, BottomPos.z), new Vector3(rampOrigin.x, 0f, rampOrigin.z), new Vector3(rampGoal.x, 0f, rampGoal.z));
+			float distanceFromRamp = TUtilities.PointDistanceFromLine(new Vector3(BottomPos.x, 0f, BottomPos.z), new Vector3(rampOrigin.x, 0f, rampOrigin.z), new Vector3(rampGoal.x, 0f, rampGoal.z));
 
 			//if the current location is out of the ramp, nullify it
-			if(ratio < -0.2f || ratio >= 0.95f || ductTape >= ScaledRadius || timeRatio >= 1f) {
+			if(ratio < -0.2f || ratio >= 0.95f || distanceFromRamp >= ScaledRadius || timeRatio >= 1f) {
 				rampGoal = Vector3.zero;
 				rampOrigin = Vector3.zero;
 				isOnRamp = false;
@@ -814,7 +814,7 @@ public class MovementBiped : MonoBehaviour {
 				currentRampHeight = Mathf.Lerp(rampOrigin.y, rampGoal.y, Mathf.Clamp01(ratio));
 				//lerp back the ramp height slowly to the normal ground height (via ground calculations)
 				float lerpBack = Mathf.Clamp01((Time.time - rampCreateTime) / advancedBehaviour.rampsLastFor);
-				float a = Mathf.Max(Mathf.Max(lerpBack, ratio * ratio), Mathf.Clamp01(ductTape / ScaledRadius));
+				float a = Mathf.Max(Mathf.Max(lerpBack, ratio * ratio), Mathf.Clamp01(distanceFromRamp / ScaledRadius));
 				currentRampHeight = Mathf.Lerp(currentRampHeight, groundHeight, Mathf.Pow(a, 3f));
 				//normal used for sliding
 				rampNormal = Vector3.Cross(difference, Vector3.Cross(Vector3.up, difference).normalized).normalized;
