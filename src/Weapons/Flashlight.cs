@@ -305,10 +305,10 @@ public class Flashlight : MonoBehaviour {
 		//Base Light Intensity
 		var baseLightIntens = lightSource.intensity * fakeGISettings.intensityMultiplier;
 
-		var gi2 = 0;
+		var probeIndex = 0;
 		for (var d = 0; d < fakeGISettings.spreadIterations; d++) {
 			for (var i = 0; i < fakeGISettings.circleIterations; i++) {
-				if (gi2 >= GIProbes.Count) break;
+				if (probeIndex >= GIProbes.Count) break;
 
 				var spreadProgress = 0f;
 				
@@ -331,22 +331,22 @@ public class Flashlight : MonoBehaviour {
 
 				if (Time.timeScale > 0.01f)
 					//Smooth distance.
-					GIProbes[gi2].smoothDistance = Mathf.SmoothDamp(GIProbes[gi2].smoothDistance, rayHitDist + fakeGISettings.probeExtraDistance, ref GIProbes[gi2].smoothVelocity, 0.01f, float.MaxValue, Time.deltaTime);
+					GIProbes[probeIndex].smoothDistance = Mathf.SmoothDamp(GIProbes[probeIndex].smoothDistance, rayHitDist + fakeGISettings.probeExtraDistance, ref GIProbes[probeIndex].smoothVelocity, 0.01f, float.MaxValue, Time.deltaTime);
 
-				GIProbes[gi2].light.transform.position = pos + aimDir.normalized * GIProbes[gi2].smoothDistance;
-				GIProbes[gi2].light.range = lightSource.range * 0.5f;
-				GIProbes[gi2].light.color = lightSource.color;
+				GIProbes[probeIndex].light.transform.position = pos + aimDir.normalized * GIProbes[probeIndex].smoothDistance;
+				GIProbes[probeIndex].light.range = lightSource.range * 0.5f;
+				GIProbes[probeIndex].light.color = lightSource.color;
 				var distanceFactor = Mathf.Clamp01(1 - rayHitDist / rayMaxDist);
 
 				var spreadFactor = 1 + (spreadProgress - 0.5f) * 0.5f;
 
 				var targetIntens = baseLightIntens / GIProbes.Count * distanceFactor * spreadFactor;
 
-				GIProbes[gi2].light.cookie = fakeGISettings.useBounceIntensity? probeCookie : null;
-				GIProbes[gi2].light.intensity = fakeGISettings.useBounceIntensity? 1 : targetIntens;
-				GIProbes[gi2].light.bounceIntensity = fakeGISettings.useBounceIntensity? targetIntens : 0;
+				GIProbes[probeIndex].light.cookie = fakeGISettings.useBounceIntensity? probeCookie : null;
+				GIProbes[probeIndex].light.intensity = fakeGISettings.useBounceIntensity? 1 : targetIntens;
+				GIProbes[probeIndex].light.bounceIntensity = fakeGISettings.useBounceIntensity? targetIntens : 0;
 				
-				gi2++;
+				probeIndex++;
 				if (d == 0) break;
 			}
 		}
