@@ -66,7 +66,7 @@ public class SceneHandler : MonoBehaviour {
 		int idx = SceneIndex(CurrentProgress);
 		if (loadingScene) {
 			LoadingScreen.SceneBuildIndex = idx; //Remember to add all new scenes!
-			AsyncOperation a = SceneManager.LoadSceneAsync(_loadSceneIndex); //Async load "LoadingScreen"
+			SceneManager.LoadSceneAsync(_loadSceneIndex); //Async load "LoadingScreen"
 		} else {
 			SceneManager.LoadSceneAsync(idx); //Async because no static
 		}

@@ -138,7 +138,6 @@ public class CameraControl : MonoBehaviour
 	{
 		if (actors == null || actors.Count == 0) return;
 
-		Character actor = actors[index];
 		objectToOrbit = actors[index].CameraHook;
 		characterCollider = actors[index].GetComponentInChildren<Collider>();
 		lookat.character = actors[index];
