@@ -36,20 +36,20 @@ public class Breathing : MonoBehaviour {
 	void Update()
 	{
 		var game = GameManager.Instance;
-		var b = game.PlayerOccupied == false;
+		var canBreathe = game.PlayerOccupied == false;
 
 		var dialogue = DialogueSystem.Instance;
 		if (dialogue.currentlyPlaying.Find (x => x.location == gameObject) != null)
-			b = false;
+			canBreathe = false;
 
-		if (isBreathing && !b)
+		if (isBreathing && !canBreathe)
 		{
 			isBreathing = false;
 			UnfabricManager.StopEvent(breathName, gameObject);
 		}
 
 		if (isBreathing == false) {
-			if (b == false)
+			if (canBreathe == false)
 				return;
 			isBreathing = true;
 			UnfabricManager.PlayEvent (breathName, gameObject);

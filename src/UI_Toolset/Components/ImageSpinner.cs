@@ -8,8 +8,8 @@ public class ImageSpinner : MonoBehaviour {
         this.speedMlp = Mathf.SmoothDamp(this.speedMlp, this.targetspeed, ref this.referencevelocity, 0.2f);
 	}
 
-    public void SetSpeed( float f) {
-        this.targetspeed = f;
+    public void SetSpeed( float speed) {
+        this.targetspeed = speed;
     }
 
     float referencevelocity;
