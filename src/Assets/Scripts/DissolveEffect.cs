@@ -19,19 +19,19 @@ public class DissolveEffect : MonoBehaviour
             }
         }
 
-        internal void SetFloat(string v1, float v2)
+        internal void SetFloat(string name, float value)
         {
             foreach (Material material in materials)
             {
-                material.SetFloat(v1, v2);
+                material.SetFloat(name, value);
             }
         }
 
-        internal void SetVector(string v, Vector4 vector4)
+        internal void SetVector(string name, Vector4 value)
         {
             foreach (Material material in materials)
             {
-                material.SetVector(v, vector4);
+                material.SetVector(name, value);
             }
         }
 
