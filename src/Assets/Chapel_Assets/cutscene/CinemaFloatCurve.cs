@@ -16,25 +16,25 @@ namespace CinemaDirector
 
 		public override void End(GameObject actor)
 		{
-			Animator director = actor.GetComponentInChildren<Animator>();
-			if (director == null) return;
-            director.SetFloat(FloatName, To);
+			Animator animator = actor.GetComponentInChildren<Animator>();
+			if (animator == null) return;
+            animator.SetFloat(FloatName, To);
         }
 
 		public override void Trigger(GameObject actor)
 		{
-			Animator director = actor.GetComponentInChildren<Animator>();
-			if (director == null) return;
-            director.SetFloat(FloatName, From);
+			Animator animator = actor.GetComponentInChildren<Animator>();
+			if (animator == null) return;
+            animator.SetFloat(FloatName, From);
         }
 
 		public override void UpdateTime(GameObject actor, float time, float deltaTime)
 		{
-			Animator director = actor.GetComponentInChildren<Animator>();
-			if (director == null) return;
+			Animator animator = actor.GetComponentInChildren<Animator>();
+			if (animator == null) return;
 
             float lerpValue = time / duration;
-            director.SetFloat(FloatName, Mathf.Lerp(From, To, lerpValue));
+            animator.SetFloat(FloatName, Mathf.Lerp(From, To, lerpValue));
         }
     }
 }
