@@ -171,10 +171,10 @@ public class OnRails : MonoBehaviour
             ControllableSprint = targetPoint.ControllableSprint;
         }
 
-        Vector2 tipo = (new Vector2(targetPoint.Position.x, targetPoint.Position.z) - new Vector2(target.transform.position.x, target.transform.position.z)).normalized;
-        Vector3 dirs = new Vector3(tipo.x, 0, tipo.y);
+        Vector2 flatDirection = (new Vector2(targetPoint.Position.x, targetPoint.Position.z) - new Vector2(target.transform.position.x, target.transform.position.z)).normalized;
+        Vector3 direction = new Vector3(flatDirection.x, 0, flatDirection.y);
 
-        Gamepad.SetMovementInput(dirs * Mathf.Max(walkInput * ControllableWalk, ConstantWalk));
+        Gamepad.SetMovementInput(direction * Mathf.Max(walkInput * ControllableWalk, ConstantWalk));
         Gamepad.SprintValue = Mathf.Max(sprintInput * ControllableSprint, ConstantSprint);
     }
 
@@ -213,10 +213,10 @@ public class OnRails : MonoBehaviour
             ControllableSprint = targetPoint.ControllableSprint;
         }
 
-        Vector2 tipo = (new Vector2(targetPoint.Position.x, targetPoint.Position.z) - new Vector2(target.transform.position.x, target.transform.position.z)).normalized;
-        Vector3 dirs = new Vector3(tipo.x, 0, tipo.y);
+        Vector2 flatDirection = (new Vector2(targetPoint.Position.x, targetPoint.Position.z) - new Vector2(target.transform.position.x, target.transform.position.z)).normalized;
+        Vector3 direction = new Vector3(flatDirection.x, 0, flatDirection.y);
 
-        Gamepad.SetMovementInput(dirs * Mathf.Max(walkInput * ControllableWalk, ConstantWalk));
+        Gamepad.SetMovementInput(direction * Mathf.Max(walkInput * ControllableWalk, ConstantWalk));
         Gamepad.SprintValue = Mathf.Max(sprintInput * ControllableSprint, ConstantSprint);
     }
 
