@@ -135,8 +135,8 @@ public class OuthouseHelper : MonoBehaviour {
                 float castRadius = 0.6f;
                 Vector3 originPos = Mother.transform.position + Vector3.up + cameraForward * castRadius;
                 float castDistance = 4.0f;
-                if (!Physics.SphereCast(originPos, castRadius, -cameraForward, out rayHit, castDistance + castRadius, (int)LayersAndTags.AllStoppingLayers_Mask)) {
-                    if (Physics.Raycast(Mother.transform.position + Vector3.up - cameraForward * castDistance, Vector3.down, out rayHit, 1.5f, (int)LayersAndTags.AllWalkableLayers_Mask)) {
+                if (!Physics.SphereCast(originPos, castRadius, -cameraForward, out rayHit, castDistance + castRadius, LayersAndTags.AllStoppingLayers_Mask)) {
+                    if (Physics.Raycast(Mother.transform.position + Vector3.up - cameraForward * castDistance, Vector3.down, out rayHit, 1.5f, LayersAndTags.AllWalkableLayers_Mask)) {
                         readyToProceed = true;
                         Child.transform.position = rayHit.point;
                         Child.transform.LookAt(Mother.transform);
